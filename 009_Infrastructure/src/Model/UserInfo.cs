@@ -1,0 +1,97 @@
+using System.Runtime.Serialization;
+
+namespace Infrastructure.Model
+{
+    /// <summary>
+    /// DataMember names must match the server's JSON keys exactly. Property names are free to
+    /// differ, as with Channel_id.
+    /// </summary>
+    [DataContract]
+    public class UserInfo
+    {
+        [DataMember(Name = "id")]
+        public int Id { get; set; }
+
+        [DataMember(Name = "username")]
+        public string Username { get; set; }
+
+        [DataMember(Name = "firstName")]
+        public string FirstName { get; set; }
+
+        [DataMember(Name = "lastName")]
+        public string LastName { get; set; }
+
+        [DataMember(Name = "emailId")]
+        public string EmailId { get; set; }
+
+        [DataMember(Name = "company")]
+        public string Company { get; set; }
+
+
+        [DataMember(Name = "middleName")]
+        public string MiddleName { get; set; }
+
+        [DataMember(Name = "title")]
+        public string Title { get; set; }
+
+        [DataMember(Name = "phone")]
+        public string Phone { get; set; }
+
+        [DataMember(Name = "profilePicture")]
+        public string ProfilePicture { get; set; }
+
+        [DataMember(Name = "timezone")]
+        public string Timezone { get; set; }
+
+        [DataMember(Name = "timeFormat")]
+        public int TimeFormat { get; set; }
+
+        [DataMember(Name = "language")]
+        public string Language { get; set; }
+
+        /// <summary>
+        /// Typed as object, so any JSON shape is accepted and callers must check the runtime type.
+        /// </summary>
+        [DataMember(Name = "skypeId")]
+        public object SkypeId { get; set; }
+
+        [DataMember(Name = "gtalkId")]
+        public object GtalkId { get; set; }
+
+        [DataMember(Name = "defaultEndpoint")]
+        public string DefaultEndpoint { get; set; }
+
+        [DataMember(Name = "marketoId")]
+        public int MarketoId { get; set; }
+
+        [DataMember(Name = "optOutOffers")]
+        public bool OptOutOffers { get; set; }
+
+        [DataMember(Name = "optOutNews")]
+        public bool OptOutNews { get; set; }
+
+        [DataMember(Name = "geoInfo")]
+        public string GeoInfo { get; set; }
+
+        [DataMember(Name = "howDidYouHear")]
+        public string HowDidYouHear { get; set; }
+
+        [DataMember(Name = "linkedinProfileUrl")]
+        public string LinkedinProfileUrl { get; set; }
+
+        /// <summary>
+        /// A numeric timestamp whose unit is set by the server.
+        /// </summary>
+        [DataMember(Name = "lastLogin")]
+        public long LastLogin { get; set; }
+
+        [DataMember(Name = "dateJoined")]
+        public long DateJoined { get; set; }
+
+        /// <summary>
+        /// A non-nullable int, so a missing value reads as 0.
+        /// </summary>
+        [DataMember(Name = "channel_id")]
+        public int Channel_id { get; set; }
+    }
+}

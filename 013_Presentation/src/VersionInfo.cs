@@ -1,0 +1,98 @@
+using System;
+namespace Presentation
+{
+    using Infrastructure;
+	using Infrastructure.Model;
+    using RelayCommands;
+    using System.ComponentModel;
+    using System.Windows;
+    using System.Windows.Input;
+
+    /// <summary>
+    /// Shared through the static Instance. Close only reports completion through the base
+    /// UpdateValueDone.
+    /// </summary>
+    public class VersionInfo : Presentation.ViewModelBase
+    {
+        public static VersionInfo Instance = new VersionInfo();
+        private string prod_ver;
+        private string text;
+        private string _name2;
+        public bool Send_Error_Logs { get; private set; }
+
+        public VersionInfo()
+        {
+            // Close is still null when the constructor runs, so a new command is always created
+            // here.
+            Close = Close ?? new RelayCommand(UpdateValues);
+        }
+
+        public string ProductVersion2
+        {
+            get { return Settings.VersionInfo; }
+            set { prod_ver = "Default_Text"; RaisePropertyChanged("Texts2"); }
+        }
+
+        /// <summary>
+        /// Reads WhatsNew.txt from the application's base directory. Returns an empty string when
+        /// the file is missing or any read fails, because every exception is swallowed.
+        /// </summary>
+        public string returnfromRTF()
+        {
+            string path, rtf_contents = "";
+            try
+            {
+                path = AppDomain.CurrentDomain.BaseDirectory + @"WhatsNew.txt";
+                if (System.IO.File.Exists(@"" + path))
+                {
+                    byte[] rtf_buffer = System.IO.File.ReadAllBytes(@"" + path);
+                    System.IO.StreamReader sr = new System.IO.StreamReader(@"" + path);
+                    rtf_contents = sr.ReadToEnd();
+                    sr.Close();
+                }
+            }
+            catch (Exception e) { }
+            return rtf_contents;
+
+        }
+
+        public string Texts2
+        {
+            // The file is read again on every get, so each binding refresh picks up the current
+            // file contents.
+            get { return returnfromRTF(); }
+            set { text = "Default_Text"; RaisePropertyChanged("Texts2"); }
+        }
+
+        public ICommand Close { get; set; }
+        public ICommand Navigate { get; set; }
+        public ICommand SendErrorLogs { get; set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string Name2
+        {
+            get { return _name2; }
+
+            set
+            {
+                if (value != _name2)
+                {
+                    _name2 = value;
+                    this.RaisePropertyChanged("Name2");
+                }
+            }
+        }
+
+        public void UpdateValues(object objs)
+        {
+            this.UpdateValueDone(this, new EventArgs());
+        }
+
+        public event EventHandler SendLogs_Event;
+        public override void UpdateValueDone(object objs, EventArgs e)
+        {
+            base.UpdateValueDone(this, new EventArgs());
+        }
+    }
+} 
