@@ -101,7 +101,7 @@ namespace Utils
         /// </summary>
         /// <param name="time">DateTime variable</param>
         /// <returns>Number of milliseconds from Epoch</returns>
-        public static long DateTimeToLong(DateTime time)
+        public static long DateTimeToLong(this DateTime time)
         {
             try
             {
@@ -345,7 +345,7 @@ namespace Utils
         /// </summary>
         /// <param name="name">The username of the logged in user</param>
         /// <returns>The actual username without extensions</returns>
-        public static string GetUser(string name)
+        public static string GetUser(this string name)
         {
             try
             {
@@ -639,7 +639,7 @@ namespace Utils
         /// </summary>
         /// <param name="dt">The variable we want to calculate the time difference against.</param>
         /// <returns>Timespan as a string</returns>
-        public static string CalculateTimeSpan(DateTime dt)
+        public static string CalculateTimeSpan(this DateTime dt)
         {
             try
             {
