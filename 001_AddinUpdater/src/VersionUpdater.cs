@@ -174,6 +174,14 @@ namespace AddinUpdater
                         }
                     }
                 }          
+                if (updateConfig)
+                {
+                    upgradeTimer = new Timer(state =>
+                    {
+                        var updateInfo = CheckforUpdates();
+                        ProceesUpdate(updateInfo._updateype, updateInfo);
+                    }, null, dueTime, interval);
+                }
             }
             catch (Exception ex)
             {
@@ -460,8 +468,8 @@ namespace AddinUpdater
             {
                 lock (_syncLock)
                 {
-                    // per-machine installs are not updated from here
-                    if (isPerMachineBuild)
+                    // per-machine installs are updated only when their install parameters allow it
+                    if (isPerMachineBuild && !isAllowUpdatePerMachine)
                     {
                         return;
                     }

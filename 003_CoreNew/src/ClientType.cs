@@ -6,7 +6,9 @@ namespace CoreNew
         /// Lowercase member names; the text of each name follows from ToString.
         /// </summary>
         outlook,
-        skype
+        skype,
+        OutlookCalendar,
+        OUTLOOK = outlook
     }
 
 }

@@ -1181,7 +1181,7 @@ namespace OutlookClient
                 // Other types are cast straight across, so the two enums must keep matching
                 // values.
                 if (rp.RecurrenceType == OlRecurrenceType.olRecursMonthNth)
-                    recurrence.RecurrenceType = RecurrenceType.Monthly;
+                    recurrence.RecurrenceType = RecurrenceType.MONTHLY;
                 else
                     recurrence.RecurrenceType = (RecurrenceType)rp.RecurrenceType;
 
@@ -1345,9 +1345,9 @@ namespace OutlookClient
                 settings.Add(eKey.OptiIsEditableMeeting, true.ToString());
             }
 
-            DataMedium.SetData(settings, SeldaNixDataType.MeetingSettings);
+            DataMedium.SetData(settings, SeldaNixDataType.ScheduleMeetingSettings);
             DataMedium.Progress(false);
-            Dictionary<eKey, string> newData = DataMedium.GetData(SeldaNixDataType.MeetingSettings, null);
+            Dictionary<eKey, string> newData = DataMedium.GetData(SeldaNixDataType.ScheduleMeetingSettings, null);
             DataMedium.Progress(true);
             if (newData == null)
                 return;

@@ -140,6 +140,15 @@ namespace MessagingService {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to SeldaNix Client registry path is {0}.
+        /// </summary>
+        internal static string LogBjnRegistryPath {
+            get {
+                return ResourceManager.GetString("LogBjnRegistryPath", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to SeldaNix Client registery path is {0}
         ///version is {1}
         ///.

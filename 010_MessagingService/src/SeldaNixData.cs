@@ -391,7 +391,7 @@ namespace MessagingService
             }
             catch (Exception e)
             {
-                Logger.Error(string.Format(Resource.LogExcSetBluejenasData, e.StackTrace), e);
+                Logger.Error(string.Format(Resource.LogExcSetValnetiaData, e.StackTrace), e);
                 return false;
             }
         }

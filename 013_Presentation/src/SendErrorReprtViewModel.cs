@@ -1,7 +1,6 @@
 using System;
 using RelayCommands;
 using System.Windows.Input;
-using Infrastructure.CustomException;
 using Infrastructure;
 using System.Net.Mail;
 using System.Windows;

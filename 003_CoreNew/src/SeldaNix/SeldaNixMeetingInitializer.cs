@@ -9,7 +9,7 @@ using Infrastructure;
 using Infrastructure.Model;
 using CoreNew.SeldaNix.SecurePerimeterModel;
 using Security.SeldaNix.OAuth;
-using SeldaNixSecurity;
+using Security.SeldaNix;
 using CoreNew.SeldaNix;
 using CoreNew.SeldaNix.Models;
 using System.Diagnostics;

@@ -3,11 +3,13 @@ using Infrastructure;
 using Microsoft.Office.Interop.Word;
 
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Microsoft.Office.Interop.Outlook;
+using Utils;
 
 namespace OutlookClient.Extension
 {
@@ -128,6 +130,88 @@ namespace OutlookClient.Extension
             catch (System.Exception)
             {
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Deletes the bookmarks that earlier versions set around the invite (the
+        /// email_body_bkmrk_* names without "_new"), so that only the current ones stay.
+        /// </summary>
+        public static void DeletePrevBookMarkTags(this Microsoft.Office.Interop.Outlook.Inspector insp)
+        {
+            try
+            {
+                Document docx = insp.WordEditor;
+                if (docx != null)
+                {
+                    string[] names = { Resource.email_body_bkmrk_start, Resource.email_body_bkmrk_user, Resource.email_body_bkmrk_moderator_start, Resource.email_body_bkmrk_end };
+                    // Collected first, because deleting changes the collection being enumerated.
+                    foreach (Bookmark bookmark in docx.Bookmarks.Cast<Bookmark>().Where(b => names.Contains(b.Name)).ToList())
+                    {
+                        bookmark.Delete();
+                    }
+                    Marshal.ReleaseComObject(docx);
+                }
+            }
+            catch (System.Exception exception)
+            {
+                Logger.Info("An unexpected error in DeletePrevBookMarkTags: " + exception.Message);
+            }
+        }
+
+        /// <summary>
+        /// Bookmarks the invite in the body with the email_body_bkmrk_*_new names (start at the
+        /// participant header, user over the join URL, moderator start at the organizer header,
+        /// end at the end of the body) and makes each meeting URL of the invite a link.
+        /// </summary>
+        public static void UpdateUrl(this Microsoft.Office.Interop.Outlook.Inspector insp)
+        {
+            try
+            {
+                Document docx = insp.WordEditor;
+                if (docx == null)
+                    return;
+                string text = docx.Range().Text ?? string.Empty;
+                // The single-invite delimiter is looked for first; both headers are the same
+                // delimiter there, so the organizer part starts at its second occurrence.
+                int start = text.IndexOf(Outlook.GetHeader(false, true));
+                int moderator = start < 0 ? -1 : text.IndexOf(Outlook.GetHeader(true, true), start + 1);
+                if (start < 0)
+                {
+                    start = text.IndexOf(Outlook.GetHeader(false, false));
+                    moderator = text.IndexOf(Outlook.GetHeader(true, false));
+                }
+                if (start >= 0)
+                {
+                    var urls = new List<KeyValuePair<int, string>>();
+                    for (int index = start; ;)
+                    {
+                        string url = text.Substring(index).GetUrl();
+                        if (url.Length == 0)
+                            break;
+                        index = text.IndexOf(url, index);
+                        urls.Add(new KeyValuePair<int, string>(index, url));
+                        index += url.Length;
+                    }
+                    docx.Bookmarks.Add(Resource.email_body_bkmrk_start_new, docx.Range(start, start));
+                    if (moderator >= 0)
+                        docx.Bookmarks.Add(Resource.email_body_bkmrk_moderator_start_new, docx.Range(moderator, moderator));
+                    docx.Bookmarks.Add(Resource.email_body_bkmrk_end_new, docx.Range(text.Length, text.Length));
+                    // Links are added from the last URL back, so that the positions of the
+                    // earlier ones stay valid.
+                    for (int i = urls.Count - 1; i >= 0; i--)
+                    {
+                        Range range = docx.Range(urls[i].Key, urls[i].Key + urls[i].Value.Length);
+                        if (i == 0)
+                            docx.Bookmarks.Add(Resource.email_body_bkmrk_user_new, range);
+                        docx.Hyperlinks.Add(range, urls[i].Value);
+                    }
+                }
+                Marshal.ReleaseComObject(docx);
+            }
+            catch (System.Exception exception)
+            {
+                Logger.Info("An unexpected error in UpdateUrl: " + exception.Message);
             }
         }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Infrastructure;
 using Microsoft.Office.Interop.Outlook;
-using OutlookClient.Classes.Delegate;
 using OutlookClient.Extension;
 
 namespace OutlookClient.Wrappers

@@ -14,7 +14,6 @@ using Exception = System.Exception;
 using Infrastructure;
 using Infrastructure.Enums;
 using MessagingService.Enum;
-using AppointmentParameter = CoreNew.AppointmentParameter;
 using CoreNew;
 using Application = System.Windows.Forms.Application;
 using OutlookApp = Microsoft.Office.Interop.Outlook;
@@ -536,6 +535,32 @@ namespace OutlookClient.Wrappers
                 Cancel = true;
                 this.OnUpdateRibbon();
             }
+        }
+
+        /// <summary>
+        /// Attaches the write and send handlers to the item. AddMeeting connects again once a
+        /// meeting is attached, so the handlers are detached first and each runs once.
+        /// </summary>
+        public override void ConnectEvents()
+        {
+            this.DetachItemEvents();
+            ((ItemEvents_10_Event)this.Item).Write += Appointment_save;
+            ((ItemEvents_10_Event)this.Item).Send += Appointment_send;
+        }
+
+        /// <summary>
+        /// Detaches the handlers that ConnectEvents attached.
+        /// </summary>
+        public override void DisconnectEvents()
+        {
+            Logger.Info(Format(Resource.LogDisConnectEvents, "appointment"));
+            this.DetachItemEvents();
+        }
+
+        private void DetachItemEvents()
+        {
+            ((ItemEvents_10_Event)this.Item).Write -= Appointment_save;
+            ((ItemEvents_10_Event)this.Item).Send -= Appointment_send;
         }
 
         public OperationResult UpdateAppointment(Appointment ap)

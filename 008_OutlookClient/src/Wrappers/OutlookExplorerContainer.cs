@@ -45,6 +45,25 @@ namespace OutlookClient.Wrappers
         }
 
         /// <summary>
+        /// Attaches the folder switch and close handlers to the explorer.
+        /// </summary>
+        public override void ConnectEvents()
+        {
+            ((ExplorerEvents_10_Event)this.Explorer).FolderSwitch += Explorer_FolderSwitch;
+            ((ExplorerEvents_10_Event)this.Explorer).Close += Explorer_Close;
+        }
+
+        /// <summary>
+        /// Detaches the handlers that ConnectEvents attached.
+        /// </summary>
+        public override void DisconnectEvents()
+        {
+            Logger.Info(string.Format(Resource.LogDisConnectEvents, "explorer"));
+            ((ExplorerEvents_10_Event)this.Explorer).FolderSwitch -= Explorer_FolderSwitch;
+            ((ExplorerEvents_10_Event)this.Explorer).Close -= Explorer_Close;
+        }
+
+        /// <summary>
         /// Event Name is "FolderSwitch" and it handles when folder is switched
         /// </summary>
         private void Explorer_FolderSwitch()

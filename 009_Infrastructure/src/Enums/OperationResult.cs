@@ -9,6 +9,17 @@ namespace Infrastructure.Enums
         Failure,
         Cancel,
         Unauthorized,
-        BadRequest
+        BadRequest,
+        Error,
+        Fail,
+        InProgress,
+        InvalidToken,
+        LoginFailed,
+        AUTHFAILED = Unauthorized,
+        WEBSERVICEFAILED = Error,
+        WEBSERVICE_INVALIDREQUEST = BadRequest,
+        SUCCESS = Success,
+        ERROR = Error,
+        NOAUTH = Unauthorized
     }
 }

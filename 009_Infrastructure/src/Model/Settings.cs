@@ -5,7 +5,10 @@ namespace Infrastructure.Model
     /// </summary>
     public class Settings
     {
-        public static string SeldaNixApiUrl { get; set; }
+        /// <summary>
+        /// Kept by InternetConnectivity, whose CheckConnection tries this service.
+        /// </summary>
+        public static string SeldaNixApiUrl { get { return Utils.InternetConnectivity.ServiceUrl; } set { Utils.InternetConnectivity.ServiceUrl = value; } }
         public static string AllowUpdate { get; set; }
         public static string UpdaterUrl { get; set; }
         public static string UpdaterFileName { get; set; }

@@ -28,6 +28,15 @@ namespace MessagingService.Enum
         SendErrorReport,
         TwentyFiveParticipants,
         DelegateSchedule,
-        O365Upgrade
+        O365Upgrade,
+        OpenClientBJN,
+        UserCredentials = Authentication,
+        LatestUserName = Security,
+        Launch = OpenClientBJN,
+        DefaultSettings = MeetingSettings,
+        SendLogs = SendErrorReport,
+        UpgradePopup = O365Upgrade,
+        NonModalViewLargeMeetingWarning = TwentyFiveParticipants,
+        NonModalViewMaxLimitLargeMeeting = LargeMeeting
     }
 }

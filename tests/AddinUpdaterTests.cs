@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using AddinUpdater;
+using CoreNew.SeldaNix;
+using CoreNew.SeldaNix.SecurePerimeterModel;
+using Infrastructure;
+using Infrastructure.Model;
+using Ionic.Zip;
+using Microsoft.Win32;
+using Security.SeldaNix.OAuth;
+using Utils;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The update job: VersionUpdater with SeldaNixVersionChecker, the version file, the package and
+    /// the user's feature served from 127.0.0.1, the add-in's version in the (file-kept) registry.
+    /// </summary>
+    public class AddinUpdaterTests : IDisposable
+    {
+        const string AddinKey = @"Software\SeldaNix\Outlook Addin";
+        const string MsKey = @"Software\Microsoft\Office\Outlook\Addins\SeldaNix Outlook Addin";
+        const string VersionFile = "AddinUpdaterTests.version.json";
+        const string Payload = "AddinUpdaterTests.payload.txt";
+        readonly HttpListener listener = new HttpListener();
+        // The updater joins its folder and file names as text; under xunit the base directory has no trailing separator.
+        readonly string bin = AppDomain.CurrentDomain.BaseDirectory;
+        string Installed => bin + Payload;
+        string Backup => bin + "Backup\\";
+        readonly string updates = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "updates");
+        string versionJson;
+        bool featureOn = true;
+        byte[] package;
+
+        public AddinUpdaterTests()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+            Settings.SeldaNixApiUrl = "http://127.0.0.1:" + port + "/api";
+            Settings.UpdaterUrl = "http://127.0.0.1:" + port + "/updates";
+            Settings.UpdaterFileName = VersionFile;
+            Configuration.Instance.Token = Utility.Serialize(new OAuthResponse { AccessToken = "token", Scope = new Scope { User = "7" } });
+        }
+
+        void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch { return; }
+                string path = context.Request.Url.AbsolutePath;
+                byte[] body = path.EndsWith(".zip") ? package
+                    : Encoding.UTF8.GetBytes(path.EndsWith(VersionFile) ? versionJson : Utility.Serialize(new FeatureInfo { Available = featureOn }));
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+        }
+
+        static void SetInstalledVersion(string version)
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey(AddinKey))
+            {
+                key.SetValue("Version", version);
+                key.SetValue("IsPerUserBuild", "True");
+            }
+            using (var key = Registry.CurrentUser.CreateSubKey(MsKey)) key.SetValue("Version", version);
+        }
+
+        static string InstalledVersion()
+        {
+            using (var key = Registry.CurrentUser.OpenSubKey(AddinKey)) return (string)key.GetValue("Version");
+        }
+
+        static string Json(string min, string latest, bool incremental, bool rollback)
+        {
+            return Utility.Serialize(new VersionInfo { MinVersion = min, LatestVersion = latest, InstallerDownloadurl = "AddinUpdaterTests.package.zip", IsIncrementalUpgrade = incremental.ToString(), IsRollback = rollback.ToString() });
+        }
+
+        static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 200 && !done(); i++) Thread.Sleep(50);
+        }
+
+        [Theory]
+        [InlineData("1.0.0", false, false, true, UpdateType.Mandatory)]
+        [InlineData("1.1.0", false, false, true, UpdateType.NonMandatory)]
+        [InlineData("1.1.0", true, false, true, UpdateType.NonMandatoryIncremntal)]
+        [InlineData("1.1.0", false, true, true, UpdateType.RollBack)]
+        [InlineData("1.2.0", false, false, true, UpdateType.None)]
+        [InlineData("1.0.0", false, false, false, UpdateType.None)]
+        public void CheckforUpdates_DecidesFromRegistryVersionFileAndFeature(string installed, bool incremental, bool rollback, bool feature, UpdateType expected)
+        {
+            SetInstalledVersion(installed);
+            versionJson = Json("1.0.0", "1.2.0", incremental, rollback);
+            featureOn = feature;
+
+            var info = new VersionUpdater(new SeldaNixVersionChecker(new SecurePerimeterRestApi())).CheckforUpdates();
+
+            Assert.Equal(expected, info._updateype);
+        }
+
+        [Fact]
+        public void StartUpgrade_IncrementalReplacesAndBacksUpFiles_ProceesUpdateRollBackRestoresThem()
+        {
+            File.WriteAllText(Installed, "old");
+            using (var zip = new ZipFile())
+            using (var stream = new MemoryStream())
+            {
+                zip.AddEntry(Payload, "new");
+                zip.Save(stream);
+                package = stream.ToArray();
+            }
+            SetInstalledVersion("1.1.0");
+            var updater = new VersionUpdater(new SeldaNixVersionChecker(new SecurePerimeterRestApi()));
+
+            versionJson = Json("1.0.0", "1.2.0", true, false);
+            Settings.AllowUpdate = "True";
+            updater.StartUpgrade();
+            Until(() => InstalledVersion() == "1.2.0" && !Directory.Exists(updates));
+            Assert.Equal("1.2.0", InstalledVersion());
+            Assert.Equal("new", File.ReadAllText(Installed));
+            Assert.Equal("old", File.ReadAllText(Backup + Payload));
+
+            versionJson = Json("1.0.0", "1.1.0", false, true);
+            var info = updater.CheckforUpdates();
+            updater.ProceesUpdate(info._updateype, info);
+            Until(() => InstalledVersion() == "1.1.0");
+            Assert.Equal("1.1.0", InstalledVersion());
+            Assert.Equal("old", File.ReadAllText(Installed));
+        }
+
+        public void Dispose()
+        {
+            listener.Stop();
+            File.Delete(Installed);
+            if (File.Exists(Path.Combine(updates, VersionFile))) File.Delete(Path.Combine(updates, VersionFile));
+            if (Directory.Exists(Backup)) Directory.Delete(Backup, true);
+            Registry.CurrentUser.DeleteSubKeyTree(AddinKey, false);
+            Registry.CurrentUser.DeleteSubKeyTree(MsKey, false);
+        }
+    }
+}
