@@ -86,9 +86,13 @@ namespace Tests
             return Utility.Serialize(new VersionInfo { MinVersion = min, LatestVersion = latest, InstallerDownloadurl = "AddinUpdaterTests.package.zip", IsIncrementalUpgrade = incremental.ToString(), IsRollback = rollback.ToString() });
         }
 
-        static void Until(Func<bool> done)
+        /// <summary>Checks, hands the answer to ProceesUpdate and waits for its thread to write the version and remove its download folder.</summary>
+        void UpdateTo(VersionUpdater updater, string version)
         {
-            for (int i = 0; i < 200 && !done(); i++) Thread.Sleep(50);
+            var info = updater.CheckforUpdates();
+            updater.ProceesUpdate(info._updateype, info);
+            for (int i = 0; i < 200 && (InstalledVersion() != version || Directory.Exists(Path.Combine(updates, DateTime.Now.ToString("yyyyMMdd")))); i++) Thread.Sleep(50);
+            Assert.Equal(version, InstalledVersion());
         }
 
         [Theory]
@@ -110,7 +114,7 @@ namespace Tests
         }
 
         [Fact]
-        public void StartUpgrade_IncrementalReplacesAndBacksUpFiles_ProceesUpdateRollBackRestoresThem()
+        public void ProceesUpdate_IncrementalReplacesAndBacksUpFiles_RollBackRestoresThem()
         {
             File.WriteAllText(Installed, "old");
             using (var zip = new ZipFile())
@@ -124,18 +128,12 @@ namespace Tests
             var updater = new VersionUpdater(new SeldaNixVersionChecker(new SecurePerimeterRestApi()));
 
             versionJson = Json("1.0.0", "1.2.0", true, false);
-            Settings.AllowUpdate = "True";
-            updater.StartUpgrade();
-            Until(() => InstalledVersion() == "1.2.0" && !Directory.Exists(updates));
-            Assert.Equal("1.2.0", InstalledVersion());
+            UpdateTo(updater, "1.2.0");
             Assert.Equal("new", File.ReadAllText(Installed));
             Assert.Equal("old", File.ReadAllText(Backup + Payload));
 
             versionJson = Json("1.0.0", "1.1.0", false, true);
-            var info = updater.CheckforUpdates();
-            updater.ProceesUpdate(info._updateype, info);
-            Until(() => InstalledVersion() == "1.1.0");
-            Assert.Equal("1.1.0", InstalledVersion());
+            UpdateTo(updater, "1.1.0");
             Assert.Equal("old", File.ReadAllText(Installed));
         }
 

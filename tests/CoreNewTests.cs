@@ -156,7 +156,7 @@ namespace Tests
         [Fact]
         public void DelegateMapsFolderOwnerAndSchedulesWithDelegatorToken()
         {
-            SignIn();
+            SignIn("outlook_one_section");
             var delegation = new SeldaNixDelegate(handler, schedule, data, auth);
             answers["POST /user/42/meeting?access_token=deltok"] = (200, Meeting(2002, true));
             answers["GET /sp/user/42/meeting/2002/mail/deltok"] = (200, Mail);
@@ -174,6 +174,7 @@ namespace Tests
             Assert.Contains("\"isPersonalMeeting\":true", Request("POST /user/42/meeting?access_token=deltok"));
             Assert.Equal("1001", own.Id);
             Assert.False(own.IsDelegatedAppointment);
+            Assert.True(own.ShowSingleInviteToHost);
             Assert.Null(SeldaNixDelegate.CurrentDelegator);
         }
 
@@ -250,7 +251,7 @@ namespace Tests
             }
             finally
             {
-                Registry.ClassesRoot.DeleteSubKeyTree("bjnb");
+                Registry.ClassesRoot.DeleteSubKeyTree("bjnb", false);
             }
         }
 

@@ -174,14 +174,6 @@ namespace AddinUpdater
                         }
                     }
                 }          
-                if (updateConfig)
-                {
-                    upgradeTimer = new Timer(state =>
-                    {
-                        var updateInfo = CheckforUpdates();
-                        ProceesUpdate(updateInfo._updateype, updateInfo);
-                    }, null, dueTime, interval);
-                }
             }
             catch (Exception ex)
             {
@@ -468,8 +460,8 @@ namespace AddinUpdater
             {
                 lock (_syncLock)
                 {
-                    // per-machine installs are updated only when their install parameters allow it
-                    if (isPerMachineBuild && !isAllowUpdatePerMachine)
+                    // per-machine installs are not updated from here
+                    if (isPerMachineBuild)
                     {
                         return;
                     }

@@ -54,6 +54,8 @@ namespace MessagingService
             try
             {
                 w = new MainWindow();
+                AboutViewModel.Instance.SendLogs_Event += SendLogs_Instance;
+                UpgradeNotifyModel.Instance.SendLogs_Event += SendLogs_Instance;
                 repo = _repo;
                 // Copies the saved configuration into the shared Configuration.Instance before any
                 // dialog is shown, so the cached-credential checks in GetData see the stored user.

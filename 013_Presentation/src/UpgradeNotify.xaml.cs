@@ -11,27 +11,17 @@ namespace Presentation
     {
         public static bool isGetO365Clicked;
 
-        static readonly string O365Url = "https://www.office.com/";
-
         public UpgradeNotify()
         {
             InitializeComponent();
         }
 
         /// <summary>
-        /// Opens the Office 365 page with the shell's default handler; the button's command then
-        /// closes the dialog. A failure to launch is ignored.
+        /// Marks the choice for the caller; the button's command then closes the dialog.
         /// </summary>
         private void GetO365_Click(object sender, RoutedEventArgs e)
         {
             isGetO365Clicked = true;
-            try
-            {
-                System.Diagnostics.Process.Start(O365Url);
-            }
-            catch
-            {
-            }
         }
     }
 }

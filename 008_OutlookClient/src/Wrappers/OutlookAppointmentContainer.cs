@@ -557,6 +557,9 @@ namespace OutlookClient.Wrappers
             this.DetachItemEvents();
         }
 
+        /// <summary>
+        /// Detaches the write and send handlers; detaching one that is not attached does nothing.
+        /// </summary>
         private void DetachItemEvents()
         {
             ((ItemEvents_10_Event)this.Item).Write -= Appointment_save;
