@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using AddinUpdater;
@@ -39,15 +38,9 @@ namespace Tests
 
         public AddinUpdaterTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-            Settings.SeldaNixApiUrl = "http://127.0.0.1:" + port + "/api";
-            Settings.UpdaterUrl = "http://127.0.0.1:" + port + "/updates";
+            string url = TestHelpers.Listen(listener, Serve);
+            Settings.SeldaNixApiUrl = url + "/api";
+            Settings.UpdaterUrl = url + "/updates";
             Settings.UpdaterFileName = VersionFile;
             Configuration.Instance.Token = Utility.Serialize(new OAuthResponse { AccessToken = "token", Scope = new Scope { User = "7" } });
         }

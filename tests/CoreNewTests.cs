@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -44,14 +43,7 @@ namespace Tests
 
         public CoreNewTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            apiUrl = "http://127.0.0.1:" + port;
-            listener.Prefixes.Add(apiUrl + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            apiUrl = TestHelpers.Listen(listener, Serve);
             Directory.CreateDirectory(folder);
             Settings.SeldaNixApiUrl = apiUrl;
             Configuration.Instance.Token = Token("tok", "7");
@@ -137,8 +129,8 @@ namespace Tests
         [Fact]
         public void ScheduleGivesAppointmentWithIdsAndInviteTexts()
         {
-            answers["POST /user/7/meeting?access_token=tok"] = (200, Meeting(1001, false));
-            answers["GET /sp/user/7/meeting/1001/mail/tok"] = (200, Mail);
+            answers["POST /user/7/meeting"] = (200, Meeting(1001, false));
+            answers["GET /sp/user/7/meeting/1001/mail"] = (200, Mail);
 
             Appointment ap = schedule.ScheduleMeeting(1000, 2000, null, "UTC");
 
@@ -158,10 +150,10 @@ namespace Tests
         {
             SignIn("outlook_one_section");
             var delegation = new SeldaNixDelegate(handler, schedule, data, auth);
-            answers["POST /user/42/meeting?access_token=deltok"] = (200, Meeting(2002, true));
-            answers["GET /sp/user/42/meeting/2002/mail/deltok"] = (200, Mail);
-            answers["POST /user/7/meeting?access_token=tok"] = (200, Meeting(1001, false));
-            answers["GET /sp/user/7/meeting/1001/mail/tok"] = (200, Mail);
+            answers["POST /user/42/meeting"] = (200, Meeting(2002, true));
+            answers["GET /sp/user/42/meeting/2002/mail"] = (200, Mail);
+            answers["POST /user/7/meeting"] = (200, Meeting(1001, false));
+            answers["GET /sp/user/7/meeting/1001/mail"] = (200, Mail);
 
             delegation.UpdateOwner(new[] { "BOSS@example.com" });
             Assert.Equal("42", SeldaNixDelegate.CurrentDelegator);
@@ -171,7 +163,7 @@ namespace Tests
             Assert.Equal("2002", delegated.Id);
             Assert.True(delegated.IsDelegatedAppointment);
             Assert.False(delegated.ShowSingleInviteToHost);
-            Assert.Contains("\"isPersonalMeeting\":true", Request("POST /user/42/meeting?access_token=deltok"));
+            Assert.Contains("\"isPersonalMeeting\":true", Request("POST /user/42/meeting"));
             Assert.Equal("1001", own.Id);
             Assert.False(own.IsDelegatedAppointment);
             Assert.True(own.ShowSingleInviteToHost);
@@ -181,10 +173,10 @@ namespace Tests
         [Fact]
         public void GetUpdateAndDeleteMeeting()
         {
-            answers["GET /user/7/meeting/1001?access_token=tok"] = (200, Meeting(1001, false));
-            answers["PUT /user/7/meeting/1001?access_token=tok"] = (200, Meeting(1001, false));
-            answers["DELETE /user/7/meeting/1001?access_token=tok"] = (200, "");
-            answers["GET /sp/user/7/meeting/1001/mail/tok"] = (200, Mail);
+            answers["GET /user/7/meeting/1001"] = (200, Meeting(1001, false));
+            answers["PUT /user/7/meeting/1001"] = (200, Meeting(1001, false));
+            answers["DELETE /user/7/meeting/1001"] = (200, "");
+            answers["GET /sp/user/7/meeting/1001/mail"] = (200, Mail);
             var ap = new Appointment();
 
             Assert.Equal(OperationResult.SUCCESS, schedule.GetMeeting("1001", ref ap));
@@ -194,20 +186,25 @@ namespace Tests
 
             ap.StartTime = 5000;
             ap.ParticipantContent = null;
+            ap.Body = "Agenda";
+            ap.Attendees = new[] { "bob@example.com" };
             Assert.Equal(OperationResult.SUCCESS, schedule.UpdateMeeting(ref ap));
-            Assert.Contains("\"start\":5000", Request("PUT /user/7/meeting/1001"));
+            string sent = Request("PUT /user/7/meeting/1001");
+            Assert.Contains("\"start\":5000", sent);
+            Assert.Contains("\"description\":\"Agenda\"", sent);
+            Assert.Contains("\"attendees\":[\"bob@example.com\"]", sent);
             Assert.Equal("Join https://seldanix.com/555/", ap.ParticipantContent);
 
             Assert.Equal(OperationResult.SUCCESS, schedule.DeleteScheduleMeeting(ap));
-            Assert.NotNull(Request("DELETE /user/7/meeting/1001?access_token=tok"));
+            Assert.NotNull(Request("DELETE /user/7/meeting/1001"));
         }
 
         [Fact]
         public void ServiceErrorsGiveTheirOwnResults()
         {
-            answers["GET /user/7/meeting/1?access_token=tok"] = (403, "{}");
-            answers["PUT /user/7/meeting/1?access_token=tok"] = (400, "{}");
-            answers["DELETE /user/7/meeting/1?access_token=tok"] = (500, "{}");
+            answers["GET /user/7/meeting/1"] = (403, "{}");
+            answers["PUT /user/7/meeting/1"] = (400, "{}");
+            answers["DELETE /user/7/meeting/1"] = (500, "{}");
             var ap = new Appointment { Id = "1" };
 
             Assert.Equal(OperationResult.NOAUTH, schedule.GetMeeting("1", ref ap));
@@ -244,7 +241,7 @@ namespace Tests
 
                 var uri = Regex.Match(WaitFor(log), "^bjnb://meeting/([A-Z2-7=]+)\\?ctxver=1\\.0\\.0$");
                 Assert.True(uri.Success);
-                string json = FromBase32(uri.Groups[1].Value);
+                string json = TestHelpers.FromBase32(uri.Groups[1].Value);
                 Assert.Contains("\"meeting_id\":\"555\"", json);
                 Assert.Contains("\"access_token\":\"tok\"", json);
                 Assert.Contains("\"user_full_name\":\"Ann Lee\"", json);
@@ -262,7 +259,7 @@ namespace Tests
             var settings = new SeldaNixMeetingSettingHandler(data, handler.ServerHandler, handler, auth);
             answers["GET /sp/7/user-room-setting/tok"] = (200, "{\"addAttendeePasscode\":true,\"isLargeMeeting\":false,\"advancedMeetingOptions\":{\"encryptionType\":\"ENCRYPTED_OR_PSTN_ONLY\",\"videoBestFit\":true}}");
             answers["GET /sp/7/user-room-setting"] = (200, "{\"isModeratorLess\":true,\"moderatorPasscode\":\"mod\",\"encryptionType\":\"NO_ENCRYPTION\"}");
-            answers["GET /user/7/meeting/1001?access_token=tok"] = (200, Meeting(1001, false));
+            answers["GET /user/7/meeting/1001"] = (200, Meeting(1001, false));
 
             var fresh = settings.Get(null);
             var scheduled = settings.Get(new Appointment { Id = "1001" });
@@ -352,20 +349,6 @@ namespace Tests
                 Thread.Sleep(100);
             Thread.Sleep(100);
             return File.ReadAllText(file);
-        }
-
-        static string FromBase32(string text)
-        {
-            var bytes = new List<byte>();
-            int buffer = 0, bits = 0;
-            foreach (char c in text.TrimEnd('='))
-            {
-                buffer = (buffer << 5) | "ABCDEFGHIJKLMNOPQRSTUVWXYZ234567".IndexOf(c);
-                bits += 5;
-                if (bits >= 8)
-                    bytes.Add((byte)(buffer >> (bits -= 8)));
-            }
-            return Encoding.UTF8.GetString(bytes.ToArray());
         }
 
         /// <summary>

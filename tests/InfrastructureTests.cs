@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
@@ -144,14 +143,7 @@ namespace Tests
 
             public Service()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
-                Settings.SeldaNixApiUrl = "http://127.0.0.1:" + port;
-                new Thread(Serve) { IsBackground = true }.Start();
+                Settings.SeldaNixApiUrl = TestHelpers.Listen(listener, Serve);
             }
 
             void Serve()

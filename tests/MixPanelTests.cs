@@ -17,7 +17,7 @@ namespace Tests
             var manager = MixPanelEventManager.Instance;
             manager.AddMixPanelEvent(new MixPanelEventInfo("JoinMeeting", _meetingId: "555"));
             manager.AddMixPanelEvent(new MixPanelEventInfo(""));
-            manager.AddMixPanelEvent(new MixPanelEventInfo("Settings", _eventId: "Check_Settings"));
+            manager.AddMixPanelEvent(OutlookClient.Outlook.CreateMixPanelEvent("Settings", "Check_Settings"));
             manager.StartMixPanelEventManager();
 
             var tracked = MixpanelClient.GetCurrentClient().Tracked;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -45,13 +44,7 @@ namespace Tests
 
         public OutlookClientTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string apiUrl = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add(apiUrl + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            string apiUrl = TestHelpers.Listen(listener, Serve);
             Directory.CreateDirectory(folder);
             Settings.SeldaNixApiUrl = apiUrl;
             Settings.OutlookVersion = 15;
@@ -110,7 +103,7 @@ namespace Tests
                 return body.Contains("\"isPersonalMeeting\":true") ? Meeting(1002, true) : Meeting(1001, false);
             if (method == "GET" && path == "/user/7/meeting/1001")
                 return Meeting(1001, false);
-            if (Regex.IsMatch(path, "^/sp/user/7/meeting/\\d+/mail/tok$"))
+            if (Regex.IsMatch(path, "^/sp/user/7/meeting/\\d+/mail$"))
                 return "{\"participantContent\":\"" + Join + "\",\"moderatorContent\":\"Host https://seldanix.com/555/mod\"}";
             if (path == "/sp/7/user-room-setting/tok")
                 return "{\"addAttendeePasscode\":false,\"advancedMeetingOptions\":{\"encryptionType\":\"NO_ENCRYPTION\"}}";
@@ -191,7 +184,7 @@ namespace Tests
                 Thread.Sleep(100);
                 var uri = Regex.Match(File.ReadAllText(log), "^bjnb://meeting/([A-Z2-7=]+)\\?ctxver=1\\.0\\.0$");
                 Assert.True(uri.Success);
-                string json = FromBase32(uri.Groups[1].Value);
+                string json = TestHelpers.FromBase32(uri.Groups[1].Value);
                 Assert.Contains("\"meeting_id\":\"555\"", json);
                 Assert.Contains("\"role_passcode\":\"1234\"", json);
                 Assert.Contains("\"user_full_name\":\"Ann Lee\"", json);
@@ -293,6 +286,15 @@ namespace Tests
         }
 
         [Fact]
+        public void LargeMeetingPromptAnswerComesFromItsDialog()
+        {
+            data.Answer = type => new Dictionary<eKey, string> { { eKey.CommonDialogResult, "False" } };
+
+            Assert.False(client.ShowMessage(SeldaNixDataType.NonModalViewLargeMeetingWarning));
+            Assert.Equal(SeldaNixDataType.TwentyFiveParticipants, data.Type);
+        }
+
+        [Fact]
         public void AppointmentOptionsComeFromPersonalOrOneTimeKeys()
         {
             var ap = new Appointment();
@@ -310,18 +312,25 @@ namespace Tests
             Assert.False(ap.IsPassCodeModified);
         }
 
-        static string FromBase32(string text)
+        [Fact]
+        public void O365PitchAnswersReachItsMixpanelEvent()
         {
-            var bytes = new List<byte>();
-            int buffer = 0, bits = 0;
-            foreach (char c in text.TrimEnd('='))
+            data.Answer = type => type != SeldaNixDataType.O365Upgrade ? null : new Dictionary<eKey, string>
             {
-                buffer = (buffer << 5) | "ABCDEFGHIJKLMNOPQRSTUVWXYZ234567".IndexOf(c);
-                bits += 5;
-                if (bits >= 8)
-                    bytes.Add((byte)(buffer >> (bits -= 8)));
-            }
-            return Encoding.UTF8.GetString(bytes.ToArray());
+                { eKey.O365ContinueClicked, "True" }, { eKey.O365Continue, "True" },
+                { eKey.Get_O365ClickToRun_Clicked, "False" }, { eKey.O365UninstallClicked, "False" }
+            };
+
+            client.UpgradePopUp(Outlook.CreateMixPanelEvent("O365_PitchShown", "O365_Pitch_Shown"));
+            MixPanelEventManager.Instance.StartMixPanelEventManager();
+
+            var tracked = Mixpanel.MixpanelClient.GetCurrentClient().Tracked;
+            for (int i = 0; i < 100 && !tracked.Any(e => e.EventName == "O365_PitchShown"); i++)
+                Thread.Sleep(100);
+            var pitch = tracked.Last(e => e.EventName == "O365_PitchShown").Properties.All;
+            Assert.Equal("True", pitch["Is_O365_PitchContinue"]);
+            Assert.Equal("True", pitch["Is_O365_PitchDontShow"]);
+            Assert.Equal("False", pitch["Is_O365_GetStore"]);
         }
 
         /// <summary>The WPF data service's double: records what is shown and gives the dialog's answer.</summary>

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Infrastructure;
 using Infrastructure.Enums;
 using Infrastructure.Model;
@@ -34,14 +32,7 @@ namespace Tests
 
         public SecurityTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-            Settings.SeldaNixApiUrl = "http://127.0.0.1:" + port;
+            Settings.SeldaNixApiUrl = TestHelpers.Listen(listener, Serve);
             repo.Delete();
             Configuration.Instance.LoggedIn = false;
             Configuration.Instance.UserFullName = null;
@@ -65,6 +56,10 @@ namespace Tests
             string path = request.Url.AbsolutePath;
             if (path == "/v1/user/ann/security-profile")
                 return (200, "{\"authenticationType\":\"PASSWORD\",\"enterpriseId\":5}");
+            if (path == "/v1/user/sam/security-profile")
+                return (200, "{\"authenticationType\":\"SAML\",\"enterpriseId\":6}");
+            if (path == "/v1/enterprise/6/saml-request")
+                return (200, "{\"idPLoginUrl\":\"https://idp.example/login\"}");
             if (path == "/oauth2/tokenInfo")
                 return request.QueryString["access_token"] == "tok" ? (200, "{\"user\":\"7\"}") : (404, "{\"error\":\"not_found\"}");
             if (path == "/v1/user/7" && request.QueryString["access_token"] == "tok")
@@ -115,6 +110,18 @@ namespace Tests
         }
 
         [Fact]
+        public void SamlSignInOpensIdentityProviderAndSavesItsToken()
+        {
+            dialogs.User = "sam";
+
+            Assert.Equal("tok", auth.GetUserLoginAccess().AccessToken);
+
+            Assert.Equal("https://idp.example/login", dialogs.IdpUrl);
+            Assert.Equal(0, dialogs.CredentialRequests);
+            Assert.True(repo.Get<Configuration>().LoggedIn);
+        }
+
+        [Fact]
         public void WrongPasswordIsReportedAndAskedAgain()
         {
             dialogs.Passwords.Enqueue("wrong");
@@ -160,27 +167,34 @@ namespace Tests
         }
 
         /// <summary>
-        /// Answers for the sign-in dialogs: the user name "ann", then each queued password; a
-        /// dialog with nothing left to answer is cancelled.
+        /// Answers for the sign-in dialogs: the user name, then each queued password or the SAML
+        /// page's token; a dialog with nothing left to answer is cancelled.
         /// </summary>
         class Dialogs : IDataService
         {
             public readonly Queue<string> Passwords = new Queue<string>();
             public readonly List<string> Failures = new List<string>();
             public int CredentialRequests;
+            public string User = "ann", IdpUrl;
             public event EventHandler SendLogs_Event;
 
             public Dictionary<eKey, string> GetData(SeldaNixDataType type, string userName = null)
             {
                 if (type == SeldaNixDataType.Security)
-                    return new Dictionary<eKey, string> { { eKey.Username, "ann" } };
+                    return new Dictionary<eKey, string> { { eKey.Username, User } };
+                if (type == SeldaNixDataType.SAML)
+                    return new Dictionary<eKey, string> { { eKey.SAMLDocContent, Token("tok") } };
                 CredentialRequests++;
                 if (type != SeldaNixDataType.Authentication || Passwords.Count == 0)
                     return null;
                 return new Dictionary<eKey, string> { { eKey.Username, "ann" }, { eKey.Password, Passwords.Dequeue() } };
             }
 
-            public bool SetData(Dictionary<eKey, string> data, SeldaNixDataType type) => true;
+            public bool SetData(Dictionary<eKey, string> data, SeldaNixDataType type)
+            {
+                IdpUrl = data[eKey.SSOMeetingUrl];
+                return true;
+            }
             public void Progress(bool show) { }
             public void AuthenticationFail(string text, bool isOtherCase = false) => Failures.Add(text);
             public void UpgradeProgress(SeldaNixDataType type) { }

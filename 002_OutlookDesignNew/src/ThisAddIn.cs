@@ -97,6 +97,7 @@ namespace OutlookDesignNew
                 versionUpdater.NotifyUpgrade += VersionUpdater_NotifyUpgrade;
                 CheckForUpdates();
                 Logger.Info(Resource.LogAddinEventLoaded);
+                client.LogLoadTime();
             }
             catch (Exception e)
             {
@@ -129,7 +130,6 @@ namespace OutlookDesignNew
             Settings.UpdaterFileName = appSettings["UpdaterFileName"].Value;
             Settings.VersionInfo = Utility.ProductVersion();
             Settings.OutlookVersion = Utility.GetOfficeVersion();
-            InternetConnectivity.ServiceUrl = Settings.SeldaNixApiUrl;
         }
 
         /// <summary>

@@ -21,10 +21,6 @@ namespace Utils
         /// <returns>The encrypted text in Base64, or null if it could not be encrypted</returns>
         public static string Encrypt(string plainText)
         {
-            if (plainText == null)
-            {
-                return null;
-            }
             try
             {
                 using (Aes aes = Aes.Create())
@@ -61,10 +57,6 @@ namespace Utils
                 using (Aes aes = Aes.Create())
                 {
                     int ivLength = aes.BlockSize / 8;
-                    if (data.Length <= ivLength)
-                    {
-                        return null;
-                    }
                     byte[] iv = new byte[ivLength];
                     Buffer.BlockCopy(data, 0, iv, 0, ivLength);
                     aes.Key = Key;

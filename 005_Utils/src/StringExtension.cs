@@ -37,11 +37,7 @@ namespace Utils
         /// <returns>True if a meeting URL is found</returns>
         public static bool ContainsBJNurl(this string content, int index = 0)
         {
-            if (string.IsNullOrEmpty(content) || index < 0 || index > content.Length)
-            {
-                return false;
-            }
-            return MeetingUrl.IsMatch(content, index);
+            return !string.IsNullOrEmpty(content) && MeetingUrl.IsMatch(content, index);
         }
     }
 }

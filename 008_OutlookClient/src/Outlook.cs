@@ -1624,7 +1624,7 @@ namespace OutlookClient
                 {
                     OutlookVersion = outlookApp.Version,
                     EnterpriseId = Configuration.Instance.EnterpriseId.ToString(),
-                    EnterpriseName = Configuration.Instance.EnterpriseName.ToString(),
+                    EnterpriseName = Configuration.Instance.EnterpriseName,
                     UserId = Configuration.Instance.UserId
                 }
             };
@@ -1639,7 +1639,7 @@ namespace OutlookClient
             MixPanelEventInfo info = null;
             try
             {
-                info = new MixPanelEventInfo(eventName, eventId, meetingId, appointmentId, subject, meetingId, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
+                info = new MixPanelEventInfo(eventName, _eventId: eventId, _appointmentId: appointmentId, _subject: subject, _meetingId: meetingId);
                 return info;
             }
             catch (Exception e)

@@ -14,7 +14,7 @@ namespace Infrastructure
         /// handed back in exception, which stays null on success.
         /// </summary>
         /// <returns>True if func succeeded</returns>
-        public static bool TryExecute<T, TException>(Func<T> func, Action retryMethod, int maxAttempts, out T result, out Exception exception) where TException : Exception
+        private static bool TryExecute<T, TException>(Func<T> func, Action retryMethod, int maxAttempts, out T result, out Exception exception) where TException : Exception
         {
             result = default(T);
             exception = null;
@@ -47,7 +47,7 @@ namespace Infrastructure
         /// TryExecute for an action that returns nothing.
         /// </summary>
         /// <returns>True if func succeeded</returns>
-        public static bool TryExecute<TException>(Action func, Action retryMethod, int maxAttempts, out Exception exception) where TException : Exception
+        private static bool TryExecute<TException>(Action func, Action retryMethod, int maxAttempts, out Exception exception) where TException : Exception
         {
             object result;
             return TryExecute<object, TException>(() => { func(); return null; }, retryMethod, maxAttempts, out result, out exception);

@@ -561,9 +561,9 @@ namespace MessagingService
                 var data = new Dictionary<eKey, string>();
                 if (type == SeldaNixDataType.OpenClientBJN)
                 {
-                    // The flag is "True" only when neither the bjn nor the bjnb launcher is
+                    // The flag is "True" only when neither the ralsatix nor the bjnb launcher is
                     // registered, so callers read it as "launcher missing".
-                    if (string.IsNullOrEmpty(Utility.GetLauncherPath("bjn")) && string.IsNullOrEmpty(Utility.GetLauncherPath("bjnb")))
+                    if (string.IsNullOrEmpty(Utility.GetLauncherPath("ralsatix")) && string.IsNullOrEmpty(Utility.GetLauncherPath("bjnb")))
                     {
                         data.Add(eKey.IsBJNLaucnherPath, (true).ToString());
                     }

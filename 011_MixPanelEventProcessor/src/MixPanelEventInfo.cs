@@ -113,10 +113,10 @@ namespace MixPanelEventProcessor
             item.TrackingEvt.Properties.All["UserAction"] = string.IsNullOrEmpty(item.EventId) ? Resource.NotApplicable : item.EventId;
             item.TrackingEvt.Properties.All["Is_Delegated"] = string.IsNullOrEmpty(item.IsDelegated) ? Resource.NotApplicable : item.IsDelegated;
             // Launcher detection runs only for these two event names; "bjnb" is checked before
-            // "bjn", and when neither path is found the value is "Browser".
+            // "ralsatix", and when neither path is found the value is "Browser".
             if(item.EventName == "JoinMeeting" || item.EventName == "StartMyMeeting")
             {
-                meetingLaunchedBy = ((!String.IsNullOrEmpty(Utility.GetLauncherPath("bjnb"))) ? "Blue" : (!String.IsNullOrEmpty(Utility.GetLauncherPath("bjn")) ? "Carmel" : "Browser"));
+                meetingLaunchedBy = ((!String.IsNullOrEmpty(Utility.GetLauncherPath("bjnb"))) ? "Blue" : (!String.IsNullOrEmpty(Utility.GetLauncherPath("ralsatix")) ? "Carmel" : "Browser"));
             }
             else
             {

@@ -136,14 +136,14 @@ namespace Presentation
         }
 
         /// <summary>
-        /// Evaluated on every read. It is true when a launcher path is found for either "bjn" or
-        /// "bjnb".
+        /// Evaluated on every read. It is true when a launcher path is found for either
+        /// "ralsatix" or "bjnb".
         /// </summary>
         public bool IsAppInstalled
         {
             get
             {
-                bool isInstalled_IE = (String.IsNullOrEmpty(Utility.GetLauncherPath("bjn")) == false);
+                bool isInstalled_IE = (String.IsNullOrEmpty(Utility.GetLauncherPath("ralsatix")) == false);
                 bool isInstalled_FF = (String.IsNullOrEmpty(Utility.GetLauncherPath("bjnb")) == false);
 
                 if (isInstalled_IE == true || isInstalled_FF == true)

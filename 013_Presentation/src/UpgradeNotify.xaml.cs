@@ -23,5 +23,13 @@ namespace Presentation
         {
             isGetO365Clicked = true;
         }
+
+        /// <summary>
+        /// The model has no command for it; SendLogs closes the dialog and asks for the logs.
+        /// </summary>
+        private void SendLogs_Click(object sender, RoutedEventArgs e)
+        {
+            UpgradeNotifyModel.Instance.SendLogs(null);
+        }
     }
 }

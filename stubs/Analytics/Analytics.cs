@@ -36,23 +36,19 @@ namespace Analytics
         public string UserId { get; set; }
     }
 
-    /// <summary>The client: keeps the token manager it is given and records the events enqueued.</summary>
+    /// <summary>The client: records the events enqueued; it sends nothing, so it needs no token.</summary>
     public class IndigoAnalytics : IIndigoAnalytics
     {
         public IndigoAnalytics(ITokenManager tokenManager)
         {
-            TokenManager = tokenManager;
         }
-
-        public ITokenManager TokenManager { get; }
-        public bool Started { get; private set; }
 
         /// <summary>The events enqueued so far, oldest first.</summary>
         public ConcurrentQueue<Analytics> Events { get; } = new ConcurrentQueue<Analytics>();
 
+        /// <summary>Nothing to start: events are recorded as they are enqueued.</summary>
         public void StartProcessor()
         {
-            Started = true;
         }
 
         public void EnqueueEvent(Analytics analytics)

@@ -36,15 +36,13 @@ namespace Mixpanel
         public TrackingEventProperties Properties { get; set; }
     }
 
-    /// <summary>An event's properties: the project token, the user it is tracked for, and any others by name.</summary>
+    /// <summary>An event's properties: the user it is tracked for, and any others by name. The project token is not kept, as nothing is sent.</summary>
     public class TrackingEventProperties
     {
         public TrackingEventProperties(string token)
         {
-            Token = token;
         }
 
-        public string Token { get; }
         public string DistinctId { get; set; }
         public IDictionary<string, object> All { get; } = new Dictionary<string, object>();
     }

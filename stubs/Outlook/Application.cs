@@ -39,7 +39,7 @@ namespace Microsoft.Office.Interop.Outlook
         {
             if (!namespaces.TryGetValue(type, out NameSpace ns))
             {
-                ns = new NameSpace { Type = type, Application = this };
+                ns = new NameSpace { Application = this };
                 namespaces[type] = ns;
             }
             return ns;
@@ -52,16 +52,12 @@ namespace Microsoft.Office.Interop.Outlook
         private readonly Dictionary<OlDefaultFolders, Folder> defaultFolders = new Dictionary<OlDefaultFolders, Folder>();
 
         public Application Application { get; set; }
-        public string Type { get; set; }
         public string ExchangeMailboxServerName { get; set; } = string.Empty;
         public string ExchangeMailboxServerVersion { get; set; } = string.Empty;
 
-        /// <summary>The entries names are resolved against (the stand-in's address book, filled by its user).</summary>
-        public AddressEntries AddressBook { get; } = new AddressEntries();
-
         public Recipient CreateRecipient(string RecipientName)
         {
-            return new Recipient(RecipientName, this);
+            return new Recipient(RecipientName);
         }
 
         /// <summary>The user's own folder of the given kind, made on first use.</summary>

@@ -7,7 +7,7 @@ namespace Microsoft.Office.Interop.Outlook
     public delegate void ItemEvents_10_WriteEventHandler(ref bool Cancel);
     public delegate void ItemEvents_10_SendEventHandler(ref bool Cancel);
 
-    /// <summary>The item events; Send is reached through this interface, as its name is also a method.</summary>
+    /// <summary>The item events; Send is reached through this interface, as in Outlook its name is also a method.</summary>
     public interface ItemEvents_10_Event
     {
         event ItemEvents_10_WriteEventHandler Write;
@@ -33,7 +33,6 @@ namespace Microsoft.Office.Interop.Outlook
         private RecurrencePattern recurrencePattern;
         private UserProperties userProperties;
         private Recipients recipients;
-        private ItemEvents_10_SendEventHandler send;
 
         public AppointmentItem()
         {
@@ -42,10 +41,11 @@ namespace Microsoft.Office.Interop.Outlook
 
         public event ItemEvents_10_WriteEventHandler Write;
 
+        /// <summary>Never raised: nothing sends an item in the stand-in.</summary>
         event ItemEvents_10_SendEventHandler ItemEvents_10_Event.Send
         {
-            add { send += value; }
-            remove { send -= value; }
+            add { }
+            remove { }
         }
 
         public Application Application { get; set; }
@@ -87,7 +87,7 @@ namespace Microsoft.Office.Interop.Outlook
         public bool Saved { get; set; }
         public PropertyAccessor PropertyAccessor { get; } = new PropertyAccessor();
         public UserProperties UserProperties => userProperties ?? (userProperties = new UserProperties());
-        public Recipients Recipients => recipients ?? (recipients = new Recipients(Application?.Session));
+        public Recipients Recipients => recipients ?? (recipients = new Recipients());
 
         /// <summary>The item's window, made on first use and shown by Display.</summary>
         public Inspector GetInspector => inspector ?? (inspector = new Inspector { Application = Application, CurrentItem = this });
@@ -122,21 +122,6 @@ namespace Microsoft.Office.Interop.Outlook
             Folder folder = Parent as Folder;
             if (folder != null && !folder.Items.Contains(this))
                 folder.Items.Append(this);
-        }
-
-        /// <summary>
-        /// Raises Send; unless a handler cancels, the meeting is marked sent, saved, and its
-        /// window closes.
-        /// </summary>
-        public void Send()
-        {
-            bool cancel = false;
-            send?.Invoke(ref cancel);
-            if (cancel)
-                return;
-            PropertyAccessor.SetProperty(FInvited, true);
-            Save();
-            inspector?.Close(OlInspectorClose.olDiscard);
         }
 
         private DateTime InZone(DateTime local)

@@ -1,5 +1,6 @@
 // Stand-in for Outlook's object model (Microsoft.Office.Interop.Outlook): Outlook is the host
-// program and is not rebuilt. Only the enum members the project uses, with Outlook's own values.
+// program and is not rebuilt. Only the enum members the project uses, maps by value or that the
+// stand-in's items start with, with Outlook's own values.
 using System;
 
 namespace Microsoft.Office.Interop.Outlook
@@ -47,7 +48,6 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlBusyStatus
     {
-        olFree = 0,
         olBusy = 2
     }
 
@@ -61,8 +61,7 @@ namespace Microsoft.Office.Interop.Outlook
     public enum OlInspectorClose
     {
         olSave = 0,
-        olDiscard = 1,
-        olPromptForSave = 2
+        olDiscard = 1
     }
 
     public enum OlCalendarViewMode

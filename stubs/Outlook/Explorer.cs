@@ -7,7 +7,7 @@ namespace Microsoft.Office.Interop.Outlook
     public delegate void ExplorerEvents_10_FolderSwitchEventHandler();
     public delegate void ExplorerEvents_10_CloseEventHandler();
 
-    /// <summary>The explorer events; Close is reached through this interface, as its name is also a method.</summary>
+    /// <summary>The explorer events; Close is reached through this interface, as in Outlook its name is also a method.</summary>
     public interface ExplorerEvents_10_Event
     {
         event ExplorerEvents_10_FolderSwitchEventHandler FolderSwitch;
@@ -18,14 +18,14 @@ namespace Microsoft.Office.Interop.Outlook
     public class Explorer : ExplorerEvents_10_Event
     {
         private Folder currentFolder;
-        private ExplorerEvents_10_CloseEventHandler close;
 
         public event ExplorerEvents_10_FolderSwitchEventHandler FolderSwitch;
 
+        /// <summary>Never raised: the stand-in's window is not closed.</summary>
         event ExplorerEvents_10_CloseEventHandler ExplorerEvents_10_Event.Close
         {
-            add { close += value; }
-            remove { close -= value; }
+            add { }
+            remove { }
         }
 
         public NameSpace Session { get; set; }
@@ -39,12 +39,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         /// <summary>The folder's view, such as a <see cref="CalendarView"/>.</summary>
         public object CurrentView { get; set; }
-
-        /// <summary>Closes the window, raising Close.</summary>
-        public void Close()
-        {
-            close?.Invoke();
-        }
     }
 
     /// <summary>A calendar view and the time range selected in it.</summary>

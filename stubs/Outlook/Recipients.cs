@@ -1,42 +1,21 @@
 // Stand-in for Outlook's object model (Microsoft.Office.Interop.Outlook): Outlook is the host
 // program and is not rebuilt. Recipients and address entries as plain objects; no COM.
-using System;
-using System.Linq;
-
 namespace Microsoft.Office.Interop.Outlook
 {
     /// <summary>The attendees of an item.</summary>
     public class Recipients : StandInCollection<Recipient>
     {
-        private readonly NameSpace session;
-
-        internal Recipients(NameSpace session)
-        {
-            this.session = session;
-        }
-
-        /// <summary>Adds an attendee by name or address, resolved at once.</summary>
-        public Recipient Add(string Name)
-        {
-            var recipient = new Recipient(Name, session);
-            recipient.Resolve();
-            Append(recipient);
-            return recipient;
-        }
     }
 
     /// <summary>
-    /// A name to be resolved: first against the session's address book, else, when it is an
-    /// e-mail address, to a one-off SMTP entry.
+    /// A name to be resolved; the stand-in has no address book, so only an e-mail address
+    /// resolves, to a one-off SMTP entry.
     /// </summary>
     public class Recipient
     {
-        private readonly NameSpace session;
-
-        internal Recipient(string name, NameSpace session)
+        internal Recipient(string name)
         {
             Name = name;
-            this.session = session;
         }
 
         public string Name { get; }
@@ -46,12 +25,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         public bool Resolve()
         {
-            AddressEntry = session?.AddressBook.FirstOrDefault(entry =>
-                    string.Equals(entry.Name, Name, StringComparison.OrdinalIgnoreCase) ||
-                    string.Equals(entry.Address, Name, StringComparison.OrdinalIgnoreCase))
-                ?? (Name != null && Name.Contains("@")
-                    ? new AddressEntry { Name = Name, Address = Name, AddressEntryUserType = OlAddressEntryUserType.olSmtpAddressEntry }
-                    : null);
+            AddressEntry = Name != null && Name.Contains("@")
+                ? new AddressEntry { Name = Name, Address = Name, AddressEntryUserType = OlAddressEntryUserType.olSmtpAddressEntry }
+                : null;
             Resolved = AddressEntry != null;
             return Resolved;
         }
@@ -86,14 +62,12 @@ namespace Microsoft.Office.Interop.Outlook
             AddressEntryUserType = OlAddressEntryUserType.olExchangeDistributionListAddressEntry;
         }
 
-        public AddressEntries Members { get; } = new AddressEntries();
+        private readonly AddressEntries members = new AddressEntries();
 
-        public AddressEntries GetExchangeDistributionListMembers() => Members;
+        public AddressEntries GetExchangeDistributionListMembers() => members;
     }
 
     public class AddressEntries : StandInCollection<AddressEntry>
     {
-        /// <summary>Adds an entry (the stand-in's way to fill a list or the address book).</summary>
-        public void Add(AddressEntry entry) => Append(entry);
     }
 }

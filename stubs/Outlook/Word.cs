@@ -144,12 +144,10 @@ namespace Microsoft.Office.Interop.Word
                     break;
                 }
             }
-            var bookmark = new Bookmark(this) { Name = Name, Range = (Range)Range };
+            var bookmark = new Bookmark(this) { Name = Name };
             Append(bookmark);
             return bookmark;
         }
-
-        protected override string NameOf(Bookmark item) => item.Name;
     }
 
     public class Bookmark
@@ -162,7 +160,6 @@ namespace Microsoft.Office.Interop.Word
         }
 
         public string Name { get; set; }
-        public Range Range { get; set; }
 
         /// <summary>Removes the bookmark; the text stays.</summary>
         public void Delete()
@@ -173,10 +170,10 @@ namespace Microsoft.Office.Interop.Word
 
     public class Hyperlinks : Microsoft.Office.Interop.Outlook.StandInCollection<Hyperlink>
     {
-        /// <summary>Makes the text of Anchor (a range) a link to Address.</summary>
+        /// <summary>Adds a link over Anchor (a range); like other formatting, the stand-in does not keep it.</summary>
         public Hyperlink Add(object Anchor, object Address = null)
         {
-            var hyperlink = new Hyperlink { Range = (Range)Anchor, Address = Address as string };
+            var hyperlink = new Hyperlink();
             Append(hyperlink);
             return hyperlink;
         }
@@ -184,8 +181,6 @@ namespace Microsoft.Office.Interop.Word
 
     public class Hyperlink
     {
-        public Range Range { get; set; }
-        public string Address { get; set; }
     }
 
     public class Font

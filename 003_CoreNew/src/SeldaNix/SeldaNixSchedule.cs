@@ -150,11 +150,6 @@ namespace CoreNew.SeldaNix
                 }
                 string response = _meetinghandler.ServerHandler.PUT<ScheduledMeeting>(string.Format(Resources.SeldaNixDeleteScheduledMeetingUrl, token.Scope.User, updated.Id, token.AccessToken), ToScheduledMeeting(updated));
                 ScheduledMeeting meeting = Utility.Deserialize<ScheduledMeeting>(response);
-                if (meeting == null)
-                {
-                    Logger.Error(Resources.MeetingNotUpdated);
-                    return OperationResult.WEBSERVICEFAILED;
-                }
                 FillAppointment(meeting, updated, token);
                 return OperationResult.SUCCESS;
             }
@@ -220,6 +215,8 @@ namespace CoreNew.SeldaNix
             var meeting = new ScheduledMeeting
             {
                 Title = ap.Subject,
+                Description = ap.Body,
+                Attendees = ap.Attendees,
                 Start = ap.StartTime,
                 End = ap.EndTime,
                 Timezone = ap.Timezone ?? Resources.RalsatixTimeZone,

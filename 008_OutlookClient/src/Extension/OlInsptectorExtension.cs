@@ -249,7 +249,7 @@ namespace OutlookClient.Extension
                         {
                             // Only these three fields are changed, matched by name ignoring case.
                             if (prop1.Name.Equals("Moderator Passcode", StringComparison.CurrentCultureIgnoreCase) ||
-                                prop1.Name.Equals("BJN Mid", StringComparison.CurrentCultureIgnoreCase) ||
+                                prop1.Name.Equals("RALSATIX Mid", StringComparison.CurrentCultureIgnoreCase) ||
                                 prop1.Name.Equals("typeofmeeting", StringComparison.CurrentCultureIgnoreCase))
                             {
                                 // Get the type object. Bind flags as GetProperty

@@ -24,7 +24,6 @@ namespace CoreNew.SeldaNix.SecurePerimeterModel
         public LaunchData(string token, UserInfo userdetails)
         {
             access_token = token;
-            user_full_name = userdetails != null ? userdetails.Username : null;
         }
     }
 }

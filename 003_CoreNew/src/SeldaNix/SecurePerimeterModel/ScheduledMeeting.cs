@@ -21,6 +21,12 @@ namespace CoreNew.SeldaNix.SecurePerimeterModel
         [DataMember(Name = "description")]
         public string Description { get; set; }
 
+        /// <summary>
+        /// The attendees' addresses, within the participant limit.
+        /// </summary>
+        [DataMember(Name = "attendees", EmitDefaultValue = false)]
+        public string[] Attendees { get; set; }
+
         [DataMember(Name = "start")]
         public long Start { get; set; }
 
