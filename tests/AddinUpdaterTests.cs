@@ -51,10 +51,16 @@ namespace Tests
             {
                 HttpListenerContext context;
                 try { context = listener.GetContext(); } catch { return; }
+                // Only the updater's files and the user's update feature are served; any other path is 404.
                 string path = context.Request.Url.AbsolutePath;
-                byte[] body = path.EndsWith(".zip") ? package
-                    : Encoding.UTF8.GetBytes(path.EndsWith(VersionFile) ? versionJson : Utility.Serialize(new FeatureInfo { Available = featureOn }));
-                context.Response.OutputStream.Write(body, 0, body.Length);
+                byte[] body = path == "/updates/AddinUpdaterTests.package.zip" ? package
+                    : path == "/updates/" + VersionFile ? Encoding.UTF8.GetBytes(versionJson)
+                    : path == "/api/sp/user/7/feature/seldanix_os_blue_launcher/token" ? Encoding.UTF8.GetBytes(Utility.Serialize(new FeatureInfo { Available = featureOn }))
+                    : null;
+                if (body == null)
+                    context.Response.StatusCode = 404;
+                else
+                    context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
             }
         }

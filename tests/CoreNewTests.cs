@@ -205,11 +205,14 @@ namespace Tests
             answers["GET /user/7/meeting/1"] = (403, "{}");
             answers["PUT /user/7/meeting/1"] = (400, "{}");
             answers["DELETE /user/7/meeting/1"] = (500, "{}");
+            answers["PUT /user/7/meeting/2"] = (200, "");
             var ap = new Appointment { Id = "1" };
+            var unanswered = new Appointment { Id = "2" };
 
             Assert.Equal(OperationResult.NOAUTH, schedule.GetMeeting("1", ref ap));
             Assert.Equal(OperationResult.BadRequest, schedule.UpdateMeeting(ref ap));
             Assert.Equal(OperationResult.ERROR, schedule.DeleteScheduleMeeting(ap));
+            Assert.Equal(OperationResult.Failure, schedule.UpdateMeeting(ref unanswered));
         }
 
         [Fact]
@@ -239,7 +242,7 @@ namespace Tests
 
                 Assert.Equal(OperationResult.Success, launch.LaunchMeeting("", null));
 
-                var uri = Regex.Match(WaitFor(log), "^bjnb://meeting/([A-Z2-7=]+)\\?ctxver=1\\.0\\.0$");
+                var uri = Regex.Match(WaitFor(log), "^bjnb://meeting/((?:[A-Z2-7=]{8})+)\\?ctxver=1\\.0\\.0$");
                 Assert.True(uri.Success);
                 string json = TestHelpers.FromBase32(uri.Groups[1].Value);
                 Assert.Contains("\"meeting_id\":\"555\"", json);

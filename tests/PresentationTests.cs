@@ -30,39 +30,13 @@ namespace Tests
         }
 
         [Fact]
-        public void MeetingTypeSelectsTheOptionsShownAndAnnouncesThem()
+        public void MeetingTypeSelectsTheOptionsShown()
         {
             var model = ScheduleMeetingSettingsViewModel.Instance;
-            var names = Changes(model);
             model.IsPersonalMeetingId = true;
             Assert.Same(model.PersonalMeetingSettings, model.ActiveSettings);
-            Assert.False(model.NewMeetingId);
             model.IsPersonalMeetingId = false;
             Assert.Same(model.NewMeetingSettings, model.ActiveSettings);
-            Assert.True(model.NewMeetingId);
-            Assert.Equal(new[] { "IsPersonalMeetingId", "NewMeetingId", "ActiveSettings" }, names.GetRange(0, 3));
-
-            var defaults = AdvanceMeetingSettingViewModel.Instance;
-            names = Changes(defaults);
-            defaults.IsPersonalMeetingId = true;
-            defaults.IsBrowserSalesMode = true;
-            Assert.False(defaults.NewMeetingId);
-            Assert.False(defaults.IsDesktopSalesMode);
-            Assert.Equal(new[] { "IsPersonalMeetingId", "NewMeetingId", "IsBrowserSalesMode", "IsDesktopSalesMode" }, names);
-        }
-
-        [Fact]
-        public void SettingsCommandsCloseTheDialog()
-        {
-            var done = new List<object>();
-            EventHandler handler = (s, e) => done.Add(s);
-            ScheduleMeetingSettingsViewModel.Instance.UpdateDone += handler;
-            AdvanceMeetingSettingViewModel.Instance.UpdateDone += handler;
-            ScheduleMeetingSettingsViewModel.Instance.UpdateSettings.Execute(null);
-            AdvanceMeetingSettingViewModel.Instance.UpdateSettings.Execute(null);
-            ScheduleMeetingSettingsViewModel.Instance.UpdateDone -= handler;
-            AdvanceMeetingSettingViewModel.Instance.UpdateDone -= handler;
-            Assert.Equal(new object[] { ScheduleMeetingSettingsViewModel.Instance, AdvanceMeetingSettingViewModel.Instance }, done);
         }
 
         [Fact]

@@ -105,6 +105,7 @@ namespace Tests
             Assert.Equal("Ann Lee", Configuration.Instance.UserFullName);
             Assert.True(Configuration.Instance.LoggedIn);
             var saved = repo.Get<Configuration>();
+            Assert.Equal("ann@example.com", saved.User);
             Assert.Equal("7", saved.UserId);
             Assert.Equal("tok", Utility.Deserialize<OAuthResponse>(saved.Token).AccessToken);
         }

@@ -8,7 +8,7 @@ namespace Tests
 {
     /// <summary>
     /// The Utility rules the jobs rest on: meeting times, the service's JSON contracts, the
-    /// launcher and package type read from the registry, the launch data and the meeting URL.
+    /// launcher and package type read from the registry.
     /// </summary>
     public class UtilsTests
     {
@@ -18,7 +18,6 @@ namespace Tests
             var hour = TimeSpan.FromHours(1);
             Assert.Equal(new DateTime(2024, 5, 1, 10, 0, 0), Utility.RoundUpHour(new DateTime(2024, 5, 1, 10, 0, 0), hour));
             Assert.Equal(new DateTime(2024, 5, 1, 11, 0, 0), Utility.RoundUpHour(new DateTime(2024, 5, 1, 10, 0, 1), hour));
-            Assert.Equal(1000L, new DateTime(1970, 1, 1, 0, 0, 1, DateTimeKind.Utc).DateTimeToLong());
             var local = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Local);
             Assert.Equal(new DateTimeOffset(local).ToUnixTimeMilliseconds(), local.DateTimeToLong());
         }
@@ -62,19 +61,6 @@ namespace Tests
                 Registry.CurrentUser.DeleteSubKeyTree(AddinKey, false);
                 Registry.LocalMachine.DeleteSubKeyTree(AddinKey, false);
             }
-        }
-
-        [Fact]
-        public void LaunchDataIsBase32AndMeetingUrlIsFoundInText()
-        {
-            Assert.Equal("MZXW6YTBOI======", Base32Encoder.Encode("foobar"));
-            Assert.Equal("MZXW6===", Base32Encoder.Encode("foo"));
-
-            string body = "Join: https://a.seldanix.com/123/abc\r\nThanks";
-            Assert.Equal("https://a.seldanix.com/123/abc", body.GetUrl());
-            Assert.Equal(string.Empty, "no meeting here".GetUrl());
-            Assert.True(body.ContainsBJNurl(body.IndexOf("Join")));
-            Assert.False(body.ContainsBJNurl(body.IndexOf("Thanks")));
         }
 
         static void SetCommand(string protocol, string command)

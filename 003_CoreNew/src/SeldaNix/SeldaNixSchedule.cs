@@ -136,7 +136,7 @@ namespace CoreNew.SeldaNix
 
         /// <summary>
         /// Send the appointment's times, recurrence and options to its meeting, and take back its
-        /// invite texts.
+        /// invite texts. An answer that holds no meeting leaves the meeting not updated.
         /// </summary>
         public OperationResult UpdateMeeting(ref Appointment updated)
         {
@@ -150,6 +150,11 @@ namespace CoreNew.SeldaNix
                 }
                 string response = _meetinghandler.ServerHandler.PUT<ScheduledMeeting>(string.Format(Resources.SeldaNixDeleteScheduledMeetingUrl, token.Scope.User, updated.Id, token.AccessToken), ToScheduledMeeting(updated));
                 ScheduledMeeting meeting = Utility.Deserialize<ScheduledMeeting>(response);
+                if (meeting == null)
+                {
+                    Logger.Error(Resources.MeetingNotUpdated);
+                    return OperationResult.Failure;
+                }
                 FillAppointment(meeting, updated, token);
                 return OperationResult.SUCCESS;
             }
