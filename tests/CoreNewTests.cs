@@ -43,7 +43,12 @@ namespace Tests
 
         public CoreNewTests()
         {
-            apiUrl = TestHelpers.Listen(listener, Serve);
+            apiUrl = TestHelpers.Listen(listener, (request, body) =>
+            {
+                lock (requests)
+                    requests.Add(request.HttpMethod + " " + request.Url.PathAndQuery + " " + body);
+                return Answer(request);
+            });
             Directory.CreateDirectory(folder);
             Settings.SeldaNixApiUrl = apiUrl;
             Configuration.Instance.Token = Token("tok", "7");
@@ -83,24 +88,6 @@ namespace Tests
                 return (200, Feature(feature.Groups[1].Value, features.Contains(feature.Groups[1].Value)));
             (int, string) answer;
             return answers.TryGetValue(request.HttpMethod + " " + request.Url.PathAndQuery, out answer) ? answer : (404, "{}");
-        }
-
-        void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch { return; }
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                lock (requests)
-                    requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " " + body);
-                var (status, json) = Answer(context.Request);
-                byte[] bytes = Encoding.UTF8.GetBytes(json);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
         }
 
         string Request(string start)

@@ -44,7 +44,12 @@ namespace Tests
 
         public OutlookClientTests()
         {
-            string apiUrl = TestHelpers.Listen(listener, Serve);
+            string apiUrl = TestHelpers.Listen(listener, (request, body) =>
+            {
+                lock (requests)
+                    requests.Add(request.HttpMethod + " " + request.Url.AbsolutePath + " " + body);
+                return (200, Answer(request.HttpMethod, request.Url.AbsolutePath, body));
+            });
             Directory.CreateDirectory(folder);
             Settings.SeldaNixApiUrl = apiUrl;
             Settings.OutlookVersion = 15;
@@ -110,22 +115,6 @@ namespace Tests
             if (path == "/sp/user/7/sales-mode")
                 return "{\"defaultEndpoint\":\"BROWSER\"}";
             return path == "/sp/user/7/delegator-info" ? "[]" : "{}";
-        }
-
-        void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch { return; }
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                lock (requests)
-                    requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + body);
-                byte[] bytes = Encoding.UTF8.GetBytes(Answer(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body));
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
         }
 
         string Request(string start)

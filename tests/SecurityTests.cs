@@ -32,7 +32,7 @@ namespace Tests
 
         public SecurityTests()
         {
-            Settings.SeldaNixApiUrl = TestHelpers.Listen(listener, Serve);
+            Settings.SeldaNixApiUrl = TestHelpers.Listen(listener, Answer);
             repo.Delete();
             Configuration.Instance.LoggedIn = false;
             Configuration.Instance.UserFullName = null;
@@ -75,22 +75,6 @@ namespace Tests
             if (body.Contains("\"delegate_token\":\"tok\"") && body.Contains("\"delegator_id\":42"))
                 return (200, Token("delegator"));
             return (401, "{\"error\":\"invalid_grant\"}");
-        }
-
-        void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); } catch { return; }
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                var (status, json) = Answer(context.Request, body);
-                byte[] bytes = Encoding.UTF8.GetBytes(json);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
         }
 
         [Fact]

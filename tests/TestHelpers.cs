@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -25,6 +27,29 @@ namespace Tests
             listener.Start();
             new Thread(serve) { IsBackground = true }.Start();
             return url;
+        }
+
+        /// <summary>
+        /// Starts the listener as above, answering each request, given with its body, with the
+        /// status and JSON that answer gives.
+        /// </summary>
+        public static string Listen(HttpListener listener, Func<HttpListenerRequest, string, (int, string)> answer)
+        {
+            return Listen(listener, () =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = listener.GetContext(); } catch { return; }
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    var (status, json) = answer(context.Request, body);
+                    byte[] bytes = Encoding.UTF8.GetBytes(json);
+                    context.Response.StatusCode = status;
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
         }
 
         public static string FromBase32(string text)
