@@ -200,6 +200,12 @@ namespace Tests
             Assert.Equal(OperationResult.BadRequest, schedule.UpdateMeeting(ref ap));
             Assert.Equal(OperationResult.ERROR, schedule.DeleteScheduleMeeting(ap));
             Assert.Equal(OperationResult.Failure, schedule.UpdateMeeting(ref unanswered));
+
+            // Signed out, and the sign-in is cancelled.
+            Configuration.Instance.Token = null;
+            Assert.Equal(OperationResult.NOAUTH, schedule.GetMeeting("1", ref ap));
+            Assert.Equal(OperationResult.NOAUTH, schedule.UpdateMeeting(ref ap));
+            Assert.Equal(OperationResult.NOAUTH, schedule.DeleteScheduleMeeting(ap));
         }
 
         [Fact]

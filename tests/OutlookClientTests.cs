@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -34,6 +35,7 @@ namespace Tests
     public class OutlookClientTests : IDisposable
     {
         const string Join = "Join https://seldanix.com/555/1234";
+        const string Token = "{\"access_token\":\"tok\",\"refresh_token\":\"ref\",\"expires_in\":3600,\"scope\":{\"user\":\"7\"}}";
         readonly HttpListener listener = new HttpListener();
         readonly List<string> requests = new List<string>();
         readonly HashSet<string> features = new HashSet<string>();
@@ -53,7 +55,7 @@ namespace Tests
             Directory.CreateDirectory(folder);
             Settings.SeldaNixApiUrl = apiUrl;
             Settings.OutlookVersion = 15;
-            Configuration.Instance.Token = "{\"access_token\":\"tok\",\"refresh_token\":\"ref\",\"expires_in\":3600,\"scope\":{\"user\":\"7\"}}";
+            Configuration.Instance.Token = Token;
             Configuration.Instance.UserId = "7";
             Configuration.Instance.UserFullName = "Ann Lee";
             Configuration.Instance.LoggedIn = true;
@@ -61,6 +63,8 @@ namespace Tests
 
             var server = new SecurePerimeterRestApi();
             var auth = new SeldaNixServerAuthentication(new SeldaNixRepository(), data);
+            // The sign-in loads the user's features, as at the add-in's start.
+            auth.DataPublisher += (sender, e) => client.Login(sender as bool?);
             var handler = new SeldaNixMeetingHandler(auth, server);
             var schedule = new SeldaNixSchedule(handler, auth);
             var meeting = new SeldaNixMeeting(handler, new SeldaNixLaunch(handler, new SeldaNixBrowserLaunch(), new SeldaNixAppLauncher(), data, auth), schedule, new SeldaNixDelegate(handler, schedule, data, auth))
@@ -77,13 +81,17 @@ namespace Tests
             {
                 var container = new OutlookInspectorContainer(inspector, client.MeetingMedium);
                 if (container.Appointment != null)
+                {
                     Connect(container);
+                    client.UpdateModeratorContent(container);
+                }
             };
         }
 
         public void Dispose()
         {
             listener.Close();
+            new SeldaNixRepository().Delete();
             Directory.Delete(folder, true);
         }
 
@@ -102,6 +110,10 @@ namespace Tests
         string Answer(string method, string path, string body)
         {
             var feature = Regex.Match(path, "^/sp/user/7/feature/(\\w+)/tok$");
+            if (path == "/v1/user/ann/security-profile")
+                return "{\"authenticationType\":\"PASSWORD\",\"enterpriseId\":5}";
+            if (path == "/oauth2/token")
+                return Token;
             if (feature.Success)
                 return "{\"name\":\"" + feature.Groups[1].Value + "\",\"available\":" + features.Contains(feature.Groups[1].Value).ToString().ToLower() + ",\"editable\":false}";
             if (method == "POST" && path == "/user/7/meeting")
@@ -187,9 +199,15 @@ namespace Tests
         [Fact]
         public void DefaultSettingsFromDialogReachService()
         {
-            SignIn("schedule_personal_meeting_rollout");
+            // Signed out at a fresh start: the first click signs the user in.
+            typeof(SeldaNixMeetingInitializer).GetProperty("UsersValues", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Configuration.Instance.Token = null;
+            Configuration.Instance.LoggedIn = false;
+            features.Add("schedule_personal_meeting_rollout");
             data.Answer = type =>
             {
+                if (type == SeldaNixDataType.LatestUserName || type == SeldaNixDataType.UserCredentials)
+                    return new Dictionary<eKey, string> { { eKey.UserName, "ann" }, { eKey.PassWord, "secret" } };
                 Configuration.Instance.IsPersonalMeeting = true;
                 return new Dictionary<eKey, string>
                 {
@@ -214,7 +232,7 @@ namespace Tests
         {
             SignIn("schedule_personal_meeting_rollout");
             AppointmentItem item = ScheduleIntoOpenAppointment();
-            data.Answer = type => new Dictionary<eKey, string> { { eKey.TypeOfMeeting, "True" }, { eKey.PersonalAddAttendeePasscode, "True" } };
+            data.Answer = type => new Dictionary<eKey, string> { { eKey.TypeOfMeeting, "True" }, { eKey.PersonalAddAttendeePasscode, "True" }, { eKey.PersonalShowAllAttendeesInMeetingInvite, "True" } };
 
             client.EditMeetingSettings(null);
 
@@ -223,6 +241,7 @@ namespace Tests
             string sent = Request("POST /user/7/meeting");
             Assert.Contains("\"isPersonalMeeting\":true", sent);
             Assert.Contains("\"addAttendeePasscode\":true", sent);
+            Assert.Contains("\"showAllParticipantsInIcs\":true", sent);
             Appointment ap = client.ActiveModelAppointment;
             Assert.Equal("1002", ap.Id);
             Assert.Equal("1001", ap.PreviousId);

@@ -161,7 +161,10 @@ namespace OutlookDesignNew
                 var container = new OutlookInspectorContainer(inspector, client.MeetingMedium);
                 // Only appointment windows are followed.
                 if (container.Appointment != null)
+                {
                     Connect(container);
+                    client.UpdateModeratorContent(container);
+                }
             }
             catch (Exception e)
             {

@@ -100,12 +100,12 @@ namespace CoreNew.SeldaNix
         {
             try
             {
-                ConcurrentDictionary<string, SeldaNixUserInitializers> UserSetting = SeldaNixMeetingInitializer.UsersValues;
                 // this method is getting share by schedule or , get meeting set
                 Logger.Info(Resources.LogGetMeetingSetting);
                 bool isPersonal = false;
 
                 token = serverAuthObj.GetUserLoginAccess();
+                ConcurrentDictionary<string, SeldaNixUserInitializers> UserSetting = SeldaNixMeetingInitializer.UsersValues;
                 if (token != null)
                 {
                     Logger.Info(Resources.LogSecurityAuthenticationSuccess);

@@ -120,7 +120,7 @@ namespace CoreNew.SeldaNix
                 OAuthResponse token = GetToken(ap.IsDelegatedAppointment);
                 if (token == null)
                 {
-                    return OperationResult.LoginFailed;
+                    return OperationResult.NOAUTH;
                 }
                 ScheduledMeeting meeting = _meetinghandler.ServerHandler.Get<ScheduledMeeting>(string.Format(Resources.SeldaNixDeleteScheduledMeetingUrl, token.Scope.User, Id, token.AccessToken));
                 ap.Id = Id;
@@ -146,7 +146,7 @@ namespace CoreNew.SeldaNix
                 OAuthResponse token = GetToken(updated.IsDelegatedAppointment);
                 if (token == null)
                 {
-                    return OperationResult.LoginFailed;
+                    return OperationResult.NOAUTH;
                 }
                 string response = _meetinghandler.ServerHandler.PUT<ScheduledMeeting>(string.Format(Resources.SeldaNixDeleteScheduledMeetingUrl, token.Scope.User, updated.Id, token.AccessToken), ToScheduledMeeting(updated));
                 ScheduledMeeting meeting = Utility.Deserialize<ScheduledMeeting>(response);
@@ -176,7 +176,7 @@ namespace CoreNew.SeldaNix
                 OAuthResponse token = GetToken(appointment.IsDelegatedAppointment);
                 if (token == null)
                 {
-                    return OperationResult.LoginFailed;
+                    return OperationResult.NOAUTH;
                 }
                 _meetinghandler.ServerHandler.Delete(string.Format(Resources.SeldaNixDeleteScheduledMeetingUrl, token.Scope.User, appointment.Id, token.AccessToken));
                 return OperationResult.SUCCESS;
@@ -243,7 +243,7 @@ namespace CoreNew.SeldaNix
                     ModeratorLess = o.ModeratorLess,
                     MuteOnEntry = o.MuteOnEntry,
                     VideoBestFit = o.VideoBestFit,
-                    ShowAllAttendesInIcs = o.ShowAllAttendesInIcs
+                    ShowAllAttendesInIcs = ap.IsPersonal ? o.ShowAllAttendeesInMeetingInvite : o.ShowAllAttendesInIcs
                 };
             }
             return meeting;
