@@ -50,6 +50,10 @@ namespace OutlookDesignNew
 
         #region -- Startup and Shutdown --
 
+        /// <summary>
+        /// Creates the services and the Outlook client, hands the client Outlook's explorer and
+        /// inspectors, loads the signed-in user's features and checks for an update.
+        /// </summary>
         public void Startup(Application application)
         {
             try
@@ -105,6 +109,9 @@ namespace OutlookDesignNew
             }
         }
 
+        /// <summary>
+        /// Closes the Outlook client and stops the Mixpanel queue and the logger.
+        /// </summary>
         public void Shutdown()
         {
             if (client != null)

@@ -1,5 +1,7 @@
+#region namespace
 using Infrastructure;
 using Security;
+#endregion
 
 namespace CoreNew.SeldaNix
 {
@@ -9,6 +11,7 @@ namespace CoreNew.SeldaNix
     /// </summary>
     public class SeldaNixMeetingHandler : IMeetingHandler
     {
+        #region Properties
         /// <summary>
         /// Service For Authentication
         /// </summary>
@@ -18,7 +21,9 @@ namespace CoreNew.SeldaNix
         /// Rest client for the SeldaNix server
         /// </summary>
         public IServerHandler ServerHandler { get; private set; }
+        #endregion
 
+        #region Constructor
         /// <summary>
         /// Parameterized Constructor
         /// </summary>
@@ -29,5 +34,6 @@ namespace CoreNew.SeldaNix
             AuthenticationService = authenticationService;
             ServerHandler = serverHandler;
         }
+        #endregion
     }
 }

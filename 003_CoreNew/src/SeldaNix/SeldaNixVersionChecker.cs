@@ -1,3 +1,4 @@
+#region namespace
 using System;
 using System.IO;
 using System.Net;
@@ -6,6 +7,7 @@ using Infrastructure.Model;
 using CoreNew.SeldaNix.SecurePerimeterModel;
 using Security.SeldaNix.OAuth;
 using Utils;
+#endregion
 
 namespace CoreNew.SeldaNix
 {
@@ -15,14 +17,30 @@ namespace CoreNew.SeldaNix
     /// </summary>
     public class SeldaNixVersionChecker : IVersionCheckerService
     {
+        #region Private
+        /// <summary>
+        /// Logger object.
+        /// </summary>
         private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
-        private IServerHandler _serverHandler;
 
+        /// <summary>
+        /// Rest client for the SeldaNix server
+        /// </summary>
+        private IServerHandler _serverHandler;
+        #endregion
+
+        #region Constructor
+        /// <summary>
+        /// Parameterized Constructor
+        /// </summary>
+        /// <param name="serverHandler"></param>
         public SeldaNixVersionChecker(IServerHandler serverHandler)
         {
             _serverHandler = serverHandler;
         }
+        #endregion
 
+        #region Public Methods
         /// <summary>
         /// Downloads the version file into the given folder and reads it. Returns null when the
         /// file cannot be had or read.
@@ -44,32 +62,6 @@ namespace CoreNew.SeldaNix
                 Logger.Error(Resources.LogExcGetVersionInfo, e);
             }
             return versionInfo;
-        }
-
-        /// <summary>
-        /// Reads the version file from the updater location. When it cannot be downloaded there,
-        /// the service's default manifest is read in its place.
-        /// </summary>
-        private string GetManifest(string downloadsURL, string versionFile, string resourceDownloadFolder)
-        {
-            try
-            {
-                if (!DownloadFromWeb(downloadsURL, versionFile, resourceDownloadFolder))
-                {
-                    versionFile = Resources.SeldaNixDefaultVersionCheckerApi;
-                    if (!DownloadFromWeb(Settings.SeldaNixApiUrl, versionFile, resourceDownloadFolder))
-                    {
-                        return null;
-                    }
-                    Logger.Info(Resources.LogDefaultMenifestDownloaded);
-                }
-                return File.ReadAllText(Path.Combine(resourceDownloadFolder, Path.GetFileName(versionFile)));
-            }
-            catch (Exception e)
-            {
-                Logger.Error(Resources.LogExcGetManifest, e);
-                throw;
-            }
         }
 
         /// <summary>
@@ -111,9 +103,38 @@ namespace CoreNew.SeldaNix
             }
             catch (Exception e)
             {
-                Logger.Error("Error while fetching feature " + Resources.SeldaNixFeatureName, e);
+                Logger.Error(Resources.LogExcGetDefaultFeature, e);
                 return null;
             }
         }
+        #endregion
+
+        #region Private Methods
+        /// <summary>
+        /// Reads the version file from the updater location. When it cannot be downloaded there,
+        /// the service's default manifest is read in its place.
+        /// </summary>
+        private string GetManifest(string downloadsURL, string versionFile, string resourceDownloadFolder)
+        {
+            try
+            {
+                if (!DownloadFromWeb(downloadsURL, versionFile, resourceDownloadFolder))
+                {
+                    versionFile = Resources.SeldaNixDefaultVersionCheckerApi;
+                    if (!DownloadFromWeb(Settings.SeldaNixApiUrl, versionFile, resourceDownloadFolder))
+                    {
+                        return null;
+                    }
+                    Logger.Info(Resources.LogDefaultMenifestDownloaded);
+                }
+                return File.ReadAllText(Path.Combine(resourceDownloadFolder, Path.GetFileName(versionFile)));
+            }
+            catch (Exception e)
+            {
+                Logger.Error(Resources.LogExcGetManifest, e);
+                throw;
+            }
+        }
+        #endregion
     }
 }
