@@ -224,10 +224,7 @@ namespace Tests
         [Fact]
         public void LaunchOpensInstalledAppWithBase32LaunchData()
         {
-            string log = Path.Combine(folder, "launched");
-            string app = WriteScript("launcher", log);
-            using (var key = Registry.ClassesRoot.CreateSubKey(@"bjnb\shell\open\command"))
-                key.SetValue(null, "\"" + app + "\" \"%1\"");
+            string log = TestHelpers.RegisterLauncher(folder);
             answers["GET /sp/7/user-room-setting"] = (200, "{\"numericId\":555,\"moderatorPasscode\":\"mod\"}");
             try
             {
@@ -235,7 +232,7 @@ namespace Tests
 
                 Assert.Equal(OperationResult.Success, launch.LaunchMeeting("", null));
 
-                var uri = Regex.Match(WaitFor(log), "^bjnb://meeting/((?:[A-Z2-7=]{8})+)\\?ctxver=1\\.0\\.0$");
+                var uri = Regex.Match(TestHelpers.WaitFor(log), "^bjnb://meeting/((?:[A-Z2-7=]{8})+)\\?ctxver=1\\.0\\.0$");
                 Assert.True(uri.Success);
                 string json = TestHelpers.FromBase32(uri.Groups[1].Value);
                 Assert.Contains("\"meeting_id\":\"555\"", json);
@@ -329,22 +326,6 @@ namespace Tests
             Assert.True(users["42"].IsPersonalMeeting);
             Assert.False(users["42"].IsSingleInviteEnabled.Available);
             Assert.Null(users["42"].O365UpgradePitch);
-        }
-
-        string WriteScript(string name, string log)
-        {
-            string script = Path.Combine(folder, name);
-            File.WriteAllText(script, "#!/bin/sh\nprintf '%s' \"$1\" > \"" + log + "\"\n");
-            System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
-            return script;
-        }
-
-        static string WaitFor(string file)
-        {
-            for (int i = 0; i < 100 && !File.Exists(file); i++)
-                Thread.Sleep(100);
-            Thread.Sleep(100);
-            return File.ReadAllText(file);
         }
 
         /// <summary>

@@ -171,19 +171,12 @@ namespace Tests
         [Fact]
         public void JoinLaunchesInstalledAppWithMeetingIdAndCode()
         {
-            string log = Path.Combine(folder, "launched"), launcher = Path.Combine(folder, "launcher");
-            File.WriteAllText(launcher, "#!/bin/sh\nprintf '%s' \"$1\" > \"" + log + "\"\n");
-            System.Diagnostics.Process.Start("chmod", "+x " + launcher).WaitForExit();
-            using (var key = Registry.ClassesRoot.CreateSubKey(@"bjnb\shell\open\command"))
-                key.SetValue(null, "\"" + launcher + "\" \"%1\"");
+            string log = TestHelpers.RegisterLauncher(folder);
             try
             {
                 Assert.True(client.JoinMeeting("https://seldanix.com/555/1234"));
 
-                for (int i = 0; i < 100 && !File.Exists(log); i++)
-                    Thread.Sleep(100);
-                Thread.Sleep(100);
-                var uri = Regex.Match(File.ReadAllText(log), "^bjnb://meeting/([A-Z2-7=]+)\\?ctxver=1\\.0\\.0$");
+                var uri = Regex.Match(TestHelpers.WaitFor(log), "^bjnb://meeting/([A-Z2-7=]+)\\?ctxver=1\\.0\\.0$");
                 Assert.True(uri.Success);
                 string json = TestHelpers.FromBase32(uri.Groups[1].Value);
                 Assert.Contains("\"meeting_id\":\"555\"", json);

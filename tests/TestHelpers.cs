@@ -5,11 +5,13 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Microsoft.Win32;
 
 namespace Tests
 {
     /// <summary>
-    /// What several test classes share: the meeting service's listener and the launch data's decoding.
+    /// What several test classes share: the meeting service's listener, the meeting app's launcher
+    /// and the launch data's decoding.
     /// </summary>
     static class TestHelpers
     {
@@ -50,6 +52,31 @@ namespace Tests
                     context.Response.Close();
                 }
             });
+        }
+
+        /// <summary>
+        /// Registers as the meeting app (the bjnb: handler) a script in folder that writes the
+        /// address it is started with to a file, and gives that file's path.
+        /// </summary>
+        public static string RegisterLauncher(string folder)
+        {
+            string log = Path.Combine(folder, "launched"), script = Path.Combine(folder, "launcher");
+            File.WriteAllText(script, "#!/bin/sh\nprintf '%s' \"$1\" > \"" + log + "\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+            using (var key = Registry.ClassesRoot.CreateSubKey(@"bjnb\shell\open\command"))
+                key.SetValue(null, "\"" + script + "\" \"%1\"");
+            return log;
+        }
+
+        /// <summary>
+        /// The text of a file that another process writes, once it is there (up to ten seconds).
+        /// </summary>
+        public static string WaitFor(string file)
+        {
+            for (int i = 0; i < 100 && !File.Exists(file); i++)
+                Thread.Sleep(100);
+            Thread.Sleep(100);
+            return File.ReadAllText(file);
         }
 
         public static string FromBase32(string text)
