@@ -266,6 +266,7 @@ namespace AddinUpdater
                     {
                         Logger.Info(Resource.LogRollBack);
                         addinUpdateInfo = new AddinUpdateInfo(UpdateType.None, versionInfo);
+                        return addinUpdateInfo;
                     }
                     else
                     {
@@ -296,9 +297,9 @@ namespace AddinUpdater
                     process.StartInfo.CreateNoWindow = true;
                     process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     process.StartInfo.CreateNoWindow = true;
-                    if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + Resource.RALSATIX_UPDATER_PROCESS))
+                    if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + Resource.RALSATIX_UPDATER_PROCESS + ".exe"))
                     {
-                        process.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + Resource.RALSATIX_UPDATER_PROCESS;
+                        process.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + Resource.RALSATIX_UPDATER_PROCESS + ".exe";
 
                         if (isPerMachineBuild)
                         {
@@ -401,7 +402,7 @@ namespace AddinUpdater
             bool wasAbleToWaitMutex = false;
             try
             {
-                mutex = Mutex.OpenExisting(@"Global\_MSIExecute", MutexRights.Synchronize);
+                mutex = Mutex.OpenExisting(@"Global\_MSIExecute", MutexRights.Synchronize | MutexRights.Modify);
                 wasAbleToWaitMutex = mutex.WaitOne(200, false);
             }
             catch (WaitHandleCannotBeOpenedException)
@@ -418,6 +419,7 @@ namespace AddinUpdater
                 {
                     mutex.ReleaseMutex();
                 }
+                mutex?.Close();
             }
             return wasAbleToWaitMutex;
         }
