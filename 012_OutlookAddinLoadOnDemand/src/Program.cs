@@ -37,7 +37,9 @@ namespace OutlookAddinLoadOnDemand
                 loadCertificates.load_certificates(file_path.TrimEnd(' '));
 
                 ralsatixAddinKeyCurrentUser = Registry.CurrentUser.OpenSubKey(REG_MS_KEY_RALSATIX_SOFTWARE, true);
-                ralsatixAddinKeyLocalMachine = Registry.LocalMachine.OpenSubKey(REG_MS_KEY_RALSATIX_SOFTWARE, true);
+                // The machine-wide key, which only an administrator can open for writing, is opened
+                // only when no per-user key exists.
+                ralsatixAddinKeyLocalMachine = null == ralsatixAddinKeyCurrentUser ? Registry.LocalMachine.OpenSubKey(REG_MS_KEY_RALSATIX_SOFTWARE, true) : null;
              
                 // Version numbers come from the CurVer ProgID, e.g. "Outlook.Application.14" gives
                 // 14; 15 and above are left untouched.
@@ -58,8 +60,9 @@ namespace OutlookAddinLoadOnDemand
                     DeleteLauncherRegistry();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logging.WriteErrorLog(ex);
             }
             finally
             {
