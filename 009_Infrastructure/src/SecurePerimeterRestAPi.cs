@@ -200,10 +200,8 @@ namespace Infrastructure
             {
                 string requestValue = Utility.Serialize(request);
                 Logger.Info("Request Body for POST call is prepared");
-                // Encoding.Default is the machine's ANSI code page, even though the Content-Type
-                // header declares utf-8. Non-ASCII text may therefore reach the server in a
-                // different encoding.
-                body = System.Text.Encoding.Default.GetBytes(requestValue);
+                // Encoded as UTF-8, the charset that the Content-Type header declares.
+                body = System.Text.Encoding.UTF8.GetBytes(requestValue);
             }
             return Post(resourcePath, body);
         }
@@ -228,7 +226,7 @@ namespace Infrastructure
                 // The full serialized body is logged, unlike in POST, where only a fixed message
                 // is written.
                 Logger.Info("Request Body for PUT call is " + requestValue);
-                body = System.Text.Encoding.Default.GetBytes(requestValue);
+                body = System.Text.Encoding.UTF8.GetBytes(requestValue);
             }
             var webresponse = ResponsePut(path, body);
 
