@@ -19,7 +19,6 @@ namespace Infrastructure
         private Logger Logger;
         private static ICustomLogger CustomLogger;
         private static Task EncryptRunner;
-        private LoggerInfo LogInfo;
         private static readonly object _syncobj = new object();
         static BlockingCollection<LoggerInfo> LoggerCollection = new BlockingCollection<LoggerInfo>();
 
@@ -169,7 +168,7 @@ namespace Infrastructure
 
         private void SetLoggerInfo(NLog.ILogger log, LogLevel llevel, string msg)
         {
-            LogInfo = new LoggerInfo();
+            var LogInfo = new LoggerInfo();
             LogInfo.LogType = llevel;
             LogInfo.LoggerClass = log;
             LogInfo.Message = msg;

@@ -71,9 +71,6 @@ namespace Infrastructure
                 var dataClass = obj as Configuration;
                 if (dataClass != null && dataClass.IsChanged)
                 {
-                    // The flag is cleared before writing, so if serialization or the write throws,
-                    // the next Save call with no further changes will skip the write.
-                    dataClass.IsChanged = false;
                     StringWriter stringWriter = new StringWriter();
                     var xmlSerializer = new XmlSerializer(typeof(T));
                     xmlSerializer.Serialize(stringWriter, obj);
@@ -86,6 +83,9 @@ namespace Infrastructure
                         Directory.CreateDirectory(folderPath);
                     }
                     File.WriteAllText(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + CONFIGPATH, cypherText);
+                    // The flag is cleared only once the file is written, so a failed save is tried
+                    // again by the next Save call.
+                    dataClass.IsChanged = false;
                     Logger.Info(Resources.LogSaveConfigDetails);
                     return true;
                 }
@@ -158,11 +158,11 @@ namespace Infrastructure
             }
             catch (CryptographicException e)
             {
-                // A failure goes to the console and returns null instead of throwing;
-                // File.WriteAllText then treats null contents as empty text.
+                // A failure goes to the console and is rethrown, so Save writes no empty file
+                // and returns false.
                 Console.WriteLine(string.Format(CRYPTERROR, "encrypted"));
                 Console.WriteLine(e.ToString());
-                return null;
+                throw;
             }
         }
         /// <summary>
