@@ -68,9 +68,10 @@ namespace Infrastructure
                     // ContentLength has to be set before opening the request stream; a null body
                     // sends no content at all.
                     webrequest.ContentLength = body.Length;
-                    var st = webrequest.GetRequestStream();
-                    st.Write(body, 0, body.Length);
-                    st.Close();
+                    using (var st = webrequest.GetRequestStream())
+                    {
+                        st.Write(body, 0, body.Length);
+                    }
                 }
 
                 return (HttpWebResponse)webrequest.GetResponse();
@@ -93,9 +94,10 @@ namespace Infrastructure
                 if (body != null)
                 {
                     webrequest.ContentLength = body.Length;
-                    var st = webrequest.GetRequestStream();
-                    st.Write(body, 0, body.Length);
-                    st.Close();
+                    using (var st = webrequest.GetRequestStream())
+                    {
+                        st.Write(body, 0, body.Length);
+                    }
                 }
 
                 return (HttpWebResponse)webrequest.GetResponse();
@@ -131,12 +133,13 @@ namespace Infrastructure
         private T Get<T>(string resourcePath, CookieCollection cookieCollection) where T : IServerResponse
         {
             Logger.Info("executing GET call and fetching response");
-            var webresponse = ResponseGet(resourcePath, cookieCollection);
-            var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-            var resultData = Utility.Deserialize<T>(responseValue);
-            resultData.StatusCode = (int)webresponse.StatusCode;
-            webresponse.Close();
-            return resultData;
+            using (var webresponse = ResponseGet(resourcePath, cookieCollection))
+            {
+                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
+                var resultData = Utility.Deserialize<T>(responseValue);
+                resultData.StatusCode = (int)webresponse.StatusCode;
+                return resultData;
+            }
         }
 
         public IServerResponse Get(string resourcePath)
@@ -151,10 +154,11 @@ namespace Infrastructure
 
         public string GetStream(string resourcePath)
         {
-            var webresponse = ResponseGet(resourcePath, null);
-            var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-            webresponse.Close();
-            return responseValue;
+            using (var webresponse = ResponseGet(resourcePath, null))
+            {
+                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
+                return responseValue;
+            }
         }
 
         /// <summary>
@@ -209,11 +213,11 @@ namespace Infrastructure
         public string Post(string resourcePath, byte[] requestBytes)
         {
             Logger.Info("executing POST call and fetching response");
-            var webresponse = ResponsePost(resourcePath, requestBytes);
-
-            var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-            webresponse.Close();
-            return responseValue;
+            using (var webresponse = ResponsePost(resourcePath, requestBytes))
+            {
+                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
+                return responseValue;
+            }
         }
 
         public string PUT<T>(string path, T request)
@@ -228,20 +232,20 @@ namespace Infrastructure
                 Logger.Info("Request Body for PUT call is " + requestValue);
                 body = System.Text.Encoding.UTF8.GetBytes(requestValue);
             }
-            var webresponse = ResponsePut(path, body);
-
-            var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-            webresponse.Close();
-            return responseValue;
+            using (var webresponse = ResponsePut(path, body))
+            {
+                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
+                return responseValue;
+            }
         }
         public string Delete(string resourcePath)
         {
             Logger.Info("executing DELETE call and fetching response");
-            var webresponse = ResponseDelete( resourcePath);
-
-            var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-            webresponse.Close();
-            return responseValue;
+            using (var webresponse = ResponseDelete( resourcePath))
+            {
+                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
+                return responseValue;
+            }
         }
 
         /// <summary>
