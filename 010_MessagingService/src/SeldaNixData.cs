@@ -411,18 +411,19 @@ namespace MessagingService
                 string path = @"bjn\shell\open\command";
                 Logger.Info(string.Format(Resource.LogBjnRegistryPath, path));
 
-                RegistryKey key = Registry.ClassesRoot.OpenSubKey(path);
-
-                if (key != null)
+                using (RegistryKey key = Registry.ClassesRoot.OpenSubKey(path))
                 {
-                    // GetValue(null) reads the key's default value; if that value is missing,
-                    // ToString throws, and the catch returns null.
-                    appPath = key.GetValue(null).ToString();
-                    // Example: "\"C:\\a\\b.exe\" \"%1\"" becomes "\"C:\\a\\b.exe\"" after the
-                    // argument is removed and trimmed, then "C:\\a\\b.exe" once the quotes are
-                    // removed.
-                    appPath = appPath.Replace("\"%1\"", string.Empty).Trim();
-                    appPath = appPath.Replace("\"", string.Empty);
+                    if (key != null)
+                    {
+                        // GetValue(null) reads the key's default value; if that value is missing,
+                        // ToString throws, and the catch returns null.
+                        appPath = key.GetValue(null).ToString();
+                        // Example: "\"C:\\a\\b.exe\" \"%1\"" becomes "\"C:\\a\\b.exe\"" after the
+                        // argument is removed and trimmed, then "C:\\a\\b.exe" once the quotes are
+                        // removed.
+                        appPath = appPath.Replace("\"%1\"", string.Empty).Trim();
+                        appPath = appPath.Replace("\"", string.Empty);
+                    }
                 }
             }
             catch (Exception e)
@@ -520,6 +521,9 @@ namespace MessagingService
         {
             try
             {
+                // A completion that comes before the progress thread has created the window waits
+                // for it, so that window is closed too.
+                while (upb == null && newWindowThread != null && newWindowThread.IsAlive) { Thread.Sleep(10); }
                 if (upb != null)
                 {
                     if (upb.Dispatcher.CheckAccess())
@@ -925,9 +929,7 @@ namespace MessagingService
 
             if (!res.HasValue)
             {
-                // This resets CommonDialogViewModel, not LargeMeetingViewModel, whose DialogResult
-                // is what gets returned below.
-                CommonDialogViewModel.Instance.DialogResult = false;
+                LargeMeetingViewModel.Instance.DialogResult = false;
             }
             data.Add(eKey.CommonDialogResult, LargeMeetingViewModel.Instance.DialogResult.ToString());
             data.Add(eKey.O365Continue, LargeMeetingViewModel.Instance.IsChecked.ToString());
@@ -993,9 +995,7 @@ namespace MessagingService
 
             if (!res.HasValue)
             {
-                // As in GetLargeMeetingData, the reset is applied to CommonDialogViewModel, not to
-                // the view model whose result is returned.
-                CommonDialogViewModel.Instance.DialogResult = false;
+                MoreThanTwentyFiveParticipantsViewModel.Instance.DialogResult = false;
             }
             data.Add(eKey.CommonDialogResult, MoreThanTwentyFiveParticipantsViewModel.Instance.DialogResult.ToString());
             data.Add(eKey.O365Continue, MoreThanTwentyFiveParticipantsViewModel.Instance.IsChecked.ToString());
