@@ -60,6 +60,15 @@ namespace Tests
         }
 
         [Fact]
+        public void AccountLockIsAnnouncedToBindings()
+        {
+            var model = new AuthenticationViewModel();
+            var names = Changes(model);
+            model.IsAccountLocked = true;
+            Assert.Contains("IsAccountLocked", names);
+        }
+
+        [Fact]
         public void ChangeUserIsToldApartFromSignIn()
         {
             var model = new AuthenticationViewModel();

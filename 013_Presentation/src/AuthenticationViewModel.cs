@@ -14,8 +14,8 @@ namespace Presentation
         #region Members
 
         /// <summary>
-        /// IsAccountLocked raises this event. SecurePassword and IsValidSave use the base
-        /// RaisePropertyChanged instead.
+        /// IsAccountLocked raises this event as well as the base one that bindings listen to.
+        /// SecurePassword and IsValidSave raise only the base one, through RaisePropertyChanged.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
 		private string _error = string.Empty;
@@ -92,6 +92,7 @@ namespace Presentation
 			set
 			{
 				_isAccountLocked = value;
+				RaisePropertyChanged("IsAccountLocked");
 				if (PropertyChanged != null)
 				{
 					this.PropertyChanged(this, new PropertyChangedEventArgs("IsAccountLocked"));

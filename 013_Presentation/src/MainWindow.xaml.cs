@@ -61,11 +61,11 @@ namespace Presentation
                 try 
                 {
                     this.DataContext = value;
+                    // The handler moves from the earlier view model to this one, so only the view
+                    // model shown hides this window, once. A null value is shown without one.
+                    if (_data != null) { _data.UpdateDone -= new EventHandler(_data_UpdateDone); }
                     _data = value;
-                    // Handlers on earlier view models are not removed, so any of them finishing
-                    // still hides this window. A null value throws here and is swallowed, so no
-                    // notification is raised.
-                    _data.UpdateDone += new EventHandler(_data_UpdateDone);
+                    if (_data != null) { _data.UpdateDone += new EventHandler(_data_UpdateDone); }
                     if (PropertyChanged != null) { PropertyChanged(this, new PropertyChangedEventArgs("ActiveViewData")); }
                 } catch (Exception)
                 {

@@ -52,6 +52,7 @@ namespace Presentation
         public SendErrorReprtViewModel()
         {
             this.SendReport = this.SendReport ?? new RelayCommand(this.SendErrorReport, null);
+            IsNotValidEmail = Visibility.Collapsed;
         }
         /// <summary>
         /// An empty or null Email is allowed and skips the check. A non-empty address that
@@ -62,9 +63,10 @@ namespace Presentation
         {
             try
             {
-                // ErrorText is cleared only after the address parses, so a failed check leaves the
-                // error text in place.
+                // ErrorText is cleared and hidden only after the address parses, so a failed check
+                // leaves the error text in place.
                 if (!string.IsNullOrEmpty(Email)) { var m = new MailAddress(Email); } ErrorText = string.Empty;
+                IsNotValidEmail = Visibility.Collapsed;
                 UpdateValueDone(this, new EventArgs());
 
             }

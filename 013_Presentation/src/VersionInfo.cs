@@ -30,7 +30,7 @@ namespace Presentation
         public string ProductVersion2
         {
             get { return Settings.VersionInfo; }
-            set { prod_ver = "Default_Text"; RaisePropertyChanged("Texts2"); }
+            set { prod_ver = "Default_Text"; RaisePropertyChanged("ProductVersion2"); }
         }
 
         /// <summary>
