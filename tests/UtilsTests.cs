@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Infrastructure;
 using Microsoft.Win32;
 using Utils;
@@ -34,6 +35,37 @@ namespace Tests
             Assert.Equal(3600, token.ExpiresIn);
             Assert.Equal("outlook", token.Scope.App);
             Assert.Null(Utility.Deserialize<AppAccessTokenResponse>("<html>502</html>"));
+        }
+
+        [Fact]
+        public void SerializeKeepsNonAsciiText()
+        {
+            string json = Utility.Serialize(new AppAccessTokenRequest { ClientId = "Zoë Müller" });
+            Assert.Contains("\"client_id\":\"Zoë Müller\"", json);
+        }
+
+        [Fact]
+        public void UninstallPassesEveryMsiexecSwitch()
+        {
+            const string UninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\Outlook Addin";
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "uninstall-" + Guid.NewGuid().ToString("N"))).FullName;
+            string path = Environment.GetEnvironmentVariable("PATH"), log = Path.Combine(folder, "args");
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "MsiExec.exe"), "#!/bin/sh\nprintf '%s' \"$*\" > \"" + log + "\"\n");
+                System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(folder, "MsiExec.exe")).WaitForExit();
+                Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+                using (var key = Registry.CurrentUser.CreateSubKey(UninstallKey)) key.SetValue("UninstallString", "MsiExec.exe /X{1234} /qn");
+
+                Assert.True(Utility.Uninstall());
+                Assert.Equal("/X{1234} /qn", File.ReadAllText(log));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Registry.CurrentUser.DeleteSubKeyTree(UninstallKey, false);
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]

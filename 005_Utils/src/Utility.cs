@@ -68,10 +68,9 @@ namespace Utils
                     // A null obj throws here, and the catch turns that into an empty string.
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(obj.GetType());
                     serializer.WriteObject(stream, obj);
-                    // The serializer writes UTF-8, but the bytes are decoded with the system ANSI
-                    // code page. Plain ASCII round-trips, while non-ASCII characters may come out
-                    // altered.
-                    return Encoding.Default.GetString(stream.ToArray());
+                    // The serializer writes UTF-8, and the bytes are decoded as UTF-8, so non-ASCII
+                    // characters round-trip.
+                    return Encoding.UTF8.GetString(stream.ToArray());
                 }
             }
             catch (System.Exception)
@@ -141,14 +140,16 @@ namespace Utils
             try
             {
                 string version = protocol + @"\shell\open\command";
-                RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version);
-                if (appPathKey != null)
+                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version))
                 {
-                    appPath = appPathKey.GetValue(null).ToString();
-                    // The default value is a command line like "path" "%1". Removing the "%1"
-                    // placeholder and then every quote leaves the bare executable path. A key
-                    // without a default value throws on ToString, which the catch turns into null.
-                    appPath = appPath.Replace("\"%1\"", string.Empty).Trim().Replace("\"", string.Empty);
+                    if (appPathKey != null)
+                    {
+                        appPath = appPathKey.GetValue(null).ToString();
+                        // The default value is a command line like "path" "%1". Removing the "%1"
+                        // placeholder and then every quote leaves the bare executable path. A key
+                        // without a default value throws on ToString, which the catch turns into null.
+                        appPath = appPath.Replace("\"%1\"", string.Empty).Trim().Replace("\"", string.Empty);
+                    }
                 }
             }
             catch (System.Exception)
@@ -191,11 +192,13 @@ namespace Utils
             try
             {
                 string version = protocol + @"\shell\open\command";
-                RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version);
-                if (appPathKey != null)
+                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version))
                 {
-                    appPath = appPathKey.GetValue(null).ToString();
-                    appPath = appPath.Replace("\"%1\"", string.Empty).Trim().Replace("\"", string.Empty);
+                    if (appPathKey != null)
+                    {
+                        appPath = appPathKey.GetValue(null).ToString();
+                        appPath = appPath.Replace("\"%1\"", string.Empty).Trim().Replace("\"", string.Empty);
+                    }
                 }
             }
             catch (System.Exception)
@@ -217,13 +220,14 @@ namespace Utils
                 NameSpace mapiSpace = outlook.GetNamespace("MAPI");
                 bool IsPerUser = false;
                 RegistryKey ralsatixLocalKey = null;
-                
+                RegistryKey ralsatixLMKey = null;
+
 
                 try
                 {
                     // A machine-wide add-in registration under HKLM always means not per-user,
                     // even if the HKCU key also exists.
-                    RegistryKey ralsatixLMKey = Registry.LocalMachine.OpenSubKey(REG_MS_KEY_RALSATIX_SOFTWARE);
+                    ralsatixLMKey = Registry.LocalMachine.OpenSubKey(REG_MS_KEY_RALSATIX_SOFTWARE);
                     ralsatixLocalKey = Registry.CurrentUser.OpenSubKey(REG_KEY_RALSATIX_SOFTWARE);
                     
                     // Detect whether userid enabled or not
@@ -250,6 +254,10 @@ namespace Utils
                     {
                         ralsatixLocalKey.Close();
                     }
+                    if (ralsatixLMKey != null)
+                    {
+                        ralsatixLMKey.Close();
+                    }
                 }
 
 
@@ -270,11 +278,13 @@ namespace Utils
             try
             {
                 string version = @"bjnb\shell\open\command";
-                RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version);
-                if (appPathKey != null)
+                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version))
                 {
-                    appPath = appPathKey.GetValue(null).ToString();
-                    appPath = appPath.Replace("\"%1\"", string.Empty).Trim().Replace("\"", string.Empty);
+                    if (appPathKey != null)
+                    {
+                        appPath = appPathKey.GetValue(null).ToString();
+                        appPath = appPath.Replace("\"%1\"", string.Empty).Trim().Replace("\"", string.Empty);
+                    }
                 }
             }
             catch (System.Exception)
@@ -293,11 +303,13 @@ namespace Utils
             try
             {
                 string version = @"ralsatix\shell\open\command";
-                RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version);
-                if (appPathKey != null)
+                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version))
                 {
-                    appPath = appPathKey.GetValue(null).ToString();
-                    appPath = appPath.Replace("\"%1\"", string.Empty).Trim().Replace("\"", string.Empty);
+                    if (appPathKey != null)
+                    {
+                        appPath = appPathKey.GetValue(null).ToString();
+                        appPath = appPath.Replace("\"%1\"", string.Empty).Trim().Replace("\"", string.Empty);
+                    }
                 }
             }
             catch (System.Exception)
@@ -579,7 +591,7 @@ namespace Utils
             RegistryKey uninstallKey = null;
             bool isSuccess = false;
             // Only the per-user Uninstall entry under HKCU is consulted, and the key opened here
-            // is never closed.
+            // is closed before returning.
             uninstallKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Outlook Addin");
             if (uninstallKey != null && uninstallKey.GetValue("UninstallString") != null)
             {
@@ -594,14 +606,13 @@ namespace Utils
                     if (uninstallString.ToLower().StartsWith("msiexec.exe"))
                     {
                         // The command is split on " /", so each switch becomes its own element
-                        // without its slash. Only the last switch survives, because each pass
-                        // overwrites additionalParam.
+                        // without its slash, and the switches are joined again with their slashes.
                         var arrayString = uninstallString.Split(new string[] { " /" }, StringSplitOptions.RemoveEmptyEntries);
                         if (arrayString.Count() > 1)
                         {
                             for (int i = 1; i < arrayString.Count(); i++)
                             {
-                                additionalParam = "/" + arrayString[i];
+                                additionalParam += (i > 1 ? " /" : "/") + arrayString[i];
                             }
                         }
                         fileName = arrayString[0];
@@ -618,6 +629,7 @@ namespace Utils
                         // This blocks until msiexec exits, and success means only that the process
                         // started and ended; its exit code is not checked.
                         sysProcess.WaitForExit();
+                        sysProcess.Close();
                         isSuccess = true;
                     }
                     else
@@ -630,6 +642,8 @@ namespace Utils
                     isSuccess = false;
                 }
             }
+            if (uninstallKey != null)
+                uninstallKey.Close();
             return isSuccess;
         }
 
