@@ -28,7 +28,7 @@ namespace Tests
         readonly SeldaNixRepository repo = new SeldaNixRepository();
         readonly Dialogs dialogs = new Dialogs();
         readonly SeldaNixServerAuthentication auth;
-        bool refreshWorks = true;
+        bool refreshWorks = true, downAfterTokenCheck;
 
         public SecurityTests()
         {
@@ -60,6 +60,8 @@ namespace Tests
                 return (200, "{\"authenticationType\":\"SAML\",\"enterpriseId\":6}");
             if (path == "/v1/enterprise/6/saml-request")
                 return (200, "{\"idPLoginUrl\":\"https://idp.example/login\"}");
+            if (path == "/oauth2/tokenInfo" && downAfterTokenCheck)
+                Settings.SeldaNixApiUrl = "http://127.0.0.1:1";
             if (path == "/oauth2/tokenInfo")
                 return request.QueryString["access_token"] == "tok" ? (200, "{\"user\":\"7\"}") : (404, "{\"error\":\"not_found\"}");
             if (path == "/v1/user/7" && request.QueryString["access_token"] == "tok")
@@ -141,6 +143,21 @@ namespace Tests
 
             Assert.False(Configuration.Instance.LoggedIn);
             Assert.Null(Configuration.Instance.Token);
+        }
+
+        [Fact]
+        public void RefreshWithoutAnswerKeepsSignIn()
+        {
+            Configuration.Instance.Token = Token("old");
+            Configuration.Instance.RefreshToken = "ref";
+            Configuration.Instance.LoggedIn = true;
+            downAfterTokenCheck = true;
+
+            Assert.Null(auth.GetUserLoginAccess());
+
+            Assert.Single(dialogs.Failures);
+            Assert.True(Configuration.Instance.LoggedIn);
+            Assert.Equal("ref", Configuration.Instance.RefreshToken);
         }
 
         [Fact]

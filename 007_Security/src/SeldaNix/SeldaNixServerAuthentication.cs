@@ -97,9 +97,9 @@ namespace Security.SeldaNix
 
                             else
                             {
-                                Logger.Error("Status code while token refresh was this =>" + responce.StatusCode + ". Checking connectivity status.");
+                                Logger.Error("Status code while token refresh was this =>" + info.StatusCode + ". Checking connectivity status.");
                                 if(isSync.HasValue)
-                                    CheckConnectivity(responce);
+                                    CheckConnectivity(info);
                             }
                         }
                     }
@@ -660,8 +660,13 @@ namespace Security.SeldaNix
                 else
                 {
                     Logger.Error(REFRESHTOKENERROR);
-                    _repository.Delete();
-                    Configuration.Instance.LoggedIn = false;
+                    // Only a refusal from the service signs the user out; a request that got no
+                    // answer (status 0) keeps the saved sign-in and its refresh token.
+                    if (response != null && response.StatusCode != 0)
+                    {
+                        _repository.Delete();
+                        Configuration.Instance.LoggedIn = false;
+                    }
                     return null;
                 }
             }
