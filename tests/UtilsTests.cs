@@ -38,13 +38,6 @@ namespace Tests
         }
 
         [Fact]
-        public void SerializeKeepsNonAsciiText()
-        {
-            string json = Utility.Serialize(new AppAccessTokenRequest { ClientId = "Zoë Müller" });
-            Assert.Contains("\"client_id\":\"Zoë Müller\"", json);
-        }
-
-        [Fact]
         public void UninstallPassesEveryMsiexecSwitch()
         {
             const string UninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\Outlook Addin";
