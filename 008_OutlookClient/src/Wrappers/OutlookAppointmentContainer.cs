@@ -297,12 +297,12 @@ namespace OutlookClient.Wrappers
                 }
                 
                 ralsatixAppointment = this.SeldaNixAppointment;
-                // With no model appointment the send is blocked, even for items that have no
-                // meeting ID.
+                // With no model appointment the send is blocked only for items that have a
+                // meeting ID; a plain appointment goes ahead.
                 if(ralsatixAppointment == null)
                 {
                     Logger.Info("Model Appointment not found while sending");
-                    Cancel = true;
+                    Cancel = !IsNullOrEmpty(meetingId);
                     return;
                 }
 
@@ -486,9 +486,13 @@ namespace OutlookClient.Wrappers
                     ralsatixAppointment.EndTime = apptItem.EndInEndTimeZone.DateTimeToLong();
                     var timezone = TimeZoneInfo.FindSystemTimeZoneById(apptItem.StartTimeZone.ID);
                     ralsatixAppointment.Timezone = timezone.Id;
-                    // The update result is ignored, so the send goes on and the body and location
-                    // below still change even if the update failed.
-                    UpdateAppointment(ralsatixAppointment);
+                    // A failed update cancels the send, as a failed read above does, so the
+                    // invite does not go out while the remote meeting stays as it was.
+                    if (UpdateAppointment(ralsatixAppointment) != OperationResult.Success)
+                    {
+                        Cancel = true;
+                        return;
+                    }
 
                     apptItem.RTFBody = Encoding.Default.GetBytes(appointmentSendData);
 
