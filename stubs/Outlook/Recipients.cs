@@ -41,6 +41,9 @@ namespace Microsoft.Office.Interop.Outlook
         public OlAddressEntryUserType AddressEntryUserType { get; set; }
         public PropertyAccessor PropertyAccessor { get; } = new PropertyAccessor();
 
+        /// <summary>The members of a local distribution list; null for any other entry.</summary>
+        public AddressEntries Members { get; set; }
+
         public ExchangeUser GetExchangeUser() => this as ExchangeUser;
         public ExchangeDistributionList GetExchangeDistributionList() => this as ExchangeDistributionList;
     }

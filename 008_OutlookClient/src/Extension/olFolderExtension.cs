@@ -466,13 +466,14 @@ namespace OutlookClient.Extension
                             break;
                         case OlAddressEntryUserType.olExchangeDistributionListAddressEntry:
                         case OlAddressEntryUserType.olOutlookDistributionListAddressEntry:
-                            // Both Exchange and local list types go through
-                            // GetExchangeDistributionList. Members that are not Exchange users, or
-                            // that have no address, are skipped.
+                            // An Exchange list gives its members through GetExchangeDistributionList;
+                            // a local list, which is no Exchange list, through its own entry. Members
+                            // that are neither Exchange users nor SMTP or contact entries, or that
+                            // have no address, are skipped.
                             ExchangeDistributionList exDistList = addEntry.GetExchangeDistributionList();
-                            if (exDistList != null)
+                            if (exDistList != null || addBookType == OlAddressEntryUserType.olOutlookDistributionListAddressEntry)
                             {
-                                AddressEntries addList = exDistList.GetExchangeDistributionListMembers();
+                                AddressEntries addList = exDistList != null ? exDistList.GetExchangeDistributionListMembers() : addEntry.Members;
                                 if (addList != null)
                                 {
                                     foreach (AddressEntry mem in addList)
@@ -482,7 +483,8 @@ namespace OutlookClient.Extension
                                             // A member's address is added directly to the list;
                                             // the outer address stays empty, so nothing is added
                                             // twice for the list itself.
-                                            string memAdd = mem.GetExchangeUser() != null ? mem.GetExchangeUser().PrimarySmtpAddress : string.Empty;
+                                            string memAdd = mem.GetExchangeUser() != null ? mem.GetExchangeUser().PrimarySmtpAddress
+                                                : mem.AddressEntryUserType == OlAddressEntryUserType.olSmtpAddressEntry || mem.AddressEntryUserType == OlAddressEntryUserType.olOutlookContactAddressEntry ? mem.Address : string.Empty;
                                             if (!string.IsNullOrWhiteSpace(memAdd))
                                             {
                                                 attendes.Add(memAdd);
