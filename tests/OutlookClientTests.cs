@@ -169,6 +169,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AddMeetingWithExplorerActiveSchedulesIntoItem()
+        {
+            OutlookActiveItems.ActiveItem = new OutlookExplorerContainer(app.ActiveExplorer());
+            AppointmentItem item = app.CreateItem(OlItemType.olAppointmentItem);
+            item.Start = DateTime.Today.AddHours(10);
+            item.End = item.Start.AddHours(1);
+            bool cancelled, noAlias;
+
+            client.AddMeeting(item, null, out cancelled, out noAlias);
+
+            Assert.Contains(Join, item.Body);
+        }
+
+        [Fact]
         public void JoinLaunchesInstalledAppWithMeetingIdAndCode()
         {
             string log = TestHelpers.RegisterLauncher(folder);

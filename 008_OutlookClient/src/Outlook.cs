@@ -442,12 +442,11 @@ namespace OutlookClient
             {
                 OutlookInspectorContainer container = null;
                 OutlookAppointmentContainer appcontainer = null;
-                // container is used without a null check, so an active item that is not an
-                // inspector container will throw here.
+                // An active item that is not an inspector container leaves both null.
                 if (OutlookActiveItems.ActiveItem != null)
                 {
                     container = OutlookActiveItems.ActiveItem as OutlookInspectorContainer;
-                    appcontainer = container.Appointment;
+                    appcontainer = container?.Appointment;
                 }
                 Cancelled = false;
                 var newappointment = false;
