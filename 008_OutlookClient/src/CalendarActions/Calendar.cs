@@ -78,7 +78,7 @@ namespace OutlookClient.CalendarActions
                 }
                 else
                 {
-                    endTime = calView.SelectedEndTime;
+                    endTime = startTime.AddMinutes(60);
                 }
             }
             catch (System.Exception ex)
