@@ -380,10 +380,11 @@ namespace OutlookClient
 
                     FetchSingleInviteFeature();
 
-                    // When the moderator URL feature is off, the shared static text is cleared for
-                    // this and every later invite in the process, and it stays cleared.
+                    // When the moderator URL feature is off, this invite gets no moderator prompt;
+                    // the shared text stays for later invites.
+                    var moderatorinformation = Outlook.localModeratorInformation;
                     if (!this.AllowModeratorUrl())
-                        Outlook.localModeratorInformation = string.Empty;
+                        moderatorinformation = string.Empty;
 
                     var issingleinvite = GetSingleInvite;
 
@@ -391,7 +392,7 @@ namespace OutlookClient
                     // Single invite: participant content, then the moderator prompt with the
                     // room-settings URL, then the closing delimiter. Otherwise: participant header
                     // and content, then the organizer header and moderator content.
-                    moderatorcontent = issingleinvite ? moderatorcontent + string.Format(Outlook.localModeratorInformation, UserRoomSettingsUrl) + "\n" + GetHeader(true, issingleinvite) : moderatorcontent + GetHeader(true, issingleinvite) + ap.ModeratorContent;
+                    moderatorcontent = issingleinvite ? moderatorcontent + string.Format(moderatorinformation, UserRoomSettingsUrl) + "\n" + GetHeader(true, issingleinvite) : moderatorcontent + GetHeader(true, issingleinvite) + ap.ModeratorContent;
 
                     oAppointment.Body = moderatorcontent;
 
@@ -553,11 +554,12 @@ namespace OutlookClient
                     oAppointment.RTFBody = Encoding.Default.GetBytes(rich.Text);
                 }
 
+                var moderatorinformation = Outlook.localModeratorInformation;
                 if (!this.AllowModeratorUrl())
-                    Outlook.localModeratorInformation = string.Empty;
+                    moderatorinformation = string.Empty;
 
                 var moderatorcontent = GetHeader(false, ap.ShowSingleInviteToHost) + ap.ParticipantContent;
-                moderatorcontent = ap.ShowSingleInviteToHost ? moderatorcontent + string.Format(Outlook.localModeratorInformation, UserRoomSettingsUrl) + "\n" + GetHeader(true, ap.ShowSingleInviteToHost) : moderatorcontent + GetHeader(true, ap.ShowSingleInviteToHost) + ap.ModeratorContent;
+                moderatorcontent = ap.ShowSingleInviteToHost ? moderatorcontent + string.Format(moderatorinformation, UserRoomSettingsUrl) + "\n" + GetHeader(true, ap.ShowSingleInviteToHost) : moderatorcontent + GetHeader(true, ap.ShowSingleInviteToHost) + ap.ModeratorContent;
                 oAppointment.Body = "\n\n" + moderatorcontent;
 
                 string str = Encoding.Default.GetString(oAppointment.RTFBody);

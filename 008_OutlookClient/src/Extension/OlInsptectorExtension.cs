@@ -121,6 +121,13 @@ namespace OutlookClient.Extension
                                 }
                             }
                         }
+
+                        // Releases the range, item and document references taken here, as
+                        // UpdateStyle does for its document.
+                        Marshal.ReleaseComObject(range);
+                        if (mailItem != null)
+                            Marshal.ReleaseComObject(mailItem);
+                        Marshal.ReleaseComObject(wordEditor);
                     }
 
                     return true;

@@ -342,9 +342,8 @@ namespace OutlookClient.Extension
                 {
                     plainTextBodyTemp = plainTextBody.Remove(lastBJIndex, delimiter2.Length);
                 }
-                // This position comes from the working copy but is applied to the unmodified body
-                // below. The two only differ after the removed run, so positions before it still
-                // agree.
+                // This position comes from the working copy. The two only differ after the removed
+                // run, so positions before it still agree and later ones are moved on below.
                 int minIndex = plainTextBodyTemp.IndexOf(delimiter1);
 
                 // Counts runs of exactly 39 dots, the same length as delimiter1.
@@ -364,6 +363,10 @@ namespace OutlookClient.Extension
                 {
                     minIndex = plainTextBodyTemp.IndexOf("***MEETING ORGANIZER INFORMATION(THIS WILL NOT BE SENT TO PARTICIPANTS)***");
                 }
+                // A position past the removed run is moved on by the run's length, so that it
+                // points into the unmodified body.
+                if (lastBJIndex > 0 && minIndex > lastBJIndex)
+                    minIndex += delimiter2.Length;
                 // Everything from the organizer marker to the end is dropped.
                 if (minIndex >= 0)
                 {
@@ -409,6 +412,10 @@ namespace OutlookClient.Extension
                     plainTextBodyTemp = plainTextBody.Remove(lastBJIndex, delimiter2.Length);
                 }
                 int organizerIndex = plainTextBodyTemp.IndexOf("***MEETING ORGANIZER INFORMATION(THIS WILL NOT BE SENT TO PARTICIPANTS)***");
+                // As in TrimSingleInviteContent, a position past the removed run is moved on by
+                // the run's length to point into the unmodified body.
+                if (lastBJIndex > 0 && organizerIndex > lastBJIndex)
+                    organizerIndex += delimiter2.Length;
                 // This index is taken before the organizer section is cut. It is still valid after
                 // that cut only when the participant marker comes first. If it lies past the new
                 // end, Remove throws and the catch path runs.

@@ -130,6 +130,12 @@ namespace OutlookClient.Wrappers
                 Logger.Error("Unable to create outlook appointment", e);
                 return null;
             }
+            finally
+            {
+                // The folder's item collection is released once the appointment is added.
+                if (items != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(items);
+            }
         }
     }
 }

@@ -131,6 +131,7 @@ namespace OutlookClient.Wrappers
                 aptOutlook = Appointment.Item;
                 if (aptOutlook == null)
                 {
+                    this.DisconnectEvents();
                     return;
                 }
                 var ap = Appointment.SeldaNixAppointment;
@@ -224,10 +225,13 @@ namespace OutlookClient.Wrappers
                     }
                 }
                 //anyways disconnect what is connected and reset the bit or value 
-                ap.IsMeetingChanged = false;
-                ap.NewId = string.Empty;
-                ap.IsModelAppointmentSaved = false;
-                ap.IsPassCodeModified = null;
+                if (ap != null)
+                {
+                    ap.IsMeetingChanged = false;
+                    ap.NewId = string.Empty;
+                    ap.IsModelAppointmentSaved = false;
+                    ap.IsPassCodeModified = null;
+                }
 
                 this.Appointment.DisconnectEvents();
                 this.DisconnectEvents();
