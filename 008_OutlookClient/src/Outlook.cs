@@ -348,9 +348,9 @@ namespace OutlookClient
                             }
                             else if (typeOfMeeting == "NonCal")
                             {
-                                // Both branches use the "ScheduleButtonCal" key, so the Cal and
-                                // NonCal timers share one entry.
-                                AddToMixPanelMixPanelTimerDictionary("ScheduleButtonCal" + ap.Id);
+                                // The NonCal timer uses the "ScheduleButton" key, as ScheduleMeeting
+                                // does.
+                                AddToMixPanelMixPanelTimerDictionary("ScheduleButton" + ap.Id);
                             }
                         }
                         catch (Exception e)
@@ -699,11 +699,13 @@ namespace OutlookClient
                         }
                         sched_flag = sched_flag + 1;
                         typeOfMeeting = "NonCal";
-                        // mixp_ob is dereferenced without a null check; a null object raises an
-                        // exception that the catch around this block only logs.
-                        mixp_ob.EventName = "ScheduleButton" + ap.Id;
-                        mixp_ob.EventId = "Schedule_Button_" + ap.Id;
-                        mixp_ob.TrackingEvt.EventName = mixp_ob.EventName;
+                        // A null mixp_ob is skipped, so the schedule timer is still added.
+                        if (mixp_ob != null)
+                        {
+                            mixp_ob.EventName = "ScheduleButton" + ap.Id;
+                            mixp_ob.EventId = "Schedule_Button_" + ap.Id;
+                            mixp_ob.TrackingEvt.EventName = mixp_ob.EventName;
+                        }
                         AddToMixPanelMixPanelTimerDictionary("ScheduleButton" + ap.Id);
                     }
                     catch (Exception i)
@@ -1127,7 +1129,8 @@ namespace OutlookClient
                     }
                     else if (opRes == OperationResult.NOAUTH)
                     {
-                        MessageBox.Show(new Form(), Resource.NotAuthorizedUser, "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        using (var owner = new Form())
+                            MessageBox.Show(owner, Resource.NotAuthorizedUser, "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         return null;
                     }
                 }
@@ -1278,7 +1281,7 @@ namespace OutlookClient
             bool show = true;
             Dictionary<eKey, string> data = DataMedium.GetData(type, null);
             string result = string.Empty;
-            data.TryGetValue(eKey.MessageResult, out result);
+            data?.TryGetValue(eKey.MessageResult, out result);
             if (!string.IsNullOrEmpty(result))
                 show = Convert.ToBoolean(result);
             DataMedium.SetData(data, type);
@@ -1321,7 +1324,8 @@ namespace OutlookClient
                 return;
             if (opRes == OperationResult.NOAUTH)
             {
-                MessageBox.Show(new Form(), Resource.NotAuthorizedUser, "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                using (var owner = new Form())
+                    MessageBox.Show(owner, Resource.NotAuthorizedUser, "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
             }
 
@@ -1351,7 +1355,10 @@ namespace OutlookClient
             Dictionary<eKey, string> newData = DataMedium.GetData(SeldaNixDataType.ScheduleMeetingSettings, null);
             DataMedium.Progress(true);
             if (newData == null)
+            {
+                DataMedium.Progress(false);
                 return;
+            }
 
             // The personal flag from before the edit is restored so SetAppointmentOptions can
             // compare it to the new one and set JoinLinkChanged.
@@ -1402,6 +1409,7 @@ namespace OutlookClient
             Dictionary<eKey, string> settings = MeetingMedium.SettingHandler.Get(null);
             if (settings == null)
             {
+                DataMedium.Progress(false);
                 if (InternetConnectivity.CheckConnection())
                     MessageBox.Show("Cannot fetch data from server.", "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
@@ -1702,6 +1710,7 @@ namespace OutlookClient
             Process process = new Process() { StartInfo = startInfo };
             process.Start();
             string output = process.StandardOutput.ReadToEnd();
+            process.Dispose();
 
             string addinDescription = "SeldaNix Outlook Addin allows you to schedule meeting through Outlook";
             string bootTime = "Boot Time (Milliseconds):";
@@ -1771,7 +1780,8 @@ namespace OutlookClient
                     {
                         LogUploader.UploadLogs(files.First().FullName, description, email, true);
                         if (sender != null)
-                            MessageBox.Show(new Form(), "Logs uploaded successfully.", "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                            using (var owner = new Form())
+                                MessageBox.Show(owner, "Logs uploaded successfully.", "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     }
                     // The second file is uploaded only when the newest one is under 1,000,000
                     // bytes.
@@ -1874,7 +1884,8 @@ namespace OutlookClient
             {
                 message = Resource.NoSeldaNixDelegation.Replace("\\n", Environment.NewLine);
                 message = string.Format(message, user);
-                result = MessageBox.Show(new Form(), message, "SeldaNix", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk);
+                using (var owner = new Form())
+                    result = MessageBox.Show(owner, message, "SeldaNix", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk);
             }
             return result;
         }
@@ -1884,7 +1895,8 @@ namespace OutlookClient
         {
             try
             {
-                MessageBox.Show(new System.Windows.Forms.Form(), errorMessage, Resource.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                using (var owner = new System.Windows.Forms.Form())
+                    MessageBox.Show(owner, errorMessage, Resource.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 if (currentAppointment != null)
                 {
                     // On send failure the invite text, company marker, location URL and stored

@@ -152,7 +152,8 @@ namespace OutlookClient.Extension
                 appProps = appointment.UserProperties;
                 // A missing key makes the indexer fail; that is logged and the method returns
                 // quietly.
-                appProps[key].Delete();
+                prop = appProps[key];
+                prop.Delete();
             }
             catch (Exception ex)
             {
@@ -179,11 +180,10 @@ namespace OutlookClient.Extension
             UserProperty prop = null;
             try
             {
-                // Reads UserProperties once to test it for null and once more to keep it. Both
-                // references come from the same item.
-                if (ap != null && ap.UserProperties != null)
+                // Reads UserProperties once, to test it for null and keep it for the release
+                // below.
+                if (ap != null && (appProps = ap.UserProperties) != null)
                 {
-                    appProps = ap.UserProperties;
                     prop = appProps.Find(key);
 
                     if (prop != null)

@@ -217,8 +217,9 @@ namespace OutlookClient.Wrappers
                                             break;
                                         case OperationResult.Unauthorized:
                                             cancel = true;
-                                            MessageBox.Show(new Form(), Resource.NotAuthorizedUser, "SeldaNix",
-                                               MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                            using (var owner = new Form())
+                                                MessageBox.Show(owner, Resource.NotAuthorizedUser, "SeldaNix",
+                                                   MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                             return;
                                         case OperationResult.Error:
                                         case OperationResult.Failure:
@@ -284,10 +285,11 @@ namespace OutlookClient.Wrappers
                 {
                     if (!InternetConnectivity.CheckConnection())
                     {
-                        MessageBox.Show(new Form(),
-                            InternetConnectivity.IsInternetAvailable() ?
-                                Resource.DomainNotReachable :
-                                Resource.NetworkError, "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        using (var owner = new Form())
+                            MessageBox.Show(owner,
+                                InternetConnectivity.IsInternetAvailable() ?
+                                    Resource.DomainNotReachable :
+                                    Resource.NetworkError, "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         Logger.Error(InternetConnectivity.IsInternetAvailable()
                             ? Resource.DomainNotReachable
                             : Resource.NetworkError);
@@ -394,8 +396,9 @@ namespace OutlookClient.Wrappers
                             outlookRReccurrence.RecurrenceType == OlRecurrenceType.olRecursYearNth)
                         {
                             Cancel = true;
-                            MessageBox.Show(new Form(), Resource.YearlyRecurrenceNotSupported, "SeldaNix",
-                               MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            using (var owner = new Form())
+                                MessageBox.Show(owner, Resource.YearlyRecurrenceNotSupported, "SeldaNix",
+                                   MessageBoxButtons.OK, MessageBoxIcon.Hand);
                             return;
                         }
 
@@ -420,8 +423,9 @@ namespace OutlookClient.Wrappers
                             break;
                         case OperationResult.Unauthorized:
                             Cancel = true;
-                            MessageBox.Show(new Form(), Resource.NotAuthorizedUser, "SeldaNix",
-                               MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            using (var owner = new Form())
+                                MessageBox.Show(owner, Resource.NotAuthorizedUser, "SeldaNix",
+                                   MessageBoxButtons.OK, MessageBoxIcon.Hand);
                             return;
                         case OperationResult.Error:
                         case OperationResult.Failure:
