@@ -152,7 +152,8 @@ namespace OutlookClient.Extension
                 appProps = appointment.UserProperties;
                 // A missing key makes the indexer fail; that is logged and the method returns
                 // quietly.
-                appProps[key].Delete();
+                prop = appProps[key];
+                prop.Delete();
             }
             catch (Exception ex)
             {
@@ -179,11 +180,10 @@ namespace OutlookClient.Extension
             UserProperty prop = null;
             try
             {
-                // Reads UserProperties once to test it for null and once more to keep it. Both
-                // references come from the same item.
-                if (ap != null && ap.UserProperties != null)
+                // Reads UserProperties once, to test it for null and keep it for the release
+                // below.
+                if (ap != null && (appProps = ap.UserProperties) != null)
                 {
-                    appProps = ap.UserProperties;
                     prop = appProps.Find(key);
 
                     if (prop != null)
@@ -342,9 +342,8 @@ namespace OutlookClient.Extension
                 {
                     plainTextBodyTemp = plainTextBody.Remove(lastBJIndex, delimiter2.Length);
                 }
-                // This position comes from the working copy but is applied to the unmodified body
-                // below. The two only differ after the removed run, so positions before it still
-                // agree.
+                // This position comes from the working copy. The two only differ after the removed
+                // run, so positions before it still agree and later ones are moved on below.
                 int minIndex = plainTextBodyTemp.IndexOf(delimiter1);
 
                 // Counts runs of exactly 39 dots, the same length as delimiter1.
@@ -364,6 +363,10 @@ namespace OutlookClient.Extension
                 {
                     minIndex = plainTextBodyTemp.IndexOf("***MEETING ORGANIZER INFORMATION(THIS WILL NOT BE SENT TO PARTICIPANTS)***");
                 }
+                // A position past the removed run is moved on by the run's length, so that it
+                // points into the unmodified body.
+                if (lastBJIndex > 0 && minIndex > lastBJIndex)
+                    minIndex += delimiter2.Length;
                 // Everything from the organizer marker to the end is dropped.
                 if (minIndex >= 0)
                 {
@@ -409,6 +412,10 @@ namespace OutlookClient.Extension
                     plainTextBodyTemp = plainTextBody.Remove(lastBJIndex, delimiter2.Length);
                 }
                 int organizerIndex = plainTextBodyTemp.IndexOf("***MEETING ORGANIZER INFORMATION(THIS WILL NOT BE SENT TO PARTICIPANTS)***");
+                // As in TrimSingleInviteContent, a position past the removed run is moved on by
+                // the run's length to point into the unmodified body.
+                if (lastBJIndex > 0 && organizerIndex > lastBJIndex)
+                    organizerIndex += delimiter2.Length;
                 // This index is taken before the organizer section is cut. It is still valid after
                 // that cut only when the participant marker comes first. If it lies past the new
                 // end, Remove throws and the catch path runs.
@@ -466,13 +473,14 @@ namespace OutlookClient.Extension
                             break;
                         case OlAddressEntryUserType.olExchangeDistributionListAddressEntry:
                         case OlAddressEntryUserType.olOutlookDistributionListAddressEntry:
-                            // Both Exchange and local list types go through
-                            // GetExchangeDistributionList. Members that are not Exchange users, or
-                            // that have no address, are skipped.
+                            // An Exchange list gives its members through GetExchangeDistributionList;
+                            // a local list, which is no Exchange list, through its own entry. Members
+                            // that are neither Exchange users nor SMTP or contact entries, or that
+                            // have no address, are skipped.
                             ExchangeDistributionList exDistList = addEntry.GetExchangeDistributionList();
-                            if (exDistList != null)
+                            if (exDistList != null || addBookType == OlAddressEntryUserType.olOutlookDistributionListAddressEntry)
                             {
-                                AddressEntries addList = exDistList.GetExchangeDistributionListMembers();
+                                AddressEntries addList = exDistList != null ? exDistList.GetExchangeDistributionListMembers() : addEntry.Members;
                                 if (addList != null)
                                 {
                                     foreach (AddressEntry mem in addList)
@@ -482,7 +490,8 @@ namespace OutlookClient.Extension
                                             // A member's address is added directly to the list;
                                             // the outer address stays empty, so nothing is added
                                             // twice for the list itself.
-                                            string memAdd = mem.GetExchangeUser() != null ? mem.GetExchangeUser().PrimarySmtpAddress : string.Empty;
+                                            string memAdd = mem.GetExchangeUser() != null ? mem.GetExchangeUser().PrimarySmtpAddress
+                                                : mem.AddressEntryUserType == OlAddressEntryUserType.olSmtpAddressEntry || mem.AddressEntryUserType == OlAddressEntryUserType.olOutlookContactAddressEntry ? mem.Address : string.Empty;
                                             if (!string.IsNullOrWhiteSpace(memAdd))
                                             {
                                                 attendes.Add(memAdd);

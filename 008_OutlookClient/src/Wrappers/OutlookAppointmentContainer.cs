@@ -217,8 +217,9 @@ namespace OutlookClient.Wrappers
                                             break;
                                         case OperationResult.Unauthorized:
                                             cancel = true;
-                                            MessageBox.Show(new Form(), Resource.NotAuthorizedUser, "SeldaNix",
-                                               MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                            using (var owner = new Form())
+                                                MessageBox.Show(owner, Resource.NotAuthorizedUser, "SeldaNix",
+                                                   MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                             return;
                                         case OperationResult.Error:
                                         case OperationResult.Failure:
@@ -284,10 +285,11 @@ namespace OutlookClient.Wrappers
                 {
                     if (!InternetConnectivity.CheckConnection())
                     {
-                        MessageBox.Show(new Form(),
-                            InternetConnectivity.IsInternetAvailable() ?
-                                Resource.DomainNotReachable :
-                                Resource.NetworkError, "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        using (var owner = new Form())
+                            MessageBox.Show(owner,
+                                InternetConnectivity.IsInternetAvailable() ?
+                                    Resource.DomainNotReachable :
+                                    Resource.NetworkError, "SeldaNix", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         Logger.Error(InternetConnectivity.IsInternetAvailable()
                             ? Resource.DomainNotReachable
                             : Resource.NetworkError);
@@ -297,12 +299,12 @@ namespace OutlookClient.Wrappers
                 }
                 
                 ralsatixAppointment = this.SeldaNixAppointment;
-                // With no model appointment the send is blocked, even for items that have no
-                // meeting ID.
+                // With no model appointment the send is blocked only for items that have a
+                // meeting ID; a plain appointment goes ahead.
                 if(ralsatixAppointment == null)
                 {
                     Logger.Info("Model Appointment not found while sending");
-                    Cancel = true;
+                    Cancel = !IsNullOrEmpty(meetingId);
                     return;
                 }
 
@@ -394,8 +396,9 @@ namespace OutlookClient.Wrappers
                             outlookRReccurrence.RecurrenceType == OlRecurrenceType.olRecursYearNth)
                         {
                             Cancel = true;
-                            MessageBox.Show(new Form(), Resource.YearlyRecurrenceNotSupported, "SeldaNix",
-                               MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            using (var owner = new Form())
+                                MessageBox.Show(owner, Resource.YearlyRecurrenceNotSupported, "SeldaNix",
+                                   MessageBoxButtons.OK, MessageBoxIcon.Hand);
                             return;
                         }
 
@@ -420,8 +423,9 @@ namespace OutlookClient.Wrappers
                             break;
                         case OperationResult.Unauthorized:
                             Cancel = true;
-                            MessageBox.Show(new Form(), Resource.NotAuthorizedUser, "SeldaNix",
-                               MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            using (var owner = new Form())
+                                MessageBox.Show(owner, Resource.NotAuthorizedUser, "SeldaNix",
+                                   MessageBoxButtons.OK, MessageBoxIcon.Hand);
                             return;
                         case OperationResult.Error:
                         case OperationResult.Failure:
@@ -486,9 +490,13 @@ namespace OutlookClient.Wrappers
                     ralsatixAppointment.EndTime = apptItem.EndInEndTimeZone.DateTimeToLong();
                     var timezone = TimeZoneInfo.FindSystemTimeZoneById(apptItem.StartTimeZone.ID);
                     ralsatixAppointment.Timezone = timezone.Id;
-                    // The update result is ignored, so the send goes on and the body and location
-                    // below still change even if the update failed.
-                    UpdateAppointment(ralsatixAppointment);
+                    // A failed update cancels the send, as a failed read above does, so the
+                    // invite does not go out while the remote meeting stays as it was.
+                    if (UpdateAppointment(ralsatixAppointment) != OperationResult.Success)
+                    {
+                        Cancel = true;
+                        return;
+                    }
 
                     apptItem.RTFBody = Encoding.Default.GetBytes(appointmentSendData);
 
