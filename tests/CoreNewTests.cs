@@ -79,6 +79,9 @@ namespace Tests
         (int, string) Answer(HttpListenerRequest request)
         {
             string path = request.Url.AbsolutePath;
+            (int, string) answer;
+            if (answers.TryGetValue(request.HttpMethod + " " + request.Url.PathAndQuery, out answer))
+                return answer;
             if (path == "/oauth2/tokenInfo")
                 return (200, "{\"user\":\"7\"}");
             if (path == "/oauth2/token")
@@ -86,8 +89,7 @@ namespace Tests
             var feature = Regex.Match(path, "^/sp/user/7/feature/(\\w+)/tok$");
             if (feature.Success)
                 return (200, Feature(feature.Groups[1].Value, features.Contains(feature.Groups[1].Value)));
-            (int, string) answer;
-            return answers.TryGetValue(request.HttpMethod + " " + request.Url.PathAndQuery, out answer) ? answer : (404, "{}");
+            return (404, "{}");
         }
 
         string Request(string start)
@@ -328,6 +330,105 @@ namespace Tests
             Assert.Null(users["42"].O365UpgradePitch);
         }
 
+        [Fact]
+        public void DelegateChecksTheStoredTokenOnceAfterAnEarlierLoginPrompt()
+        {
+            var delegation = new SeldaNixDelegate(handler, schedule, data, auth);
+            answers["POST /user/7/meeting"] = (200, Meeting(1001, false));
+            answers["GET /sp/user/7/meeting/1001/mail"] = (200, Mail);
+            string stored = Configuration.Instance.Token;
+            Configuration.Instance.Token = null;
+            Assert.Null(delegation.DelegateMeeting(new string[0]).Id);
+            Configuration.Instance.Token = stored;
+            int checks = requests.Count(r => r.StartsWith("GET /oauth2/tokenInfo"));
+
+            Assert.Equal("1001", delegation.DelegateMeeting(new string[0]).Id);
+
+            Assert.Equal(checks + 1, requests.Count(r => r.StartsWith("GET /oauth2/tokenInfo")));
+        }
+
+        [Fact]
+        public void DelegatorWithoutTokenGetsNoEarlierReadToken()
+        {
+            answers["POST /oauth2/token"] = (401, "{}");
+            SignIn();
+            var delegation = new SeldaNixDelegate(handler, schedule, data, auth);
+            delegation.UpdateOwner(new[] { "other@example.com" });
+            Assert.Equal("tok", SeldaNixDelegate.CurrentDelegatorToken.AccessToken);
+
+            delegation.UpdateOwner(new[] { "boss@example.com" });
+
+            Assert.Null(SeldaNixDelegate.CurrentDelegatorToken);
+        }
+
+        [Fact]
+        public void SignInKeepsOwnerWhenAFeatureFetchFails()
+        {
+            answers["GET /sp/user/7/feature/outlook_to_o365_pitch/tok"] = (404, "{}");
+
+            var users = SignIn("outlook_one_section").GetUserValues();
+
+            Assert.True(users["7"].IsSingleInviteEnabled.Available);
+            Assert.False(Configuration.Instance.O365UpgradePitch);
+        }
+
+        [Fact]
+        public void SettingsWithoutDefaultPersonalFlagTakeTheLocalChoice()
+        {
+            answers["GET /sp/user/7/feature/schedule_personal_meeting_as_default/tok"] = (404, "{}");
+            SignIn("schedule_personal_meeting_rollout");
+            answers["GET /sp/7/user-room-setting/tok"] = (200, "{\"advancedMeetingOptions\":{}}");
+            answers["GET /sp/7/user-room-setting"] = (200, "{}");
+            answers["PUT /sp/user/7/personalmeetingsetting"] = (200, "{\"choice\":true}");
+            var settings = new SeldaNixMeetingSettingHandler(data, handler.ServerHandler, handler, auth);
+            Configuration.Instance.IsPersonalMeeting = true;
+
+            Assert.Equal("True", settings.Get(null)[eKey.personalCheckBox]);
+            Assert.True(settings.updatePersonalMeeting("7", true).choice);
+        }
+
+        [Fact]
+        public void SettingsSwitchProgressOffWhenTheMeetingIsMissing()
+        {
+            SignIn();
+            var settings = new SeldaNixMeetingSettingHandler(data, handler.ServerHandler, handler, auth);
+
+            Assert.Null(settings.Get(new Appointment { Id = "9" }));
+
+            Assert.False(data.Busy);
+        }
+
+        [Fact]
+        public void PolicyUpdatesAfterDelegatedSettingsGoToTheUser()
+        {
+            SignIn("schedule_personal_meeting_rollout");
+            new SeldaNixDelegate(handler, schedule, data, auth).UpdateOwner(new[] { "boss@example.com" });
+            var settings = new SeldaNixMeetingSettingHandler(data, handler.ServerHandler, handler, auth);
+            answers["PUT /sp/user/7/personalmeetingsetting"] = (200, "{\"choice\":true}");
+            answers["PUT /sp/user/7/sales-mode"] = (200, "{\"defaultEndpoint\":\"BROWSER\"}");
+            settings.Get(new Appointment { Id = "2002", IsDelegatedAppointment = true });
+
+            Assert.True(settings.updatePersonalMeeting("7", true).choice);
+            Assert.True(settings.updateSalesMode("7", true));
+        }
+
+        [Fact]
+        public void LogUploadOnAnotherThreadRunsAfterAnEarlierOne()
+        {
+            string log = Path.Combine(folder, "Log.csv");
+            File.WriteAllText(log, "2024-01-01,INFO,Tests,plain\n");
+            var uploader = new SeldaNixLogUploader("ann@example.com");
+
+            uploader.UploadLogs(Path.Combine(folder, "gone", "Log.csv"), "It froze", null, true);
+            var thread = new Thread(() => uploader.UploadLogs(log, "It froze", null, true));
+            thread.Start();
+            thread.Join();
+
+            for (int i = 0; i < 50 && Directory.GetFiles(folder, "Debug_*").Length == 0; i++)
+                Thread.Sleep(100);
+            Assert.NotEmpty(Directory.GetFiles(folder, "Debug_*"));
+        }
+
         /// <summary>
         /// The browser's stand-in: Mono here hands no URL to a browser, so the URL is kept.
         /// </summary>
@@ -343,14 +444,14 @@ namespace Tests
         /// </summary>
         class Dialogs : IDataService
         {
-            public bool Web;
+            public bool Web, Busy;
             public event EventHandler SendLogs_Event;
 
             public Dictionary<eKey, string> GetData(SeldaNixDataType type, string userName = null) =>
                 type == SeldaNixDataType.Launch ? new Dictionary<eKey, string> { { eKey.CanAttendViaWeb, Web.ToString() } } : null;
 
             public bool SetData(Dictionary<eKey, string> data, SeldaNixDataType type) => true;
-            public void Progress(bool show) { }
+            public void Progress(bool show) { Busy = show; }
             public void AuthenticationFail(string text, bool isOtherCase = false) { }
             public void UpgradeProgress(SeldaNixDataType type) { }
         }

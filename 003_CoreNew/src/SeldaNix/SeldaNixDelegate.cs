@@ -76,12 +76,9 @@ namespace CoreNew.SeldaNix
                         Models.SeldaNixUserInitializers userInitializerValues = null;
                         // When the delegator has no entry, the initializer stays null and reading
                         // Token throws. The catch then returns the signed-in token. A null
-                        // delegator token keeps the previously cached value.
+                        // delegator token is returned as null, never another user's token.
                         SeldaNixMeetingInitializer.UsersValues.TryGetValue(CurrentDelegator, out userInitializerValues);
-                        if (userInitializerValues.Token != null)
-                        {
-                            m_currentdelegatortoken = userInitializerValues.Token;
-                        }
+                        m_currentdelegatortoken = userInitializerValues.Token;
                     }
                     else
                     {
@@ -148,7 +145,8 @@ namespace CoreNew.SeldaNix
                 token = Utility.Deserialize<OAuthResponse>(Configuration.Instance.Token);
 
                 // A missing or unreadable stored token, or an empty access token, forces the login
-                // prompt below.
+                // prompt below; a later call with a stored token skips it.
+                _notloggedin = false;
                 if((token == null) || string.IsNullOrEmpty(token.AccessToken))
                 {
                     _notloggedin = true;
@@ -194,11 +192,13 @@ namespace CoreNew.SeldaNix
             catch (WebException e)
             {
                 var res = e.Response as HttpWebResponse;
-                // Only a 500 reaches the caller. Other web failures give an empty Appointment.
+                // Only a 500 reaches the caller. Other web failures are logged and give an empty
+                // Appointment.
                 if (res != null && res.StatusCode == HttpStatusCode.InternalServerError)
                 {
                     throw e;
                 }
+                Logger.Error("Failed to delegate meeting", e);
                 return new Appointment();
 
             }

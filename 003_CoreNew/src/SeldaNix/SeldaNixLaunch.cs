@@ -278,6 +278,7 @@ namespace CoreNew.SeldaNix
                 ap.RunWorkerAsync();
                 //wait for Launch     
                 _event.WaitOne();
+                _event.Dispose();
 
                 Data.Progress(false);
                 return LaunchResult;
@@ -383,8 +384,8 @@ namespace CoreNew.SeldaNix
         /// <returns></returns>
         private bool LaunchByBrowser(string url)
         {
-            // With no browser launcher set, this reports success without opening anything.
-            return BLaunch == null || BLaunch.BrowserLaunch(url);
+            // With no browser launcher set, nothing is opened and this reports failure.
+            return BLaunch != null && BLaunch.BrowserLaunch(url);
         }
 
         #endregion

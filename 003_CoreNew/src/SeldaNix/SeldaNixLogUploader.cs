@@ -72,21 +72,23 @@ namespace CoreNew.SeldaNix
             b.Query = b.Query = string.Join("&", nvc.AllKeys.Select(key => string.Format("{0}={1}", key, nvc[key])));
 
             //uploading the content
-            WebClient client = new WebClient();
-            client.Encoding = Encoding.UTF8;
-            // The proxy uses the logged-on user's network credentials.
-            client.Proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
-            //for tls1.2
-            ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
-            if (Isfile)
+            using (WebClient client = new WebClient())
             {
-                // The file is sent with PUT. In the else branch, the comment text itself is sent
-                // as the body, and "path" holds that text.
-                client.UploadFile(b.Uri, "PUT", path);
-            }
-            else
-            {
-                client.UploadString(b.Uri, path);
+                client.Encoding = Encoding.UTF8;
+                // The proxy uses the logged-on user's network credentials.
+                client.Proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
+                //for tls1.2
+                ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
+                if (Isfile)
+                {
+                    // The file is sent with PUT. In the else branch, the comment text itself is
+                    // sent as the body, and "path" holds that text.
+                    client.UploadFile(b.Uri, "PUT", path);
+                }
+                else
+                {
+                    client.UploadString(b.Uri, path);
+                }
             }
         }
 
@@ -101,9 +103,8 @@ namespace CoreNew.SeldaNix
         {
             try
             {
-                // TryEnter does not wait. If another upload holds the lock, this call does
-                // nothing. The lock is never released in this method, so only the first caller on
-                // that thread gets through, and callers on other threads never do.
+                // TryEnter does not wait. If another call is starting an upload, this call does
+                // nothing. The lock is released when this method ends.
                 if (Monitor.TryEnter(SeldaNixLogUploader._object))
                 {
                     //Get the Folder path
@@ -149,13 +150,21 @@ namespace CoreNew.SeldaNix
                     //Upload it in a new task and do cleanup(delete the source) upon completion.
                     //run the logupload in new thread
                     task.Start();
+                    // Exceptions inside the started task are not caught by the block below, so
+                    // they are logged here.
+                    task.ContinueWith(t => Logger.Error("Unable to upload logs", t.Exception), TaskContinuationOptions.OnlyOnFaulted);
                 }
             }
             catch(Exception ex)
             {
-                // Only setup errors are logged here. Exceptions inside the started task are not
-                // caught by this block.
                 Logger.Error("Unable to upload logs",ex);
+            }
+            finally
+            {
+                if (Monitor.IsEntered(SeldaNixLogUploader._object))
+                {
+                    Monitor.Exit(SeldaNixLogUploader._object);
+                }
             }
         }
     }

@@ -72,23 +72,22 @@ namespace CoreNew.SeldaNix
                     FetchAllFeatureOwner(userInitializer, userid, token.AccessToken);
                     FetchEnterpriseInformation(userInitializer, userid, token.AccessToken);
                     // These settings are read after both fetches. If a feature call failed, its
-                    // FeatureInfo may be unset, and reading .Available then throws inside the
-                    // task. In that case the owner is never added to UsersValues.
-                    Configuration.Instance.O365UpgradePitch = userInitializer.O365UpgradePitch.Available;
-                    Configuration.Instance.O365Continue = userInitializer.O365Continue.Available;
-                    Configuration.Instance.O365Uninstall = userInitializer.O365Uninstall.Available;
+                    // FeatureInfo is unset and the setting is off.
+                    Configuration.Instance.O365UpgradePitch = userInitializer.O365UpgradePitch?.Available == true;
+                    Configuration.Instance.O365Continue = userInitializer.O365Continue?.Available == true;
+                    Configuration.Instance.O365Uninstall = userInitializer.O365Uninstall?.Available == true;
                     stopwatch.Stop();
                     // The owner is added only after all of its features are filled, so any reader
                     // who finds the entry sees complete features.
                     UsersValues.TryAdd(userid, userInitializer);
-                    Time_dictionary.TryAdd("fetchUserFeatureTask", stopwatch.ElapsedTicks);
+                    Time_dictionary.TryAdd("fetchUserFeatureTask", stopwatch.Elapsed.Ticks);
                 });
                 fetchDelFeatureTask = Task.Factory.StartNew(() =>
                 {
                     Stopwatch stopwatch = Stopwatch.StartNew();
                     GetAndUpdateDelegatorInformation(userid, token, false);
                     stopwatch.Stop();
-                    Time_dictionary.TryAdd("fetchDelFeatureTask", stopwatch.ElapsedTicks);
+                    Time_dictionary.TryAdd("fetchDelFeatureTask", stopwatch.Elapsed.Ticks);
                 });
                 fetchBillFeatureTask = Task.Factory.StartNew(() =>
                 {
@@ -97,7 +96,7 @@ namespace CoreNew.SeldaNix
                     // configuration.
                     userInitializer.MaxParticipantsHardLimit = Configuration.Instance.maxParticipantsHardLimit = billing_obj.FetchBillingInfo(token.Scope.User, token.AccessToken);
                     stopwatch.Stop();
-                    Time_dictionary.TryAdd("fetchBillFeatureTask", stopwatch.ElapsedTicks);
+                    Time_dictionary.TryAdd("fetchBillFeatureTask", stopwatch.Elapsed.Ticks);
                 });
                 var taskArray = new Task[3] { fetchUserFeatureTask, fetchDelFeatureTask, fetchBillFeatureTask };
                 // When isSync is null the call returns without waiting, and the caller may read
@@ -474,10 +473,8 @@ namespace CoreNew.SeldaNix
                     var mixpanelData = new MixPanelEventInfo("", "", "", "", "", "", "", "", "", "", "", "");
                     mixpanelData.EventName = "FeatureFetchTime";
                     mixpanelData.EventId = "Feature_Fetch_Time";
-                    // Takes the slowest task's Stopwatch ticks as DateTime ticks. Those are 100ns
-                    // units, but Stopwatch ticks match them only when Stopwatch.Frequency is
-                    // 10,000,000. TimeOfDay wraps past 24 hours, so 36,000,000,000 ticks gives
-                    // "01:00:00" only at that frequency.
+                    // Takes the slowest task's elapsed time, in 100ns ticks, as DateTime ticks.
+                    // TimeOfDay wraps past 24 hours, so 36,000,000,000 ticks gives "01:00:00".
                     var time = new DateTime(values.Max());
                     mixpanelData.TimeTaken = time.TimeOfDay.ToString();
                     mixpanelData.TrackingEvt.EventName = "FeatureFetchTime";

@@ -35,8 +35,9 @@ namespace CoreNew.SeldaNix
         private IServerHandler _server { get; set; }
         private IMeetingHandler _meetinghhandler;
         /// <summary>
-        /// The token is shared across calls on this instance, and the policy update methods reuse
-        /// whatever token the last Get or Set left here.
+        /// The token is shared across calls on this instance; Get leaves a delegator's token here
+        /// for a delegated appointment. The policy update methods read the signed-in user's
+        /// stored token instead.
         /// </summary>
         OAuthResponse token = null;
         private IAuthenticationService<OAuthResponse> serverAuthObj;
@@ -74,16 +75,17 @@ namespace CoreNew.SeldaNix
                         FeaturePolicyRequestBody body = new FeaturePolicyRequestBody();
                         body.choice = isPersonal;
                         body.name = "schedule_personal_meeting_as_default";
-                        // The token field is set only by Get or Set, so one of them must run
-                        // first. If neither has run, token is null, this line throws, and the
-                        // catch below returns null.
+                        // The signed-in user's stored token, never a delegator's that Get left in
+                        // the field. Without one, this line throws, and the catch below returns null.
+                        OAuthResponse token = Utility.Deserialize<OAuthResponse>(Configuration.Instance.Token);
                         string response = _server.PUT<FeaturePolicyRequestBody>(string.Format(Resources.DefaultPersonalMeetingPolicyUrl, token.Scope.User, "schedule_personal_meeting_as_default", token.AccessToken), body);
                         FeaturePolicyResponseInfo responseData = Utility.Deserialize<FeaturePolicyResponseInfo>(response);
                         if (responseData != null)
                         {
                             // The cached DefaultPersonal flag changes only after the server
                             // returns a reply that deserializes, so the cache follows the server.
-                            UserSetting[Configuration.Instance.UserId].DefaultPersonal.Available = isPersonal;
+                            if (UserSetting[Configuration.Instance.UserId].DefaultPersonal != null)
+                                UserSetting[Configuration.Instance.UserId].DefaultPersonal.Available = isPersonal;
                             return responseData;
                         }
                     }
@@ -92,6 +94,7 @@ namespace CoreNew.SeldaNix
             }
             catch (Exception e)
             {
+                Logger.Error("Unable to update the personal meeting default", e);
                 return null;
             }
         }
@@ -193,7 +196,7 @@ namespace CoreNew.SeldaNix
                                     response[eKey.personalCheckBox] = true.ToString();
                                 }
                             }
-                            else if (forcePersonal != null && enablePersonal != null && forcePersonal.Available == false && defaultPersonal.Available == false)
+                            else if (forcePersonal != null && enablePersonal != null && forcePersonal.Available == false && (defaultPersonal == null || defaultPersonal.Available == false))
                             {
                                 if (!response.ContainsKey(eKey.personalCheckBox))
                                 {
@@ -336,6 +339,7 @@ namespace CoreNew.SeldaNix
             catch (Exception e)
             {
                 Logger.Error(Resources.LogExcGetMeetingSetting + "\n Exception => " + e + ". \n Stack trace => \n" + e.StackTrace);
+                _data.Progress(false);
                 return null;
             }
         }
@@ -446,8 +450,9 @@ namespace CoreNew.SeldaNix
                     // The server takes the literal values "BROWSER" or "DESKTOP" for the default
                     // join endpoint.
                     body.defaultEndpoint = isBrowser ? "BROWSER" : "DESKTOP";
-                // Relies on the token field already set by an earlier Get or Set call. With no
-                // token the dereference throws and the method returns false.
+                // The signed-in user's stored token, never a delegator's that Get left in the
+                // field. With no token the dereference throws and the method returns false.
+                OAuthResponse token = Utility.Deserialize<OAuthResponse>(Configuration.Instance.Token);
                 string response = _server.PUT<SalesModeFeaturePolicyRequestBody>(string.Format(Resources.DefaultSalesModeUpdatePolicyUrl, token.Scope.User, token.AccessToken), body);
                     SalesModeFeatureResponseInfo responseData = Utility.Deserialize<SalesModeFeatureResponseInfo>(response);
                     // Success requires the reply to echo back a defaultEndpoint. An empty or
@@ -462,6 +467,7 @@ namespace CoreNew.SeldaNix
             }
             catch (Exception e)
             {
+                Logger.Error("Unable to update the default join endpoint", e);
                 return false;
             }
         }
