@@ -73,7 +73,7 @@ namespace Tests
         public void IxraFen_WithoutPerMachineRegistration_EndsQuietly()
         {
             Registry.LocalMachine.DeleteSubKeyTree(AddinKey, false);
-            Assert.Equal(0, Run("004_IxraFen", "IxraFen.exe"));
+            Assert.Equal(0, Run("IxraFen", "IxraFen.exe"));
         }
 
         static void SetUpRegistry(string curVer, bool currentUser)
