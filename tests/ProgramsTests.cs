@@ -60,7 +60,7 @@ namespace Tests
                 string other = Path.Combine(config, "skinny2.pfx");
                 File.WriteAllText(other, "x");
 
-                Assert.Equal(0, Run("006_PelriRel", "PelriRel.exe", "", i => i.EnvironmentVariables["XDG_CONFIG_HOME"] = home));
+                Assert.Equal(0, Run("PelriRel", "PelriRel.exe", "", i => i.EnvironmentVariables["XDG_CONFIG_HOME"] = home));
 
                 foreach (string name in deleted) Assert.False(File.Exists(Path.Combine(config, name)), name);
                 Assert.False(File.Exists(state));
