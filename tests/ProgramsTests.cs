@@ -115,19 +115,19 @@ namespace Tests
 
                 // Before 15: HKCU's registration is set, HKLM's kept, the launcher removed.
                 SetUpRegistry("Outlook.Application.14", true);
-                Assert.Equal(0, Run("012_OutlookAddinLoadOnDemand", "OutlookAddinLoadOnDemand.exe", install + "/"));
+                Assert.Equal(0, Run("OutlookAddinLoadOnDemand", "OutlookAddinLoadOnDemand.exe", install + "/"));
                 Assert.Equal(3, LoadBehavior(Registry.CurrentUser));
                 Assert.Equal(2, LoadBehavior(Registry.LocalMachine));
                 Assert.False(LauncherRegistered());
 
                 // Before 15 without a per-user registration: HKLM's is set.
                 SetUpRegistry("Outlook.Application.12", false);
-                Run("012_OutlookAddinLoadOnDemand", "OutlookAddinLoadOnDemand.exe", install + "/");
+                Run("OutlookAddinLoadOnDemand", "OutlookAddinLoadOnDemand.exe", install + "/");
                 Assert.Equal(3, LoadBehavior(Registry.LocalMachine));
 
                 // 15 and later: neither changes.
                 SetUpRegistry("Outlook.Application.16", true);
-                Run("012_OutlookAddinLoadOnDemand", "OutlookAddinLoadOnDemand.exe", install + "/");
+                Run("OutlookAddinLoadOnDemand", "OutlookAddinLoadOnDemand.exe", install + "/");
                 Assert.Equal(2, LoadBehavior(Registry.CurrentUser));
                 Assert.Equal(2, LoadBehavior(Registry.LocalMachine));
                 Assert.True(LauncherRegistered());
