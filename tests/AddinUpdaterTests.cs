@@ -89,7 +89,7 @@ namespace Tests
         void UpdateTo(VersionUpdater updater, string version)
         {
             var info = updater.CheckforUpdates();
-            updater.ProceesUpdate(info._updateype, info);
+            updater.ProceesUpdate(info._updateType, info);
             for (int i = 0; i < 200 && (InstalledVersion() != version || Directory.Exists(Path.Combine(updates, DateTime.Now.ToString("yyyyMMdd")))); i++) Thread.Sleep(50);
             Assert.Equal(version, InstalledVersion());
         }
@@ -109,7 +109,7 @@ namespace Tests
 
             var info = new VersionUpdater(new SeldaNixVersionChecker(new SecurePerimeterRestApi())).CheckforUpdates();
 
-            Assert.Equal(expected, info._updateype);
+            Assert.Equal(expected, info._updateType);
         }
 
         [Fact]

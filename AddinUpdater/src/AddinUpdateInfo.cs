@@ -4,12 +4,12 @@ namespace AddinUpdater
 {
     public class AddinUpdateInfo: IAddinUpdateInfo
     {
-        public UpdateType _updateype { get; set; }
+        public UpdateType _updateType { get; set; }
         public VersionInfo _versionInfo { get; set; }
                
         public AddinUpdateInfo(UpdateType updateype, VersionInfo versionInfo)
         {
-            _updateype = updateype;
+            _updateType = updateype;
             _versionInfo = versionInfo;
         }
     }

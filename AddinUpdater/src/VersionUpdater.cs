@@ -19,7 +19,7 @@ namespace AddinUpdater
 {
     public interface IAddinUpdateInfo
     {
-        UpdateType _updateype { get; set; }
+        UpdateType _updateType { get; set; }
         VersionInfo _versionInfo { get; set; }
     }    
     
@@ -476,7 +476,7 @@ namespace AddinUpdater
                             RollBack(versionUpdateInfo._versionInfo.LatestVersion.ToString());
                         });
                     }
-                    else if (versionUpdateInfo._updateype == UpdateType.NonMandatoryIncremntal && Convert.ToBoolean((versionUpdateInfo._versionInfo.IsIncrementalUpgrade)))
+                    else if (versionUpdateInfo._updateType == UpdateType.NonMandatoryIncremntal && Convert.ToBoolean((versionUpdateInfo._versionInfo.IsIncrementalUpgrade)))
                     {
                         thread = new Thread(() =>
                         {
@@ -486,7 +486,7 @@ namespace AddinUpdater
                     //If ralsatixUpdater.exe is already running the thread will return from here.
                     else if (!IsUpdaterProcRunning())
                     {
-                        if (versionUpdateInfo._updateype == UpdateType.NonMandatory || versionUpdateInfo._updateype == UpdateType.Mandatory)
+                        if (versionUpdateInfo._updateType == UpdateType.NonMandatory || versionUpdateInfo._updateType == UpdateType.Mandatory)
                         {
                             thread = new Thread(() =>
                             {

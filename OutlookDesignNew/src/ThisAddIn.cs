@@ -190,7 +190,7 @@ namespace OutlookDesignNew
             if (!Convert.ToBoolean(Settings.AllowUpdate))
                 return;
             IAddinUpdateInfo info = versionUpdater.CheckforUpdates();
-            UpdateType type = info._updateype;
+            UpdateType type = info._updateType;
             if (type == UpdateType.None)
                 return;
             if (type == UpdateType.Mandatory || type == UpdateType.NonMandatory)
