@@ -85,11 +85,11 @@ namespace Tests
             return Utility.Serialize(new VersionInfo { MinVersion = min, LatestVersion = latest, InstallerDownloadurl = "AddinUpdaterTests.package.zip", IsIncrementalUpgrade = incremental.ToString(), IsRollback = rollback.ToString() });
         }
 
-        /// <summary>Checks, hands the answer to ProceesUpdate and waits for its thread to write the version and remove its download folder.</summary>
+        /// <summary>Checks, hands the answer to ProcessUpdate and waits for its thread to write the version and remove its download folder.</summary>
         void UpdateTo(VersionUpdater updater, string version)
         {
             var info = updater.CheckforUpdates();
-            updater.ProceesUpdate(info._updateType, info);
+            updater.ProcessUpdate(info._updateType, info);
             for (int i = 0; i < 200 && (InstalledVersion() != version || Directory.Exists(Path.Combine(updates, DateTime.Now.ToString("yyyyMMdd")))); i++) Thread.Sleep(50);
             Assert.Equal(version, InstalledVersion());
         }

@@ -8,11 +8,11 @@ namespace AddinUpdater
         void LaunchUpdater(IAddinUpdateInfo addinUpdateInfo, UpdateType type);
         IAddinUpdateInfo CheckforUpdates();
         void StartUpgrade();
-        void ProceesUpdate(UpdateType type, IAddinUpdateInfo addinUpdateInfo);
+        void ProcessUpdate(UpdateType type, IAddinUpdateInfo addinUpdateInfo);
         event EventHandler NotifyUpgrade;
     }
     /// <summary>
-    /// Kinds of update passed to LaunchUpdater and ProceesUpdate; None is the last member.
+    /// Kinds of update passed to LaunchUpdater and ProcessUpdate; None is the last member.
     /// </summary>
     public enum UpdateType
     {

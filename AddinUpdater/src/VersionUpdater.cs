@@ -456,7 +456,7 @@ namespace AddinUpdater
         /// <summary>
         /// Method to proecss update
         /// </summary>
-        public void ProceesUpdate(UpdateType type, IAddinUpdateInfo versionUpdateInfo)
+        public void ProcessUpdate(UpdateType type, IAddinUpdateInfo versionUpdateInfo)
         {
             try
             {

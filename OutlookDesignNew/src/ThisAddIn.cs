@@ -204,7 +204,7 @@ namespace OutlookDesignNew
                 if (!answer.GetValue(eKey.CommonDialogResult))
                     return;
             }
-            versionUpdater.ProceesUpdate(type, info);
+            versionUpdater.ProcessUpdate(type, info);
         }
 
         /// <summary>
