@@ -7,9 +7,9 @@ namespace AddinUpdater
         public UpdateType _updateType { get; set; }
         public VersionInfo _versionInfo { get; set; }
                
-        public AddinUpdateInfo(UpdateType updateype, VersionInfo versionInfo)
+        public AddinUpdateInfo(UpdateType updateType, VersionInfo versionInfo)
         {
-            _updateType = updateype;
+            _updateType = updateType;
             _versionInfo = versionInfo;
         }
     }

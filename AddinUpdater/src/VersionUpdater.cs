@@ -25,7 +25,7 @@ namespace AddinUpdater
     
     public class VersionUpdater : IVersionUpdater
     {
-        private CoreNew.IVersionCheckerService _versionUpdaterService;
+        private CoreNew.IVersionCheckerService _versionCheckerService;
         private const int dueTime = 0;
         private const int interval = 1000 * 60 * 60 * 24;
         private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
@@ -50,9 +50,9 @@ namespace AddinUpdater
         private object _syncLock = new object();
 
 
-        public VersionUpdater(CoreNew.IVersionCheckerService versionUpdaterService)
+        public VersionUpdater(CoreNew.IVersionCheckerService versionCheckerService)
         {
-            _versionUpdaterService = versionUpdaterService;
+            _versionCheckerService = versionCheckerService;
         }
 
         event EventHandler IVersionUpdater.NotifyUpgrade
@@ -87,7 +87,7 @@ namespace AddinUpdater
         //for migration purpose
         private Version GetOutlookAddinVersionFromRegistry()
         {
-            Version outlookAdddinCurrentVersion = null;
+            Version outlookAddinCurrentVersion = null;
             RegistryKey perUserKey = null;
             RegistryKey perMachineKey = null;
             try
@@ -103,25 +103,25 @@ namespace AddinUpdater
                 }
                 if (perUserKey != null && perUserKey.GetValue("Version") != null)
                 {
-                    outlookAdddinCurrentVersion = new Version(perUserKey.GetValue("Version").ToString());
+                    outlookAddinCurrentVersion = new Version(perUserKey.GetValue("Version").ToString());
                     isPerUserBuild = Convert.ToBoolean(perUserKey.GetValue("IsPerUserBuild").ToString());
-                    Logger.Debug(string.Format(Resource.PerUserRegistryValue, outlookAdddinCurrentVersion));                    
+                    Logger.Debug(string.Format(Resource.PerUserRegistryValue, outlookAddinCurrentVersion));                    
                 }
                 else if (perMachineKey != null && perMachineKey.GetValue("Version") != null)
                 {
-                    outlookAdddinCurrentVersion = new Version(perMachineKey.GetValue("Version").ToString());
-                    Logger.Debug(string.Format(Resource.PerMachineRegistryValue, outlookAdddinCurrentVersion));
+                    outlookAddinCurrentVersion = new Version(perMachineKey.GetValue("Version").ToString());
+                    Logger.Debug(string.Format(Resource.PerMachineRegistryValue, outlookAddinCurrentVersion));
                 }
                 else
                 {
                     Logger.Error(Resource.RegistryFailMsg);
-                    outlookAdddinCurrentVersion = null;
+                    outlookAddinCurrentVersion = null;
                 }
             }
             catch (Exception exception)
             {
                 Logger.Error(Resource.LogExcFetchRegistryVersion, exception);
-                outlookAdddinCurrentVersion = null;
+                outlookAddinCurrentVersion = null;
             }
             finally
             {
@@ -134,7 +134,7 @@ namespace AddinUpdater
                     perMachineKey.Close();
                 }
             }
-            return outlookAdddinCurrentVersion;
+            return outlookAddinCurrentVersion;
         }
 
         private void FireUpgradeCallBack(UpgradeState currentUpgradeState, UpdateType upgradeType)
@@ -208,10 +208,10 @@ namespace AddinUpdater
             AddinUpdateInfo addinUpdateInfo = null;
             try
             {
-                var featureInfo = _versionUpdaterService.GetFeatureInfoForCurrentUser();
+                var featureInfo = _versionCheckerService.GetFeatureInfoForCurrentUser();
                 if (featureInfo?.StatusCode == 200 && featureInfo.Available)
                 {
-                    VersionInfo versionInfo = _versionUpdaterService.GetOutLookAddinVersionRequired(Infrastructure.Model.Settings.UpdaterUrl, Infrastructure.Model.Settings.UpdaterFileName, updateFolder);
+                    VersionInfo versionInfo = _versionCheckerService.GetOutLookAddinVersionRequired(Infrastructure.Model.Settings.UpdaterUrl, Infrastructure.Model.Settings.UpdaterFileName, updateFolder);
                     currentRegistryVer = GetOutlookAddinVersionFromRegistry();
                     
                     if ((versionInfo != null && currentRegistryVer != null))
@@ -519,13 +519,13 @@ namespace AddinUpdater
                 {
                     PreDownload();
                     downloadFile = Path.GetFileName(addinUpdateInfo._versionInfo.InstallerDownloadurl);
-                    if (_versionUpdaterService.DownloadFromWeb(Infrastructure.Model.Settings.UpdaterUrl, addinUpdateInfo._versionInfo.InstallerDownloadurl, tempDownloadFolder))
+                    if (_versionCheckerService.DownloadFromWeb(Infrastructure.Model.Settings.UpdaterUrl, addinUpdateInfo._versionInfo.InstallerDownloadurl, tempDownloadFolder))
                     {
                         UnZip(tempDownloadFolder + downloadFile, tempDownloadFolder);
 
                         if (MoveFiles(tempDownloadFolder, false))
                         {
-                            UpdateRegitry(addinUpdateInfo._versionInfo.LatestVersion.ToString());
+                            UpdateRegistry(addinUpdateInfo._versionInfo.LatestVersion.ToString());
                         }
                         WrapUp();
                     }
@@ -677,7 +677,7 @@ namespace AddinUpdater
             }
         }
 
-        private void UpdateRegitry(string updateVersion)
+        private void UpdateRegistry(string updateVersion)
         {
             RegistryKey perUserKey = null;
             RegistryKey perUserMsKey = null;
@@ -784,7 +784,7 @@ namespace AddinUpdater
                             archiveDirectory.Delete(true);
                         }
 
-                        UpdateRegitry(registryVersion.ToString());
+                        UpdateRegistry(registryVersion.ToString());
                     }
                     
                     return true;
