@@ -784,7 +784,7 @@ namespace AddinUpdater
                             archiveDirectory.Delete(true);
                         }
 
-                        UpdateRegistry(registryVersion.ToString());
+                        UpdateRegistry(registryVersion);
                     }
                     
                     return true;
