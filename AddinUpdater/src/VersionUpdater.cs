@@ -19,13 +19,13 @@ namespace AddinUpdater
 {
     public interface IAddinUpdateInfo
     {
-        UpdateType _updateype { get; set; }
+        UpdateType _updateType { get; set; }
         VersionInfo _versionInfo { get; set; }
     }    
     
     public class VersionUpdater : IVersionUpdater
     {
-        private CoreNew.IVersionCheckerService _versionUpdaterService;
+        private CoreNew.IVersionCheckerService _versionCheckerService;
         private const int dueTime = 0;
         private const int interval = 1000 * 60 * 60 * 24;
         private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
@@ -50,9 +50,9 @@ namespace AddinUpdater
         private object _syncLock = new object();
 
 
-        public VersionUpdater(CoreNew.IVersionCheckerService versionUpdaterService)
+        public VersionUpdater(CoreNew.IVersionCheckerService versionCheckerService)
         {
-            _versionUpdaterService = versionUpdaterService;
+            _versionCheckerService = versionCheckerService;
         }
 
         event EventHandler IVersionUpdater.NotifyUpgrade
@@ -87,7 +87,7 @@ namespace AddinUpdater
         //for migration purpose
         private Version GetOutlookAddinVersionFromRegistry()
         {
-            Version outlookAdddinCurrentVersion = null;
+            Version outlookAddinCurrentVersion = null;
             RegistryKey perUserKey = null;
             RegistryKey perMachineKey = null;
             try
@@ -103,25 +103,25 @@ namespace AddinUpdater
                 }
                 if (perUserKey != null && perUserKey.GetValue("Version") != null)
                 {
-                    outlookAdddinCurrentVersion = new Version(perUserKey.GetValue("Version").ToString());
+                    outlookAddinCurrentVersion = new Version(perUserKey.GetValue("Version").ToString());
                     isPerUserBuild = Convert.ToBoolean(perUserKey.GetValue("IsPerUserBuild").ToString());
-                    Logger.Debug(string.Format(Resource.PerUserRegistryValue, outlookAdddinCurrentVersion));                    
+                    Logger.Debug(string.Format(Resource.PerUserRegistryValue, outlookAddinCurrentVersion));                    
                 }
                 else if (perMachineKey != null && perMachineKey.GetValue("Version") != null)
                 {
-                    outlookAdddinCurrentVersion = new Version(perMachineKey.GetValue("Version").ToString());
-                    Logger.Debug(string.Format(Resource.PerMachineRegistryValue, outlookAdddinCurrentVersion));
+                    outlookAddinCurrentVersion = new Version(perMachineKey.GetValue("Version").ToString());
+                    Logger.Debug(string.Format(Resource.PerMachineRegistryValue, outlookAddinCurrentVersion));
                 }
                 else
                 {
                     Logger.Error(Resource.RegistryFailMsg);
-                    outlookAdddinCurrentVersion = null;
+                    outlookAddinCurrentVersion = null;
                 }
             }
             catch (Exception exception)
             {
                 Logger.Error(Resource.LogExcFetchRegistryVersion, exception);
-                outlookAdddinCurrentVersion = null;
+                outlookAddinCurrentVersion = null;
             }
             finally
             {
@@ -134,7 +134,7 @@ namespace AddinUpdater
                     perMachineKey.Close();
                 }
             }
-            return outlookAdddinCurrentVersion;
+            return outlookAddinCurrentVersion;
         }
 
         private void FireUpgradeCallBack(UpgradeState currentUpgradeState, UpdateType upgradeType)
@@ -208,10 +208,10 @@ namespace AddinUpdater
             AddinUpdateInfo addinUpdateInfo = null;
             try
             {
-                var featureInfo = _versionUpdaterService.GetFeatureInfoForCurrentUser();
+                var featureInfo = _versionCheckerService.GetFeatureInfoForCurrentUser();
                 if (featureInfo?.StatusCode == 200 && featureInfo.Available)
                 {
-                    VersionInfo versionInfo = _versionUpdaterService.GetOutLookAddinVersionRequired(Infrastructure.Model.Settings.UpdaterUrl, Infrastructure.Model.Settings.UpdaterFileName, updateFolder);
+                    VersionInfo versionInfo = _versionCheckerService.GetOutLookAddinVersionRequired(Infrastructure.Model.Settings.UpdaterUrl, Infrastructure.Model.Settings.UpdaterFileName, updateFolder);
                     currentRegistryVer = GetOutlookAddinVersionFromRegistry();
                     
                     if ((versionInfo != null && currentRegistryVer != null))
@@ -456,7 +456,7 @@ namespace AddinUpdater
         /// <summary>
         /// Method to proecss update
         /// </summary>
-        public void ProceesUpdate(UpdateType type, IAddinUpdateInfo versionUpdateInfo)
+        public void ProcessUpdate(UpdateType type, IAddinUpdateInfo versionUpdateInfo)
         {
             try
             {
@@ -476,7 +476,7 @@ namespace AddinUpdater
                             RollBack(versionUpdateInfo._versionInfo.LatestVersion.ToString());
                         });
                     }
-                    else if (versionUpdateInfo._updateype == UpdateType.NonMandatoryIncremntal && Convert.ToBoolean((versionUpdateInfo._versionInfo.IsIncrementalUpgrade)))
+                    else if (versionUpdateInfo._updateType == UpdateType.NonMandatoryIncremntal && Convert.ToBoolean((versionUpdateInfo._versionInfo.IsIncrementalUpgrade)))
                     {
                         thread = new Thread(() =>
                         {
@@ -486,7 +486,7 @@ namespace AddinUpdater
                     //If ralsatixUpdater.exe is already running the thread will return from here.
                     else if (!IsUpdaterProcRunning())
                     {
-                        if (versionUpdateInfo._updateype == UpdateType.NonMandatory || versionUpdateInfo._updateype == UpdateType.Mandatory)
+                        if (versionUpdateInfo._updateType == UpdateType.NonMandatory || versionUpdateInfo._updateType == UpdateType.Mandatory)
                         {
                             thread = new Thread(() =>
                             {
@@ -519,13 +519,13 @@ namespace AddinUpdater
                 {
                     PreDownload();
                     downloadFile = Path.GetFileName(addinUpdateInfo._versionInfo.InstallerDownloadurl);
-                    if (_versionUpdaterService.DownloadFromWeb(Infrastructure.Model.Settings.UpdaterUrl, addinUpdateInfo._versionInfo.InstallerDownloadurl, tempDownloadFolder))
+                    if (_versionCheckerService.DownloadFromWeb(Infrastructure.Model.Settings.UpdaterUrl, addinUpdateInfo._versionInfo.InstallerDownloadurl, tempDownloadFolder))
                     {
                         UnZip(tempDownloadFolder + downloadFile, tempDownloadFolder);
 
                         if (MoveFiles(tempDownloadFolder, false))
                         {
-                            UpdateRegitry(addinUpdateInfo._versionInfo.LatestVersion.ToString());
+                            UpdateRegistry(addinUpdateInfo._versionInfo.LatestVersion.ToString());
                         }
                         WrapUp();
                     }
@@ -677,7 +677,7 @@ namespace AddinUpdater
             }
         }
 
-        private void UpdateRegitry(string updateVersion)
+        private void UpdateRegistry(string updateVersion)
         {
             RegistryKey perUserKey = null;
             RegistryKey perUserMsKey = null;
@@ -784,7 +784,7 @@ namespace AddinUpdater
                             archiveDirectory.Delete(true);
                         }
 
-                        UpdateRegitry(registryVersion.ToString());
+                        UpdateRegistry(registryVersion);
                     }
                     
                     return true;

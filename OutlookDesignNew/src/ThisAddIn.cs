@@ -190,7 +190,7 @@ namespace OutlookDesignNew
             if (!Convert.ToBoolean(Settings.AllowUpdate))
                 return;
             IAddinUpdateInfo info = versionUpdater.CheckforUpdates();
-            UpdateType type = info._updateype;
+            UpdateType type = info._updateType;
             if (type == UpdateType.None)
                 return;
             if (type == UpdateType.Mandatory || type == UpdateType.NonMandatory)
@@ -204,7 +204,7 @@ namespace OutlookDesignNew
                 if (!answer.GetValue(eKey.CommonDialogResult))
                     return;
             }
-            versionUpdater.ProceesUpdate(type, info);
+            versionUpdater.ProcessUpdate(type, info);
         }
 
         /// <summary>
