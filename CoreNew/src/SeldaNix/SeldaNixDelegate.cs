@@ -28,7 +28,7 @@ namespace CoreNew.SeldaNix
         static IMeetingHandler _meetinghandler = null;
         static OAuthResponse token = null;
         static Dictionary<int, OAuthResponse> _delegatorstoken = null;
-        static string[] _onwer = null;
+        static string[] _owner = null;
         static bool IsRalsatixDelegate = false;
         static bool _notloggedin = false;
         static readonly object _syncObject = new object();
@@ -103,16 +103,16 @@ namespace CoreNew.SeldaNix
         }
 
         /// <summary>
-        /// With isDeligator true and a delegator mapped, returns that delegator's values. Otherwise
+        /// With isDelegator true and a delegator mapped, returns that delegator's values. Otherwise
         /// returns the signed-in user's values. Returns null when there is no entry or no table.
         /// </summary>
-        public static Models.SeldaNixUserInitializers  CurrentUserFeatures(bool isDeligator)
+        public static Models.SeldaNixUserInitializers  CurrentUserFeatures(bool isDelegator)
         {
             try
             {
                 if (SeldaNixMeetingInitializer.UsersValues != null)
                 {
-                    if (CurrentDelegator != null & isDeligator)
+                    if (CurrentDelegator != null & isDelegator)
                     {
                         return SeldaNixMeetingInitializer.UsersValues.ContainsKey(CurrentDelegator) ? SeldaNixMeetingInitializer.UsersValues[CurrentDelegator] : null;
                     }
@@ -221,8 +221,8 @@ namespace CoreNew.SeldaNix
                 if (alias.Length != 0)
                 {
                     Logger.Info(string.Format("Folder Owner Name {0}", alias[0]));
-                    _onwer = alias;
-                    UpdateCurrentDelegator(_onwer);
+                    _owner = alias;
+                    UpdateCurrentDelegator(_owner);
                 }
                 else
                 {

@@ -34,7 +34,7 @@ namespace CoreNew.SeldaNix
         /// <summary>
         /// lock object
         /// </summary>
-        private static readonly object _object = new object();
+        private static readonly object _syncObject = new object();
 
         /// <summary>
         /// email
@@ -105,7 +105,7 @@ namespace CoreNew.SeldaNix
             {
                 // TryEnter does not wait. If another call is starting an upload, this call does
                 // nothing. The lock is released when this method ends.
-                if (Monitor.TryEnter(SeldaNixLogUploader._object))
+                if (Monitor.TryEnter(SeldaNixLogUploader._syncObject))
                 {
                     //Get the Folder path
                     string folderpath = Path.GetDirectoryName(filename);
@@ -161,9 +161,9 @@ namespace CoreNew.SeldaNix
             }
             finally
             {
-                if (Monitor.IsEntered(SeldaNixLogUploader._object))
+                if (Monitor.IsEntered(SeldaNixLogUploader._syncObject))
                 {
-                    Monitor.Exit(SeldaNixLogUploader._object);
+                    Monitor.Exit(SeldaNixLogUploader._syncObject);
                 }
             }
         }

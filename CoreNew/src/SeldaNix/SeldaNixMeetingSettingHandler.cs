@@ -33,7 +33,7 @@ namespace CoreNew.SeldaNix
         private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
         private IDataService _data { get; set; }
         private IServerHandler _server { get; set; }
-        private IMeetingHandler _meetinghhandler;
+        private IMeetingHandler _meetinghandler;
         /// <summary>
         /// The token is shared across calls on this instance; Get leaves a delegator's token here
         /// for a delegated appointment. The policy update methods read the signed-in user's
@@ -49,7 +49,7 @@ namespace CoreNew.SeldaNix
             serverAuthObj = oAuthObj;
             _data = data;
             _server = _handler;
-            _meetinghhandler = _meeting;
+            _meetinghandler = _meeting;
         }
 
         public FeaturePolicyResponseInfo updatePersonalMeeting(string userId, bool isPersonal)
