@@ -146,9 +146,8 @@ namespace CoreNew.SeldaNix
                                 var delegatorInfoAgg = GetDelegatorInfoAgg(item.delegator.id, token);
                                 this.FillDelegatorFeature(delegatorInitializer, delegatorInfoAgg, item.delegator.id.ToString());
                                 // This passes false so the preference is stored on the delegate's
-                                // own entry, not in the global Configuration. Despite the
-                                // parameter's name, true is the owner path (see
-                                // FetchAllFeatureOwner).
+                                // own entry, not in the global Configuration. True is the owner
+                                // path (see FetchAllFeatureOwner).
                                 this.SetPersonalMeetingConfigurationForUser(false, delegatorInitializer);
                                 delegatorInitializer.Token = delegationtoken;
                                 // TryAdd keeps the first entry when a delegate id appears twice in
@@ -286,16 +285,16 @@ namespace CoreNew.SeldaNix
             }
         }
         /// <summary>
-        /// When isDelegate is true, the global Configuration.IsPersonalMeeting is set. Otherwise
+        /// When isOwner is true, the global Configuration.IsPersonalMeeting is set. Otherwise
         /// the value is set on the given initializer. Enable and force together mean true. Enable
         /// without force uses the default flag. Neither means false. Force without enable matches
         /// no branch, so the previous value stays.
         /// </summary>
-        private void SetPersonalMeetingConfigurationForUser(bool isDelegate, SeldaNixUserInitializers userInitialiser)
+        private void SetPersonalMeetingConfigurationForUser(bool isOwner, SeldaNixUserInitializers userInitialiser)
         {
             try
             {
-                if (isDelegate == true)
+                if (isOwner == true)
                 {
                     if (userInitialiser != null)
                     {
