@@ -19,6 +19,6 @@ namespace CoreNew
         /// <summary>
         /// Nullable, so a null result is separate from a false feature value.
         /// </summary>
-        bool? FetchFeature(bool name);
+        bool? FetchFeature(bool forDelegator);
     }
 }

@@ -187,8 +187,8 @@ namespace CoreNew.SeldaNix
                 //Show progress while the meeting is launched in the background
                 Data.Progress(true);
 
-                BackgroundWorker ap = new BackgroundWorker();
-                ap.DoWork += new DoWorkEventHandler((o, ea) =>
+                BackgroundWorker worker = new BackgroundWorker();
+                worker.DoWork += new DoWorkEventHandler((o, ea) =>
                 {
                     try
                     {
@@ -267,7 +267,7 @@ namespace CoreNew.SeldaNix
 
                 // Progress is stopped here and also after the wait below, so it ends on both
                 // paths. The completed handler may run after this method has returned.
-                ap.RunWorkerCompleted += new RunWorkerCompletedEventHandler((o, ea) =>
+                worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler((o, ea) =>
                         {
                             //Progress Bar will stop irrespective of status
                             Data.Progress(false);
@@ -275,7 +275,7 @@ namespace CoreNew.SeldaNix
 
                 // The launch runs on a worker thread, but this method still waits for it, so the
                 // call is synchronous for the caller.
-                ap.RunWorkerAsync();
+                worker.RunWorkerAsync();
                 //wait for Launch     
                 _event.WaitOne();
                 _event.Dispose();

@@ -353,7 +353,7 @@ namespace CoreNew.SeldaNix
         {
             try
             {
-                UserAdvancedMeetingSettings UserRoom = obj[1] as UserAdvancedMeetingSettings;
+                UserAdvancedMeetingSettings PersonalRoom = obj[1] as UserAdvancedMeetingSettings;
                 AdvancedMeetingOptions MeetingRoom = obj[0] as AdvancedMeetingOptions;
 
                 token = serverAuthObj.GetUserLoginAccess();
@@ -365,9 +365,9 @@ namespace CoreNew.SeldaNix
                     // The meeting-room PUT reply is not inspected, so it does not affect the
                     // returned status.
                     if (MeetingRoom != null) { var response = _server.PUT<SecurePerimeterModel.AdvancedMeetingOptions>(string.Format(Resources.SeldaNixUserRoomSettingUrl, token.Scope.User, token.AccessToken), MeetingRoom); }
-                    if (UserRoom != null)
+                    if (PersonalRoom != null)
                     {
-                        var response = _server.PUT<SecurePerimeterModel.UserAdvancedMeetingSettings>(string.Format(Resources.SeldaNixPersonalRoomSettingUrl, token.Scope.User, token.AccessToken), UserRoom);
+                        var response = _server.PUT<SecurePerimeterModel.UserAdvancedMeetingSettings>(string.Format(Resources.SeldaNixPersonalRoomSettingUrl, token.Scope.User, token.AccessToken), PersonalRoom);
                         status = true;
                     }
                     return status;

@@ -190,11 +190,11 @@ namespace CoreNew.SeldaNix
 
         /// <summary>
         /// The single-invite feature of the signed-in user, or of the current delegator when
-        /// name is true; null when it was not fetched.
+        /// forDelegator is true; null when it was not fetched.
         /// </summary>
-        public bool? FetchFeature(bool name)
+        public bool? FetchFeature(bool forDelegator)
         {
-            var features = SeldaNixDelegate.CurrentUserFeatures(name);
+            var features = SeldaNixDelegate.CurrentUserFeatures(forDelegator);
             if (features == null || features.IsSingleInviteEnabled == null)
             {
                 return null;
