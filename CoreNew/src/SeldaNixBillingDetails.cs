@@ -40,11 +40,11 @@ namespace CoreNew
                 {
                     // Only 500 and 200 set the status. Any other code leaves the status as it was
                     // on the new response, so the method returns the resource default.
-                    if (((IRestResponse)response).StatusCode == HttpStatusCode.InternalServerError)
+                    if (response.StatusCode == HttpStatusCode.InternalServerError)
                     {
                         serverResp.StatusCode = 500;
                     }
-                    else if (((IRestResponse)response).StatusCode == HttpStatusCode.OK)
+                    else if (response.StatusCode == HttpStatusCode.OK)
                     {
                         serverResp.StatusCode = 200;
                     }

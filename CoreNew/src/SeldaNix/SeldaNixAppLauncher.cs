@@ -91,8 +91,7 @@ namespace CoreNew.SeldaNix
             try
             {
                 var meetingData = JsonConvert.SerializeObject(ld);
-                string encodedata = Base32Encoder.Encode(meetingData);
-                return encodedata;
+                return Base32Encoder.Encode(meetingData);
             }
             catch
             {

@@ -69,7 +69,7 @@ namespace CoreNew.SeldaNix
             nvc["email"] = email;
             // Query values are joined without URL encoding, so an '&' or '=' in the file name,
             // timestamp or email changes the query.
-            b.Query = b.Query = string.Join("&", nvc.AllKeys.Select(key => string.Format("{0}={1}", key, nvc[key])));
+            b.Query = string.Join("&", nvc.AllKeys.Select(key => string.Format("{0}={1}", key, nvc[key])));
 
             //uploading the content
             using (WebClient client = new WebClient())

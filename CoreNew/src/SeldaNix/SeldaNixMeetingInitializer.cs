@@ -139,8 +139,7 @@ namespace CoreNew.SeldaNix
                             {
                                 Logger.Info("Delegator info is found");
                                 var delegatorInitializer=new SeldaNixUserInitializers();
-                                var x = item.delegator.emailId;
-                                delegatorInitializer.Email = x;
+                                delegatorInitializer.Email = item.delegator.emailId;
                                 Logger.Info(string.Format("Delegator adding to dictionary is {0}", item.delegator.emailId));
                                 delegationtoken = (OAuthResponse)_authenticationService.GetDelegationToken(item.delegator.id, token);
                                 var delegatorInfoAgg = GetDelegatorInfoAgg(item.delegator.id, token);
