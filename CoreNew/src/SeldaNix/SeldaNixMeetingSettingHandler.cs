@@ -33,7 +33,7 @@ namespace CoreNew.SeldaNix
         private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
         private IDataService _data { get; set; }
         private IServerHandler _server { get; set; }
-        private IMeetingHandler _meetinghhandler;
+        private IMeetingHandler _meetinghandler;
         /// <summary>
         /// The token is shared across calls on this instance; Get leaves a delegator's token here
         /// for a delegated appointment. The policy update methods read the signed-in user's
@@ -49,7 +49,7 @@ namespace CoreNew.SeldaNix
             serverAuthObj = oAuthObj;
             _data = data;
             _server = _handler;
-            _meetinghhandler = _meeting;
+            _meetinghandler = _meeting;
         }
 
         public FeaturePolicyResponseInfo updatePersonalMeeting(string userId, bool isPersonal)
@@ -353,7 +353,7 @@ namespace CoreNew.SeldaNix
         {
             try
             {
-                UserAdvancedMeetingSettings UserRoom = obj[1] as UserAdvancedMeetingSettings;
+                UserAdvancedMeetingSettings PersonalRoom = obj[1] as UserAdvancedMeetingSettings;
                 AdvancedMeetingOptions MeetingRoom = obj[0] as AdvancedMeetingOptions;
 
                 token = serverAuthObj.GetUserLoginAccess();
@@ -365,9 +365,9 @@ namespace CoreNew.SeldaNix
                     // The meeting-room PUT reply is not inspected, so it does not affect the
                     // returned status.
                     if (MeetingRoom != null) { var response = _server.PUT<SecurePerimeterModel.AdvancedMeetingOptions>(string.Format(Resources.SeldaNixUserRoomSettingUrl, token.Scope.User, token.AccessToken), MeetingRoom); }
-                    if (UserRoom != null)
+                    if (PersonalRoom != null)
                     {
-                        var response = _server.PUT<SecurePerimeterModel.UserAdvancedMeetingSettings>(string.Format(Resources.SeldaNixPersonalRoomSettingUrl, token.Scope.User, token.AccessToken), UserRoom);
+                        var response = _server.PUT<SecurePerimeterModel.UserAdvancedMeetingSettings>(string.Format(Resources.SeldaNixPersonalRoomSettingUrl, token.Scope.User, token.AccessToken), PersonalRoom);
                         status = true;
                     }
                     return status;
