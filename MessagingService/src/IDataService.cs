@@ -15,7 +15,7 @@ namespace MessagingService
         Dictionary<Infrastructure.Enums.eKey, string> GetData(SeldaNixDataType type, string userName = null);
         bool SetData(Dictionary<Infrastructure.Enums.eKey, string> data, SeldaNixDataType type);
         void Progress(bool show);
-        void AuthenticationFail(string text, bool isOtherCase = false);
+        void AuthenticationFail(string text, bool isMaxAttempt = false);
         void UpgradeProgress(SeldaNixDataType type);        
     }
 }

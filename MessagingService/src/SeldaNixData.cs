@@ -437,13 +437,13 @@ namespace MessagingService
         /// Shows a plain error box, or, once the maximum number of attempts is reached, a Yes/No
         /// box where Yes opens the forgot-password page in the default browser.
         /// </summary>
-        public void AuthenticationFail(string text, bool isMaxAttemp = false)
+        public void AuthenticationFail(string text, bool isMaxAttempt = false)
         {
-            if (isMaxAttemp == false)
+            if (isMaxAttempt == false)
             {
               System.Windows.MessageBox.Show(text, "SeldaNix", MessageBoxButton.OK, MessageBoxImage.Error);
             }
-            else if (isMaxAttemp == true)
+            else if (isMaxAttempt == true)
             {
                if( System.Windows.Forms.MessageBox.Show(text, "SeldaNix", MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Asterisk) == System.Windows.Forms.DialogResult.Yes)
               {
