@@ -328,13 +328,13 @@ namespace MessagingService
                     if (data.ContainsKey(eKey.O365Continue))
                     {
                         Boolean isDontShow = false;
-                        String donShow = String.Empty;
-                        data.TryGetValue(eKey.O365Continue, out donShow);
+                        String dontShow = String.Empty;
+                        data.TryGetValue(eKey.O365Continue, out dontShow);
                         // A null or empty value counts as false instead of throwing in
                         // Convert.ToBoolean.
-                        if (!String.IsNullOrEmpty(donShow))
+                        if (!String.IsNullOrEmpty(dontShow))
                         {
-                            isDontShow = Convert.ToBoolean(donShow);
+                            isDontShow = Convert.ToBoolean(dontShow);
                         }
                         Configuration.Instance.DontShow_MaxLimit_LargeMeeting = isDontShow;
                         // Saved right away so the choice lasts past a restart.
@@ -349,11 +349,11 @@ namespace MessagingService
                     if (data.ContainsKey(eKey.O365Continue))
                     {
                         Boolean isDontShow = false;
-                        String donShow = String.Empty;
-                        data.TryGetValue(eKey.O365Continue, out donShow);
-                        if (!String.IsNullOrEmpty(donShow))
+                        String dontShow = String.Empty;
+                        data.TryGetValue(eKey.O365Continue, out dontShow);
+                        if (!String.IsNullOrEmpty(dontShow))
                         {
-                            isDontShow = Convert.ToBoolean(donShow);
+                            isDontShow = Convert.ToBoolean(dontShow);
                         }
                         Configuration.Instance.DontShow_O365_Upgrade = isDontShow;
                         repo.Save(Configuration.Instance);
@@ -364,11 +364,11 @@ namespace MessagingService
                     if (data.ContainsKey(eKey.O365Continue))
                     {
                         Boolean isDontShow = false;
-                        String donShow = String.Empty;
-                        data.TryGetValue(eKey.O365Continue, out donShow);
-                        if (!String.IsNullOrEmpty(donShow))
+                        String dontShow = String.Empty;
+                        data.TryGetValue(eKey.O365Continue, out dontShow);
+                        if (!String.IsNullOrEmpty(dontShow))
                         {
-                            isDontShow = Convert.ToBoolean(donShow);
+                            isDontShow = Convert.ToBoolean(dontShow);
                         }
                         Configuration.Instance.DontShow_Warning_LargeMeeting = isDontShow;
                         repo.Save(Configuration.Instance);
@@ -379,11 +379,11 @@ namespace MessagingService
                     if (data.ContainsKey(eKey.O365Continue))
                     {
                         Boolean isDontShow = false;
-                        String donShow = String.Empty;
-                        data.TryGetValue(eKey.O365Continue, out donShow);
-                        if (!String.IsNullOrEmpty(donShow))
+                        String dontShow = String.Empty;
+                        data.TryGetValue(eKey.O365Continue, out dontShow);
+                        if (!String.IsNullOrEmpty(dontShow))
                         {
-                            isDontShow = Convert.ToBoolean(donShow);
+                            isDontShow = Convert.ToBoolean(dontShow);
                         }
                         Configuration.Instance.DontShow_DelegateSchedule = isDontShow;
                         repo.Save(Configuration.Instance);
