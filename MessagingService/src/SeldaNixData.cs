@@ -36,7 +36,7 @@ namespace MessagingService
         /// Created on a separate STA thread by UpgradeThreadStartPoint and set back to null by
         /// CloseWindowSafe; it is touched only through its own Dispatcher from other threads.
         /// </summary>
-        private UpgradeProgressBar upb;
+        private UpgradeProgressBar upgradeProgressBar;
         private IRepository repo;
         private Thread newWindowThread;
         private bool IsChanged { get; set; }
@@ -476,7 +476,7 @@ namespace MessagingService
                 else if (type == SeldaNixDataType.UpgradeComplete || type == SeldaNixDataType.UpgradeFailed)
                 {
                     Logger.Info(type.ToString());
-                    CloseWindowSafe(upb);
+                    CloseWindowSafe(upgradeProgressBar);
                 }
             }
             catch (Exception e)
@@ -494,19 +494,19 @@ namespace MessagingService
         {
             try
             {
-                if (upb == null)
+                if (upgradeProgressBar == null)
                 {
-                    upb = new UpgradeProgressBar();
+                    upgradeProgressBar = new UpgradeProgressBar();
                 }
-                upb.Show();
+                upgradeProgressBar.Show();
                 // Returns only after InvokeShutdown is called on this thread's dispatcher, which
                 // ends the thread.
                 System.Windows.Threading.Dispatcher.Run();
             }
             catch (Exception)
             {
-                upb.Close();
-                upb.Dispatcher.InvokeShutdown();
+                upgradeProgressBar.Close();
+                upgradeProgressBar.Dispatcher.InvokeShutdown();
             }
         }
 
@@ -515,7 +515,7 @@ namespace MessagingService
         #region Private Methods
         /// <summary>
         /// Closes the progress window from any thread and stops its dispatcher so the STA thread
-        /// can exit. Works on the upb field; the parameter is not read.
+        /// can exit. Works on the upgradeProgressBar field; the parameter is not read.
         /// </summary>
         private void CloseWindowSafe(Window w)
         {
@@ -523,29 +523,29 @@ namespace MessagingService
             {
                 // A completion that comes before the progress thread has created the window waits
                 // for it, so that window is closed too.
-                while (upb == null && newWindowThread != null && newWindowThread.IsAlive) { Thread.Sleep(10); }
-                if (upb != null)
+                while (upgradeProgressBar == null && newWindowThread != null && newWindowThread.IsAlive) { Thread.Sleep(10); }
+                if (upgradeProgressBar != null)
                 {
-                    if (upb.Dispatcher.CheckAccess())
+                    if (upgradeProgressBar.Dispatcher.CheckAccess())
                     {
-                        upb.Close();
+                        upgradeProgressBar.Close();
                     }
                     else
                     {
                         // Window.Close must run on the thread that owns the window, so from other
                         // threads it is marshalled through the window's dispatcher.
-                        upb.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(upb.Close));
+                        upgradeProgressBar.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(upgradeProgressBar.Close));
                     }
 
                     if (newWindowThread != null)
                     {
                         System.Windows.Threading.Dispatcher.FromThread(newWindowThread).InvokeShutdown();
                     }
-                    upb.Dispatcher.InvokeShutdown();
+                    upgradeProgressBar.Dispatcher.InvokeShutdown();
                 }
                 // Cleared even when nothing was shown, so the next UpgradeStart creates a new
                 // window.
-                upb = null;
+                upgradeProgressBar = null;
             }
             catch (Exception e)
             {
