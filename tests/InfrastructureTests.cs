@@ -27,7 +27,7 @@ namespace Tests
         {
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\SeldaNix\\SeldaNix Outlook Addin\\Outlook_Log";
             string message = "Meeting 123, scheduled " + Guid.NewGuid();
-            NunitLogger.CreateLoggerInstance().Info(message);
+            NLogLogger.CreateLoggerInstance().Info(message);
 
             string decrypted = null;
             for (int i = 0; i < 100 && decrypted == null; i++)

@@ -28,7 +28,7 @@ namespace AddinUpdater
         private CoreNew.IVersionCheckerService _versionUpdaterService;
         private const int dueTime = 0;
         private const int interval = 1000 * 60 * 60 * 24;
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private Version currentRegistryVer;
         private EventHandler _notifyUpgrade;
         private Timer upgradeTimer;

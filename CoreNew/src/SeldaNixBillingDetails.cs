@@ -19,7 +19,7 @@ namespace CoreNew
         }
 
         Infrastructure.IServerResponse serverResp;
-        private static Infrastructure.ICustomLogger Logger = Infrastructure.NunitLogger.CreateLoggerInstance();
+        private static Infrastructure.ICustomLogger Logger = Infrastructure.NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// Fetches the maximum participant hard limit from the billing info API

@@ -17,7 +17,7 @@ namespace Infrastructure
         /// </summary>
         private static readonly int HTTP_TIMEOUT = 10000;
         private static readonly string CONTENT_TYPE = "application/json; charset=utf-8";
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// Read on every request, so a change to Settings takes effect on the next call.

@@ -19,7 +19,7 @@ namespace Infrastructure
         private const string CRYPTERROR = "Data was not {0}. An error occurred";
         private const string CONFIGLOCATEINFO = "found config file , now validating....";
         private const string CONFIGSAVE = "saving the config file....";
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private static string ENTROPYSTR = "#%%%^^%$^$#%$^8^%^#^($^%#%^#%$#%&*%&*%^*^99aa";
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace MessagingService
         private IRepository repo;
         private Thread newWindowThread;
         private bool IsChanged { get; set; }
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         public event EventHandler SendLogs_Event;
         
         #region Public Methods

@@ -60,7 +60,7 @@ namespace MixPanelEventProcessor
 
         public BlockingCollection<MixPanelEventInfo> blockingCollection = new BlockingCollection<MixPanelEventInfo>();
 
-        private Infrastructure.ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private Infrastructure.ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         //Instantiating new connection for mixpanel event processing
         private MixPanelEventManager()

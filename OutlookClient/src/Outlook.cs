@@ -37,7 +37,7 @@ namespace OutlookClient
     {
         #region -- Declerations --
 
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private static IMixPanelEventManager MixPanelManager = null;
         // Company specific Constants.
         private static string RALSATIX_Company_3 = "RALSATIX MEET TEST";

@@ -20,7 +20,7 @@ namespace OutlookDesignNew
     {
         #region -- Declarations --
 
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private readonly Outlook client;
         private readonly Microsoft.Office.Interop.Outlook.Application application;
 

@@ -29,7 +29,7 @@ namespace OutlookDesignNew
     {
         #region -- Declarations --
 
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private Application application;
         private Outlook client;
         private IDataService dataService;

@@ -16,7 +16,7 @@ namespace Presentation
     public partial class SAML : UserControl
     {
         //Logger
-        static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         static readonly string SSO_SAML_REQUEST = "/sso/saml2";
 

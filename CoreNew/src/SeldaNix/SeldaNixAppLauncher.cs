@@ -13,7 +13,7 @@ namespace CoreNew.SeldaNix
         /// One Process object is kept per launcher. Every launch reuses its StartInfo.
         /// </summary>
         Process carmelProcess = new Process();
-        static Infrastructure.ICustomLogger Logger = Infrastructure.NunitLogger.CreateLoggerInstance();
+        static Infrastructure.ICustomLogger Logger = Infrastructure.NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// launch meeting through app src=Blue or src=Carmel

@@ -5,7 +5,7 @@ namespace CoreNew.SeldaNix
 {
     public class SeldaNixBrowserLaunch : IBrowser
     {
-        static Infrastructure.ICustomLogger Logger = Infrastructure.NunitLogger.CreateLoggerInstance();
+        static Infrastructure.ICustomLogger Logger = Infrastructure.NLogLogger.CreateLoggerInstance();
         /// <summary>
         /// launch the meeting through browser
         /// </summary>

@@ -34,7 +34,7 @@ namespace CoreNew.SeldaNix
         static readonly object _syncObject = new object();
         static IAuthenticationService<OAuthResponse> serverAuthObj_def = null;
         const string schedule_personal_meeting_as_default = "schedule_personal_meeting_as_default";
-        private static Infrastructure.ICustomLogger Logger = Infrastructure.NunitLogger.CreateLoggerInstance();
+        private static Infrastructure.ICustomLogger Logger = Infrastructure.NLogLogger.CreateLoggerInstance();
 
         #endregion
 

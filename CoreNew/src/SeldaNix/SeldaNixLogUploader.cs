@@ -19,7 +19,7 @@ namespace CoreNew.SeldaNix
         /// <summary>
         /// Logger object.
         /// </summary>
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// file upload path

@@ -21,7 +21,7 @@ namespace CoreNew.SeldaNix
         private Security.IMeetingHandler _meetingHandler;
         private Security.IAuthenticationService<Infrastructure.IServerResponse> _authenticationService;
         private SeldaNixBillingDetails billing_obj = new SeldaNixBillingDetails();
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         internal static ConcurrentDictionary<string, SeldaNixUserInitializers> UsersValues { get; set; }
         private static readonly object _syncObject = new object();
         private ConcurrentDictionary<string, long> Time_dictionary;

@@ -30,7 +30,7 @@ namespace CoreNew.SeldaNix
         /// <summary>
         /// A single logger is shared by all instances.
         /// </summary>
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private IDataService _data { get; set; }
         private IServerHandler _server { get; set; }
         private IMeetingHandler _meetinghhandler;

@@ -22,7 +22,7 @@ namespace CoreNew.SeldaNix
         /// <summary>
         /// Logger object.
         /// </summary>
-        private static Infrastructure.ICustomLogger Logger = Infrastructure.NunitLogger.CreateLoggerInstance();
+        private static Infrastructure.ICustomLogger Logger = Infrastructure.NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// Meeting Handler Object

@@ -21,7 +21,7 @@ namespace CoreNew.SeldaNix
         /// <summary>
         /// Logger object.
         /// </summary>
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// Rest client for the SeldaNix server

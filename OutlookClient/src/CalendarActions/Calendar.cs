@@ -21,7 +21,7 @@ namespace OutlookClient.CalendarActions
         private List<Object> _comobject;
         private List<AppointmentItem> oAppointments = null;
         private List<Appointment> Appointments = null;
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         private Microsoft.Office.Interop.Outlook.Application outlookApp = null;
         #endregion

@@ -19,7 +19,7 @@ namespace OutlookClient.Extension
     /// </summary>
     public static class OlInsptectorExtension
     {
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// Updates style of body of invite into RTF

@@ -10,7 +10,7 @@ namespace OutlookClient.Extension
 {
     public static class olFolderExtension
     {
-        private static ICustomLogger Logger = Infrastructure.NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = Infrastructure.NLogLogger.CreateLoggerInstance();
         private const string PR_MDB_PROVIDER = "http://schemas.microsoft.com/mapi/proptag/0x34140102";
         private const string PR_EMS_AB_PROXY_ADDRESSES = "http://schemas.microsoft.com/mapi/proptag/0x800F101F";
         private const string PR_ACCESS = "http://schemas.microsoft.com/mapi/proptag/0x0FF40003";

@@ -10,7 +10,7 @@ namespace OutlookClient.Wrappers
 {
     public static class OutlookActiveItems
     {
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private static List<SharedCalenderInfo> _sharedfolderinformation = new List<SharedCalenderInfo>();
         private static Folder _activefolder = null;
         public static Folder ActiveFolder

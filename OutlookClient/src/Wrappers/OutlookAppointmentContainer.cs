@@ -26,7 +26,7 @@ namespace OutlookClient.Wrappers
     /// </summary>
     public class OutlookAppointmentContainer: OutlookItemBase
     {
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// Gets the object whose events the class is handling.

@@ -11,7 +11,7 @@ namespace OutlookClient.Wrappers
     /// </summary>
     public class OutlookExplorerContainer : OutlookItemBase
     {
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// Gets the explorer whose events is being handled.

@@ -11,7 +11,7 @@ namespace OutlookClient.Wrappers
 {
     public partial class OutlookInspectorContainer : OutlookItemBase
     {
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private const string RALSATIXIdKey = "RALSATIX Mid";
         public Inspector Inspector { get; private set; }
         public OutlookAppointmentContainer Appointment { get; private set; }

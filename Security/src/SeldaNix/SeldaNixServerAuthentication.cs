@@ -23,7 +23,7 @@ namespace Security.SeldaNix
         private IServerResponse serverResp;
         private IDataService _dataservice;
         private IRepository _repository;
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private int maxPwdAttempt;
         private const string USERCHANGE = "User changed the account";
         private const string APPARAM = "application/json; charset=utf-8";

@@ -14,7 +14,7 @@ namespace Infrastructure
     /// <summary>
     /// Wrapper around the NLog logger that writes encrypted messages
     /// </summary>
-    public class NunitLogger : ICustomLogger, IDisposable
+    public class NLogLogger : ICustomLogger, IDisposable
     {
         private Logger Logger;
         private static ICustomLogger CustomLogger;
@@ -27,7 +27,7 @@ namespace Infrastructure
         /// DEBUG* log files into a "4.0_Logs" subfolder when the first subfolder has a different
         /// name. A missing log folder or any IO error is silently ignored.
         /// </summary>
-        static NunitLogger()
+        static NLogLogger()
         {
             NLog.LogManager.Configuration = new XmlLoggingConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NLog.config"), true);
             string LocalArpath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\SeldaNix\\SeldaNix Outlook Addin" + "\\Outlook_Log\\";
@@ -55,7 +55,7 @@ namespace Infrastructure
             catch (Exception ex) { }
         }
 
-        private NunitLogger(Type t)
+        private NLogLogger(Type t)
         {
             Logger = LogManager.GetLogger(GenericToString(t));
             CheckLoggerQueue();
@@ -68,7 +68,7 @@ namespace Infrastructure
         public static ICustomLogger CreateLoggerInstance()
         {
             // The static field holds the most recently created instance.
-            CustomLogger = new NunitLogger(new StackFrame(1).GetMethod().DeclaringType);
+            CustomLogger = new NLogLogger(new StackFrame(1).GetMethod().DeclaringType);
             return CustomLogger;
         }
 
