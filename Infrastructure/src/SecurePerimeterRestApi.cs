@@ -156,8 +156,7 @@ namespace Infrastructure
         {
             using (var webresponse = ResponseGet(resourcePath, null))
             {
-                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-                return responseValue;
+                return new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
             }
         }
 
@@ -215,8 +214,7 @@ namespace Infrastructure
             Logger.Info("executing POST call and fetching response");
             using (var webresponse = ResponsePost(resourcePath, requestBytes))
             {
-                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-                return responseValue;
+                return new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
             }
         }
 
@@ -234,8 +232,7 @@ namespace Infrastructure
             }
             using (var webresponse = ResponsePut(path, body))
             {
-                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-                return responseValue;
+                return new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
             }
         }
         public string Delete(string resourcePath)
@@ -243,8 +240,7 @@ namespace Infrastructure
             Logger.Info("executing DELETE call and fetching response");
             using (var webresponse = ResponseDelete( resourcePath))
             {
-                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-                return responseValue;
+                return new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
             }
         }
 

@@ -104,7 +104,7 @@ namespace Infrastructure.Model
         {
             try
             {
-                Appointment app = new Appointment()
+                return new Appointment()
                 {
                     Id = this.Id,
                     IsMeetingChanged = this.IsMeetingChanged,
@@ -112,7 +112,6 @@ namespace Infrastructure.Model
                     IsPersonal = this.IsPersonal,
                     ShowSingleInviteToHost = this.ShowSingleInviteToHost
                 };
-                return app;
             }
             catch (Exception ex)
             {
