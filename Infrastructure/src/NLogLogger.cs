@@ -30,24 +30,24 @@ namespace Infrastructure
         static NLogLogger()
         {
             NLog.LogManager.Configuration = new XmlLoggingConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NLog.config"), true);
-            string LocalArpath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\SeldaNix\\SeldaNix Outlook Addin" + "\\Outlook_Log\\";
+            string logFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\SeldaNix\\SeldaNix Outlook Addin" + "\\Outlook_Log\\";
             try
             {
-                DirectoryInfo Info = new DirectoryInfo(LocalArpath);
-                var DirInfo = Info.GetDirectories().FirstOrDefault();
+                DirectoryInfo logFolder = new DirectoryInfo(logFolderPath);
+                var firstSubfolder = logFolder.GetDirectories().FirstOrDefault();
 
                 // Only the first subdirectory returned is checked, so whether the move runs
                 // depends on the enumeration order.
-                if (DirInfo == null || (DirInfo != null && !DirInfo.Name.Contains("4.0_Logs")))
+                if (firstSubfolder == null || (firstSubfolder != null && !firstSubfolder.Name.Contains("4.0_Logs")))
                 {
-                    DirectoryInfo setDir = Directory.CreateDirectory(LocalArpath + "4.0_Logs");
-                    FileInfo[] files = Info.GetFiles().ToArray();
+                    DirectoryInfo archiveFolder = Directory.CreateDirectory(logFolderPath + "4.0_Logs");
+                    FileInfo[] files = logFolder.GetFiles().ToArray();
 
                     foreach (FileInfo File in files)
                     {
                         if (File.Name.ToUpper().StartsWith("DEBUG"))
                         {
-                            System.IO.File.Move(File.FullName, (setDir.FullName + "\\" + File.Name));
+                            System.IO.File.Move(File.FullName, (archiveFolder.FullName + "\\" + File.Name));
                         }
                     }
                 }
