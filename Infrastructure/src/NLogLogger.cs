@@ -125,32 +125,32 @@ namespace Infrastructure
                                 {
                                     case "info":
                                         {
-                                            logmsg.LoggerClass.Info(str);
+                                            logmsg.Logger.Info(str);
                                             break;
                                         }
                                     case "error":
                                         {
-                                            logmsg.LoggerClass.Error(str);
+                                            logmsg.Logger.Error(str);
                                             break;
                                         }
                                     case "debug":
                                         {
-                                            logmsg.LoggerClass.Debug(str);
+                                            logmsg.Logger.Debug(str);
                                             break;
                                         }
                                     case "fatal":
                                         {
-                                            logmsg.LoggerClass.Fatal(str);
+                                            logmsg.Logger.Fatal(str);
                                             break;
                                         }
                                     case "warn":
                                         {
-                                            logmsg.LoggerClass.Warn(str);
+                                            logmsg.Logger.Warn(str);
                                             break;
                                         }
                                     case "trace":
                                         {
-                                            logmsg.LoggerClass.Trace(str);
+                                            logmsg.Logger.Trace(str);
                                             break;
                                         }
 
@@ -170,7 +170,7 @@ namespace Infrastructure
         {
             var LogInfo = new LoggerInfo();
             LogInfo.LogType = llevel;
-            LogInfo.LoggerClass = log;
+            LogInfo.Logger = log;
             LogInfo.Message = msg;
             LoggerCollection.Add(LogInfo);
         }

@@ -219,7 +219,7 @@ namespace Infrastructure
     internal class LoggerInfo
     {
         public NLog.LogLevel LogType { get; set; }
-        public NLog.ILogger LoggerClass { get; set; }
+        public NLog.ILogger Logger { get; set; }
         public string Message { get; set; }
     }
 }
