@@ -106,9 +106,9 @@ namespace Infrastructure
         {
             try
             {
-                var basePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + CONFIGPATH;
-                if (System.IO.File.Exists(basePath))
-                    System.IO.File.Delete(basePath);
+                var configFilePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + CONFIGPATH;
+                if (System.IO.File.Exists(configFilePath))
+                    System.IO.File.Delete(configFilePath);
                 Logger.Info(Resources.LogDeleteConfig);
                 // These resets run even when no file existed, so calling Delete always clears the
                 // cached credentials and preferences in memory.

@@ -39,9 +39,9 @@ namespace Infrastructure.Model
             // and Code "abc". A trailing slash gives an empty Code.
             if (webUrl.Contains("/"))
             {
-                var match = webUrl.Split(new[] { '/' });
-                MeetingId = match[0];
-                Code = match[1];
+                var segments = webUrl.Split(new[] { '/' });
+                MeetingId = segments[0];
+                Code = segments[1];
             }
             else
             {
