@@ -19,7 +19,7 @@ namespace Infrastructure
         private const string CRYPTERROR = "Data was not {0}. An error occurred";
         private const string CONFIGLOCATEINFO = "found config file , now validating....";
         private const string CONFIGSAVE = "saving the config file....";
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private static string ENTROPYSTR = "#%%%^^%$^$#%$^8^%^#^($^%#%^#%$#%&*%&*%^*^99aa";
 
         /// <summary>
@@ -106,9 +106,9 @@ namespace Infrastructure
         {
             try
             {
-                var basePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + CONFIGPATH;
-                if (System.IO.File.Exists(basePath))
-                    System.IO.File.Delete(basePath);
+                var configFilePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + CONFIGPATH;
+                if (System.IO.File.Exists(configFilePath))
+                    System.IO.File.Delete(configFilePath);
                 Logger.Info(Resources.LogDeleteConfig);
                 // These resets run even when no file existed, so calling Delete always clears the
                 // cached credentials and preferences in memory.
@@ -219,7 +219,7 @@ namespace Infrastructure
     internal class LoggerInfo
     {
         public NLog.LogLevel LogType { get; set; }
-        public NLog.ILogger LoggerClass { get; set; }
+        public NLog.ILogger Logger { get; set; }
         public string Message { get; set; }
     }
 }

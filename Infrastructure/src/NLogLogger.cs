@@ -14,7 +14,7 @@ namespace Infrastructure
     /// <summary>
     /// Wrapper around the NLog logger that writes encrypted messages
     /// </summary>
-    public class NunitLogger : ICustomLogger, IDisposable
+    public class NLogLogger : ICustomLogger, IDisposable
     {
         private Logger Logger;
         private static ICustomLogger CustomLogger;
@@ -27,27 +27,27 @@ namespace Infrastructure
         /// DEBUG* log files into a "4.0_Logs" subfolder when the first subfolder has a different
         /// name. A missing log folder or any IO error is silently ignored.
         /// </summary>
-        static NunitLogger()
+        static NLogLogger()
         {
             NLog.LogManager.Configuration = new XmlLoggingConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NLog.config"), true);
-            string LocalArpath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\SeldaNix\\SeldaNix Outlook Addin" + "\\Outlook_Log\\";
+            string logFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\SeldaNix\\SeldaNix Outlook Addin" + "\\Outlook_Log\\";
             try
             {
-                DirectoryInfo Info = new DirectoryInfo(LocalArpath);
-                var DirInfo = Info.GetDirectories().FirstOrDefault();
+                DirectoryInfo logFolder = new DirectoryInfo(logFolderPath);
+                var firstSubfolder = logFolder.GetDirectories().FirstOrDefault();
 
                 // Only the first subdirectory returned is checked, so whether the move runs
                 // depends on the enumeration order.
-                if (DirInfo == null || (DirInfo != null && !DirInfo.Name.Contains("4.0_Logs")))
+                if (firstSubfolder == null || (firstSubfolder != null && !firstSubfolder.Name.Contains("4.0_Logs")))
                 {
-                    DirectoryInfo setDir = Directory.CreateDirectory(LocalArpath + "4.0_Logs");
-                    FileInfo[] files = Info.GetFiles().ToArray();
+                    DirectoryInfo archiveFolder = Directory.CreateDirectory(logFolderPath + "4.0_Logs");
+                    FileInfo[] files = logFolder.GetFiles().ToArray();
 
                     foreach (FileInfo File in files)
                     {
                         if (File.Name.ToUpper().StartsWith("DEBUG"))
                         {
-                            System.IO.File.Move(File.FullName, (setDir.FullName + "\\" + File.Name));
+                            System.IO.File.Move(File.FullName, (archiveFolder.FullName + "\\" + File.Name));
                         }
                     }
                 }
@@ -55,7 +55,7 @@ namespace Infrastructure
             catch (Exception ex) { }
         }
 
-        private NunitLogger(Type t)
+        private NLogLogger(Type t)
         {
             Logger = LogManager.GetLogger(GenericToString(t));
             CheckLoggerQueue();
@@ -68,7 +68,7 @@ namespace Infrastructure
         public static ICustomLogger CreateLoggerInstance()
         {
             // The static field holds the most recently created instance.
-            CustomLogger = new NunitLogger(new StackFrame(1).GetMethod().DeclaringType);
+            CustomLogger = new NLogLogger(new StackFrame(1).GetMethod().DeclaringType);
             return CustomLogger;
         }
 
@@ -125,32 +125,32 @@ namespace Infrastructure
                                 {
                                     case "info":
                                         {
-                                            logmsg.LoggerClass.Info(str);
+                                            logmsg.Logger.Info(str);
                                             break;
                                         }
                                     case "error":
                                         {
-                                            logmsg.LoggerClass.Error(str);
+                                            logmsg.Logger.Error(str);
                                             break;
                                         }
                                     case "debug":
                                         {
-                                            logmsg.LoggerClass.Debug(str);
+                                            logmsg.Logger.Debug(str);
                                             break;
                                         }
                                     case "fatal":
                                         {
-                                            logmsg.LoggerClass.Fatal(str);
+                                            logmsg.Logger.Fatal(str);
                                             break;
                                         }
                                     case "warn":
                                         {
-                                            logmsg.LoggerClass.Warn(str);
+                                            logmsg.Logger.Warn(str);
                                             break;
                                         }
                                     case "trace":
                                         {
-                                            logmsg.LoggerClass.Trace(str);
+                                            logmsg.Logger.Trace(str);
                                             break;
                                         }
 
@@ -170,7 +170,7 @@ namespace Infrastructure
         {
             var LogInfo = new LoggerInfo();
             LogInfo.LogType = llevel;
-            LogInfo.LoggerClass = log;
+            LogInfo.Logger = log;
             LogInfo.Message = msg;
             LoggerCollection.Add(LogInfo);
         }

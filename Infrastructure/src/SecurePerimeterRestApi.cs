@@ -17,7 +17,7 @@ namespace Infrastructure
         /// </summary>
         private static readonly int HTTP_TIMEOUT = 10000;
         private static readonly string CONTENT_TYPE = "application/json; charset=utf-8";
-        private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
+        private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
 
         /// <summary>
         /// Read on every request, so a change to Settings takes effect on the next call.
@@ -156,8 +156,7 @@ namespace Infrastructure
         {
             using (var webresponse = ResponseGet(resourcePath, null))
             {
-                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-                return responseValue;
+                return new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
             }
         }
 
@@ -215,8 +214,7 @@ namespace Infrastructure
             Logger.Info("executing POST call and fetching response");
             using (var webresponse = ResponsePost(resourcePath, requestBytes))
             {
-                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-                return responseValue;
+                return new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
             }
         }
 
@@ -234,8 +232,7 @@ namespace Infrastructure
             }
             using (var webresponse = ResponsePut(path, body))
             {
-                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-                return responseValue;
+                return new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
             }
         }
         public string Delete(string resourcePath)
@@ -243,8 +240,7 @@ namespace Infrastructure
             Logger.Info("executing DELETE call and fetching response");
             using (var webresponse = ResponseDelete( resourcePath))
             {
-                var responseValue = new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
-                return responseValue;
+                return new StreamReader(webresponse.GetResponseStream()).ReadToEnd();
             }
         }
 
