@@ -764,7 +764,7 @@ namespace MessagingService
                 }
                 else if (type == SeldaNixDataType.SendErrorReport)
                 {
-                    var view = SendErrorReprtViewModel.Instance;
+                    var view = SendErrorReportViewModel.Instance;
                     w.ActiveViewData = view;
                     var res = w.ShowDialog();
 

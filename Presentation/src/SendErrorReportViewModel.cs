@@ -11,12 +11,12 @@ namespace Presentation
     /// View model for the error report form, which checks the optional e-mail address before
     /// finishing.
     /// </summary>
-    public  class SendErrorReprtViewModel : ViewModelBase
+    public  class SendErrorReportViewModel : ViewModelBase
     {
         /// <summary>
         /// A shared instance, so Text, Email and any earlier error message stay between showings.
         /// </summary>
-        public static SendErrorReprtViewModel Instance = new SendErrorReprtViewModel();
+        public static SendErrorReportViewModel Instance = new SendErrorReportViewModel();
 
         private string m_text;
         public string Text
@@ -49,7 +49,7 @@ namespace Presentation
 
 
         public ICommand SendReport { get; set; }
-        public SendErrorReprtViewModel()
+        public SendErrorReportViewModel()
         {
             this.SendReport = this.SendReport ?? new RelayCommand(this.SendErrorReport, null);
             IsNotValidEmail = Visibility.Collapsed;
