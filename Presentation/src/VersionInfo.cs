@@ -17,7 +17,7 @@ namespace Presentation
         public static VersionInfo Instance = new VersionInfo();
         private string prod_ver;
         private string text;
-        private string _name2;
+        private string _name;
         public bool Send_Error_Logs { get; private set; }
 
         public VersionInfo()
@@ -27,17 +27,17 @@ namespace Presentation
             Close = Close ?? new RelayCommand(UpdateValues);
         }
 
-        public string ProductVersion2
+        public string ProductVersion
         {
             get { return Settings.VersionInfo; }
-            set { prod_ver = "Default_Text"; RaisePropertyChanged("ProductVersion2"); }
+            set { prod_ver = "Default_Text"; RaisePropertyChanged("ProductVersion"); }
         }
 
         /// <summary>
         /// Reads WhatsNew.txt from the application's base directory. Returns an empty string when
         /// the file is missing or any read fails, because every exception is swallowed.
         /// </summary>
-        public string returnfromRTF()
+        public string ReadWhatsNewText()
         {
             string path, rtf_contents = "";
             try
@@ -56,12 +56,12 @@ namespace Presentation
 
         }
 
-        public string Texts2
+        public string WhatsNewText
         {
             // The file is read again on every get, so each binding refresh picks up the current
             // file contents.
-            get { return returnfromRTF(); }
-            set { text = "Default_Text"; RaisePropertyChanged("Texts2"); }
+            get { return ReadWhatsNewText(); }
+            set { text = "Default_Text"; RaisePropertyChanged("WhatsNewText"); }
         }
 
         public ICommand Close { get; set; }
@@ -70,16 +70,16 @@ namespace Presentation
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public string Name2
+        public string Name
         {
-            get { return _name2; }
+            get { return _name; }
 
             set
             {
-                if (value != _name2)
+                if (value != _name)
                 {
-                    _name2 = value;
-                    this.RaisePropertyChanged("Name2");
+                    _name = value;
+                    this.RaisePropertyChanged("Name");
                 }
             }
         }
