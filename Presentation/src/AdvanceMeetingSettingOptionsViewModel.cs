@@ -24,7 +24,7 @@ using System.ComponentModel;
         private bool m_disallowchat = false;
         private bool m_encrypt = false;
         private bool m_silententry = false;
-        private bool m_allowtelephonparticipant = false;
+        private bool m_allowtelephoneparticipant = false;
         public string Text 
         {
             get
@@ -192,11 +192,11 @@ using System.ComponentModel;
         { 
             get 
             {
-                return m_allowtelephonparticipant;
+                return m_allowtelephoneparticipant;
             } 
             set 
             {
-                m_allowtelephonparticipant = value;
+                m_allowtelephoneparticipant = value;
                 if (PropertyChanged != null)
                 {
                     this.PropertyChanged(this, new PropertyChangedEventArgs("AllowTelephoneParticipant"));

@@ -23,7 +23,7 @@ namespace Presentation
         /// Stays null until IsPersonalMeetingId is first assigned, since the constructor never sets
         /// it.
         /// </summary>
-        private AdvanceMeetingSettingOptionsViewModel m_activeview;
+        private AdvanceMeetingSettingOptionsViewModel m_activesettings;
         private Boolean m_result = true;
 
 
@@ -119,10 +119,10 @@ namespace Presentation
 
         public AdvanceMeetingSettingOptionsViewModel ActiveSettings
         {
-            get { return m_activeview; }
+            get { return m_activesettings; }
             set 
             { 
-                m_activeview = value;
+                m_activesettings = value;
                 if (PropertyChanged != null)
                 {
                     PropertyChanged(this, new PropertyChangedEventArgs("ActiveSettings"));
