@@ -71,7 +71,6 @@ namespace Presentation
                     {
                         try
                         {
-                            new SAMLModel();
                             SAMLModel.Instance.doc_content = (content.documentElement.InnerText);
 
                             Logger.Info("SAML response received");
