@@ -204,8 +204,6 @@ namespace Presentation
             // The result must be set before the event is raised, because handlers read
             // DialogResult to learn which button was pressed. Button 1 means yes (true).
             _dialogResult = true;
-            // This throws NullReferenceException if nothing has subscribed to UpdateValueDone,
-            // since it is invoked without a null check.
             UpdateValueDone(this, new EventArgs());
         }
 
