@@ -44,8 +44,8 @@ namespace Presentation
         private string error_text;
         public string ErrorText { get { return error_text; } set { error_text = value; RaisePropertyChanged("ErrorText"); } }
 
-        private Visibility is_validemail;
-        public Visibility IsNotValidEmail { get { return is_validemail; } set { is_validemail = value; RaisePropertyChanged("IsNotValidEmail"); } }
+        private Visibility is_notvalidemail;
+        public Visibility IsNotValidEmail { get { return is_notvalidemail; } set { is_notvalidemail = value; RaisePropertyChanged("IsNotValidEmail"); } }
 
 
         public ICommand SendReport { get; set; }
