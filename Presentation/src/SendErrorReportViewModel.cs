@@ -11,12 +11,12 @@ namespace Presentation
     /// View model for the error report form, which checks the optional e-mail address before
     /// finishing.
     /// </summary>
-    public  class SendErrorReprtViewModel : ViewModelBase
+    public  class SendErrorReportViewModel : ViewModelBase
     {
         /// <summary>
         /// A shared instance, so Text, Email and any earlier error message stay between showings.
         /// </summary>
-        public static SendErrorReprtViewModel Instance = new SendErrorReprtViewModel();
+        public static SendErrorReportViewModel Instance = new SendErrorReportViewModel();
 
         private string m_text;
         public string Text
@@ -44,12 +44,12 @@ namespace Presentation
         private string error_text;
         public string ErrorText { get { return error_text; } set { error_text = value; RaisePropertyChanged("ErrorText"); } }
 
-        private Visibility is_validemail;
-        public Visibility IsNotValidEmail { get { return is_validemail; } set { is_validemail = value; RaisePropertyChanged("IsNotValidEmail"); } }
+        private Visibility is_notvalidemail;
+        public Visibility IsNotValidEmail { get { return is_notvalidemail; } set { is_notvalidemail = value; RaisePropertyChanged("IsNotValidEmail"); } }
 
 
         public ICommand SendReport { get; set; }
-        public SendErrorReprtViewModel()
+        public SendErrorReportViewModel()
         {
             this.SendReport = this.SendReport ?? new RelayCommand(this.SendErrorReport, null);
             IsNotValidEmail = Visibility.Collapsed;
