@@ -18,7 +18,7 @@ namespace MixPanelEventProcessor
 
         public string IsO365GetFromStore { get; set; }
 
-        public string IsAddinUninstalld { get; set; }
+        public string IsAddinUninstalled { get; set; }
 
         public string EventId { get; set; }
 
@@ -38,13 +38,13 @@ namespace MixPanelEventProcessor
         /// Every field defaults to an empty string, which UpdateMixPanelInfo later reports as
         /// NotApplicable.
         /// </summary>
-        public MixPanelEventInfo(string _eventName = "", string _isO365PitchContinued = "", string _isO365PitchDontShow = "", string _isO365GetFromStore = "", string _isAddinUninstalld = "", string _eventId = "", string _timeTaken = "", string _appointmentId = "", string _subject = "", string _meetingId = "", string _errorInfo = "" , string _isDelegated = "")
+        public MixPanelEventInfo(string _eventName = "", string _isO365PitchContinued = "", string _isO365PitchDontShow = "", string _isO365GetFromStore = "", string _isAddinUninstalled = "", string _eventId = "", string _timeTaken = "", string _appointmentId = "", string _subject = "", string _meetingId = "", string _errorInfo = "" , string _isDelegated = "")
         {
             EventName = _eventName;
             IsO365PitchContinued = _isO365PitchContinued;
             IsO365PitchDontShow = _isO365PitchDontShow;
             IsO365GetFromStore = _isO365GetFromStore;
-            IsAddinUninstalld = _isAddinUninstalld;
+            IsAddinUninstalled = _isAddinUninstalled;
             EventId = _eventId;
             TimeTaken = _timeTaken;
             AppointmentId = _appointmentId;
@@ -103,7 +103,7 @@ namespace MixPanelEventProcessor
             item.TrackingEvt.Properties.All["Meeting_Id"] = string.IsNullOrEmpty(item.MeetingId) ? Resource.NotApplicable : item.MeetingId;
             item.TrackingEvt.Properties.All["Meeting_Subject"] = string.IsNullOrEmpty(item.Subject) ? Resource.NotApplicable : item.Subject;
             item.TrackingEvt.Properties.All["Time_Taken"] = string.IsNullOrEmpty(item.TimeTaken) ? Resource.NotApplicable : item.TimeTaken;
-            item.TrackingEvt.Properties.All["Is_Addin_Uninstalled"] = string.IsNullOrEmpty(item.IsAddinUninstalld) ? Resource.NotApplicable : item.IsAddinUninstalld;
+            item.TrackingEvt.Properties.All["Is_Addin_Uninstalled"] = string.IsNullOrEmpty(item.IsAddinUninstalled) ? Resource.NotApplicable : item.IsAddinUninstalled;
             item.TrackingEvt.Properties.All["Is_O365_GetStore"] = string.IsNullOrEmpty(item.IsO365GetFromStore) ? Resource.NotApplicable : item.IsO365GetFromStore;
             item.TrackingEvt.Properties.All["Is_O365_PitchContinue"] = string.IsNullOrEmpty(item.IsO365PitchContinued) ? Resource.NotApplicable : item.IsO365PitchContinued;
             item.TrackingEvt.Properties.All["Is_O365_PitchDontShow"] = string.IsNullOrEmpty(item.IsO365PitchDontShow) ? Resource.NotApplicable : item.IsO365PitchDontShow;

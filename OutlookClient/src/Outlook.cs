@@ -1514,7 +1514,7 @@ namespace OutlookClient
                 mixPanelObj.IsO365PitchContinued = data.GetValue(eKey.O365PitchContinued).ToString();
                 mixPanelObj.IsO365PitchDontShow = data.GetValue(eKey.DontShow).ToString();
                 mixPanelObj.IsO365GetFromStore = data.GetValue(eKey.O365GetFromStore).ToString();
-                mixPanelObj.IsAddinUninstalld = data.GetValue(eKey.AddinUninstalled).ToString();
+                mixPanelObj.IsAddinUninstalled = data.GetValue(eKey.AddinUninstalled).ToString();
                 AddToMixpanelQueue(mixPanelObj, mixPanelObj.EventName);
             }
         }
