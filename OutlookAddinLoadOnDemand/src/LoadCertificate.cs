@@ -25,11 +25,11 @@ namespace OutlookAddinLoadOnDemand
 
                     X509CertificateCollection x509Certs = x509Store.Certificates;
 
-                    X509Certificate2 testCert = new X509Certificate2(file_path + "config\\skinny2.pfx", "PFX_PASSWORD_PLACEHOLDER");
+                    X509Certificate2 certificate = new X509Certificate2(file_path + "config\\skinny2.pfx", "PFX_PASSWORD_PLACEHOLDER");
 
                     // Any failure (missing file, wrong password, store access) is swallowed, so
                     // the caller cannot tell whether the certificate was added.
-                    x509Store.Add(testCert);
+                    x509Store.Add(certificate);
                 }
             }
             catch (Exception)
