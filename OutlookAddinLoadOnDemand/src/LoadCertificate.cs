@@ -23,8 +23,6 @@ namespace OutlookAddinLoadOnDemand
                 {
                     x509Store.Open(OpenFlags.ReadWrite);
 
-                    X509CertificateCollection x509Certs = x509Store.Certificates;
-
                     X509Certificate2 certificate = new X509Certificate2(file_path + "config\\skinny2.pfx", "PFX_PASSWORD_PLACEHOLDER");
 
                     // Any failure (missing file, wrong password, store access) is swallowed, so
