@@ -14,7 +14,7 @@ namespace PelriRel
             // Any failure stops the remaining deletions but is swallowed, so uninstall continues.
             try
             {
-                string UserDocumentPath;
+                string AddinFolderPath;
                 string[] FilesToDelete = { "RALSATIXSettings.settings", "RALSATIXSettings_temp.settings", "DelegatedFolderList.txt", "UserLoginInfo.txt" };
                 foreach (string filename in FilesToDelete)
                 {
@@ -26,10 +26,10 @@ namespace PelriRel
                 // Resolves to the parent of the config folder; path ends in a separator, so "..\"
                 // climbs one level and GetFullPath normalizes it, leaving a trailing backslash for
                 // the concatenation below.
-                UserDocumentPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(path, @"..\"));
-                if (System.IO.File.Exists(UserDocumentPath + "AddinInstallerOverrideClass.InstallState"))
+                AddinFolderPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(path, @"..\"));
+                if (System.IO.File.Exists(AddinFolderPath + "AddinInstallerOverrideClass.InstallState"))
                 {
-                    System.IO.File.Delete(UserDocumentPath + "AddinInstallerOverrideClass.InstallState");
+                    System.IO.File.Delete(AddinFolderPath + "AddinInstallerOverrideClass.InstallState");
                 }
             }
             catch (Exception)
