@@ -17,7 +17,7 @@ namespace OutlookClient.Extension
     /// Extension methods on Inspector and AppointmentItem that format the invite body through the
     /// Word editor and change custom field flags.
     /// </summary>
-    public static class OlInsptectorExtension
+    public static class OlInspectorExtension
     {
         private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
 
