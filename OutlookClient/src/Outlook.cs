@@ -218,11 +218,11 @@ namespace OutlookClient
             long endtime = olAp.EndInEndTimeZone.DateTimeToLong();
             if (olAp.IsRecurring && olAp.RecurrenceState == OlRecurrenceState.olApptMaster)
             {
-                Infrastructure.Model.RecurrencePattern recurranceInfo = null;
+                Infrastructure.Model.RecurrencePattern recurrenceInfo = null;
 
-                recurranceInfo = GetAppointmentRecurrence(olAp.GetRecurrencePattern());
+                recurrenceInfo = GetAppointmentRecurrence(olAp.GetRecurrencePattern());
 
-                    ap.Recurrence = recurranceInfo;
+                    ap.Recurrence = recurrenceInfo;
             }
 
             ap.Timezone = tzone.Id;
@@ -343,14 +343,14 @@ namespace OutlookClient
                         {
                             if (typeOfMeeting == "Cal")
                             {
-                                AddToMixPanelMixPanelTimerDictionary("ScheduleButtonCal" + ap.Id);
+                                AddToMixPanelTimerDictionary("ScheduleButtonCal" + ap.Id);
 
                             }
                             else if (typeOfMeeting == "NonCal")
                             {
                                 // The NonCal timer uses the "ScheduleButton" key, as ScheduleMeeting
                                 // does.
-                                AddToMixPanelMixPanelTimerDictionary("ScheduleButton" + ap.Id);
+                                AddToMixPanelTimerDictionary("ScheduleButton" + ap.Id);
                             }
                         }
                         catch (Exception e)
@@ -452,13 +452,13 @@ namespace OutlookClient
                 Cancelled = false;
                 var newappointment = false;
                 TimeZoneInfo tz = TimeZoneInfo.FindSystemTimeZoneById(oAppointment.StartTimeZone.ID);
-                Infrastructure.Model.RecurrencePattern recurranceInfo = null;
+                Infrastructure.Model.RecurrencePattern recurrenceInfo = null;
                 long starttime = oAppointment.StartInStartTimeZone.DateTimeToLong();
                 long endtime = oAppointment.EndInEndTimeZone.DateTimeToLong();
 
                 if (oAppointment.IsRecurring && oAppointment.RecurrenceState == OlRecurrenceState.olApptMaster)
                 {
-                    recurranceInfo = GetAppointmentRecurrence(oAppointment.GetRecurrencePattern());
+                    recurrenceInfo = GetAppointmentRecurrence(oAppointment.GetRecurrencePattern());
                 }
 
                 if (ap == null)
@@ -470,11 +470,11 @@ namespace OutlookClient
                     {
                         aliases = GetAlias();
 
-                        ap = MeetingMedium.DelegateHandler.DelegateMeeting(aliases, starttime, endtime, recurranceInfo, tz.Id);
+                        ap = MeetingMedium.DelegateHandler.DelegateMeeting(aliases, starttime, endtime, recurrenceInfo, tz.Id);
                     }
                     else
                     {
-                        ap = MeetingMedium.ScheduleHandler.ScheduleMeeting(starttime, endtime, recurranceInfo, tz.Id);
+                        ap = MeetingMedium.ScheduleHandler.ScheduleMeeting(starttime, endtime, recurrenceInfo, tz.Id);
                     }
 
                     // A shared calendar with no aliases returns an Appointment with no Id;
@@ -706,7 +706,7 @@ namespace OutlookClient
                             mixp_ob.EventId = "Schedule_Button_" + ap.Id;
                             mixp_ob.TrackingEvt.EventName = mixp_ob.EventName;
                         }
-                        AddToMixPanelMixPanelTimerDictionary("ScheduleButton" + ap.Id);
+                        AddToMixPanelTimerDictionary("ScheduleButton" + ap.Id);
                     }
                     catch (Exception i)
                     {
@@ -822,7 +822,7 @@ namespace OutlookClient
                         mp_obj.TrackingEvt.EventName = mp_obj.EventName;
                         mp_obj.IsDelegated = ap.IsDelegatedAppointment.ToString();
                     }
-                    AddToMixPanelMixPanelTimerDictionary("ScheduleButtonCal" + ap.Id);
+                    AddToMixPanelTimerDictionary("ScheduleButtonCal" + ap.Id);
                 }
 
                 return actionPerformed;
@@ -976,7 +976,7 @@ namespace OutlookClient
             try
             {
                 AppointmentItem item = appointmentItem.Appointment.Item;
-                Inspector insepctor = appointmentItem.Inspector;
+                Inspector inspector = appointmentItem.Inspector;
                 Logger.Info("In Update Moderator Content");
 
                 // If the organizer header is already in the body, there is nothing to add.
@@ -991,7 +991,7 @@ namespace OutlookClient
                 {
                     Logger.Info("Id found is: " + id);
                     var moderatorcontent = GetModeratorContentFromServer(item, id.ToString());
-                    string richhtext = Encoding.Default.GetString(item.RTFBody);
+                    string richText = Encoding.Default.GetString(item.RTFBody);
                     string content = item.Body;
 
                     var richSingleinvite = "-----------------------------------------------------------------------------------------------------------------------------------";
@@ -1000,17 +1000,17 @@ namespace OutlookClient
 
                     // The long dash run is checked before the short one, because the short run is
                     // a prefix of the long run and would match inside it.
-                    int index = richhtext.IndexOf(richSingleinvite);
+                    int index = richText.IndexOf(richSingleinvite);
                     if (index == -1)
-                        index = richhtext.IndexOf(singleinvite);
+                        index = richText.IndexOf(singleinvite);
 
                     string previousSingleinvite = string.Empty;
                     if (index >= 0)
                     {
                         // Everything before the delimiter is kept as previousSingleinvite;
-                        // richhtext is left holding the delimiter onward.
-                        previousSingleinvite = richhtext.Remove(index);
-                        richhtext = richhtext.Remove(0, previousSingleinvite.Length);
+                        // richText is left holding the delimiter onward.
+                        previousSingleinvite = richText.Remove(index);
+                        richText = richText.Remove(0, previousSingleinvite.Length);
                     }
 
                     string participantcontent = string.Empty;
@@ -1025,16 +1025,16 @@ namespace OutlookClient
                         participantcontent = Encoding.Default.GetString(item.RTFBody);
                     }
 
-                    bool hasPartContent = richhtext.Contains("**PARTICIPANT");
-                    if (!string.IsNullOrEmpty(richhtext) && richhtext.Trim().LastIndexOf("}") == richhtext.Trim().Length - 1)
-                        richhtext = richhtext.Remove(richhtext.LastIndexOf('}'));
+                    bool hasPartContent = richText.Contains("**PARTICIPANT");
+                    if (!string.IsNullOrEmpty(richText) && richText.Trim().LastIndexOf("}") == richText.Trim().Length - 1)
+                        richText = richText.Remove(richText.LastIndexOf('}'));
 
                     if (hasPartContent)
                     {
                         // An extra asterisk is added to the existing participant header, which
                         // changes how it appears in the body.
-                        richhtext = richhtext.Replace("**PARTICIPANT", "***PARTICIPANT");
-                        item.RTFBody = Encoding.Default.GetBytes(previousSingleinvite + richhtext + participantcontent);
+                        richText = richText.Replace("**PARTICIPANT", "***PARTICIPANT");
+                        item.RTFBody = Encoding.Default.GetBytes(previousSingleinvite + richText + participantcontent);
                     }
                     else
                     {
@@ -1048,7 +1048,7 @@ namespace OutlookClient
                             // one document.
                             singleinviteContent = singleinviteContent.Remove(singleinviteContent.LastIndexOf("}"));
                         }
-                        item.RTFBody = Encoding.Default.GetBytes(previousSingleinvite + singleinviteContent + richhtext + participantcontent);
+                        item.RTFBody = Encoding.Default.GetBytes(previousSingleinvite + singleinviteContent + richText + participantcontent);
                     }
 
                     return true;
@@ -1330,7 +1330,7 @@ namespace OutlookClient
             }
 
             Dictionary<eKey, string> settings = MeetingMedium.SettingHandler.Get(ap);
-            AddToMixPanelMixPanelTimerDictionary("CheckInMeetingSettings");
+            AddToMixPanelTimerDictionary("CheckInMeetingSettings");
             if (settings == null)
             {
                 if (InternetConnectivity.CheckConnection() && Configuration.Instance.LoggedIn)
@@ -1552,18 +1552,18 @@ namespace OutlookClient
                 // is detected.
                 var mixpanelevent = CreateMixPanelEvent("DelimiterTampered", "Delimiter_Tampered_" + method, null, null, null);
 
-                string richhtext = Encoding.Default.GetString(olAppointment.RTFBody);
+                string richText = Encoding.Default.GetString(olAppointment.RTFBody);
 
-                int index = richhtext.IndexOf(Outlook.plainheadersingleinvite);
+                int index = richText.IndexOf(Outlook.plainheadersingleinvite);
 
                 // Two or more runs of 39 dots mean both single-invite delimiters are still
                 // present, so the body counts as untampered and no event is sent.
-                if (Regex.Matches(richhtext, @"\.{39}").Count >= 2)
+                if (Regex.Matches(richText, @"\.{39}").Count >= 2)
                     return;
 
                 // Tampering is assumed when the plain delimiter is gone, or when no meeting URL
                 // follows it.
-                if (index == -1 || !richhtext.ContainsBJNurl(index))
+                if (index == -1 || !richText.ContainsBJNurl(index))
                 {
                     Logger.Error("DELIMITER WAS TAMPERED");
 
@@ -1688,7 +1688,7 @@ namespace OutlookClient
             }
         }
 
-        public void AddToMixPanelMixPanelTimerDictionary(string eventName)
+        public void AddToMixPanelTimerDictionary(string eventName)
         {
             if (MixPanelManager == null)
             {

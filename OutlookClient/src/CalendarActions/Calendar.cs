@@ -65,11 +65,11 @@ namespace OutlookClient.CalendarActions
                     {
                         //Outlook calendar doesn't adapt time from right pane, user clicked on outlook icon directly
                         //Use the current time and suggest next timeslot
-                        var currrentTime = Utility.RoundUpHour(DateTime.Now, TimeSpan.FromMinutes(30));
+                        var currentTime = Utility.RoundUpHour(DateTime.Now, TimeSpan.FromMinutes(30));
                         // The date comes from the selection and the time of day from the rounded
                         // current time. For example, a selected day with a rounded time of 14:30
                         // gives 14:30 to 15:00 on that day.
-                        var suggestedStartTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, currrentTime.Hour, currrentTime.Minute, currrentTime.Second);
+                        var suggestedStartTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, currentTime.Hour, currentTime.Minute, currentTime.Second);
                         startTime = suggestedStartTime;
                         endTime = startTime.AddMinutes(30);
                     }

@@ -443,7 +443,7 @@ namespace OutlookClient.Extension
         /// </summary>
         static public string[] GetAttendees(this AppointmentItem olAppointment)
         {
-            List<string> attendes = new List<string>();
+            List<string> attendees = new List<string>();
             try
             {
                 Recipients recipientList = olAppointment.Recipients;
@@ -494,7 +494,7 @@ namespace OutlookClient.Extension
                                                 : mem.AddressEntryUserType == OlAddressEntryUserType.olSmtpAddressEntry || mem.AddressEntryUserType == OlAddressEntryUserType.olOutlookContactAddressEntry ? mem.Address : string.Empty;
                                             if (!string.IsNullOrWhiteSpace(memAdd))
                                             {
-                                                attendes.Add(memAdd);
+                                                attendees.Add(memAdd);
                                             }
                                         }
                                     }
@@ -503,18 +503,18 @@ namespace OutlookClient.Extension
                             break;
                     }
                     if (!string.IsNullOrWhiteSpace(address))
-                        attendes.Add(address);
+                        attendees.Add(address);
                 }
                 // Only the COM objects from the last loop pass are released here.
                 if (addEntry != null) { Marshal.ReleaseComObject(addEntry); addEntry = null; }
                 if (rec != null) { Marshal.ReleaseComObject(rec); rec = null; }
                 if (recipientList != null) { Marshal.ReleaseComObject(recipientList); recipientList = null; }
-                return attendes.ToArray();
+                return attendees.ToArray();
             }
             catch
             {
                 Logger.Error("Unable to resolve attendes");
-                return attendes.ToArray();
+                return attendees.ToArray();
             }
         }
         public static List<string> GetMailBoxSMTP(this Folder fol, NameSpace ns)

@@ -388,12 +388,12 @@ namespace OutlookClient.Wrappers
                     if (apptItem.IsRecurring && apptItem.RecurrenceState == OlRecurrenceState.olApptMaster)
                     {
                         Logger.Info("Sending Appointment item with recurrence");
-                        var outlookRReccurrence = apptItem.GetRecurrencePattern();
+                        var outlookRecurrence = apptItem.GetRecurrencePattern();
 
                         // Yearly recurrences are refused and cancel the send before any remote
                         // call is made.
-                        if (outlookRReccurrence.RecurrenceType == OlRecurrenceType.olRecursYearly ||
-                            outlookRReccurrence.RecurrenceType == OlRecurrenceType.olRecursYearNth)
+                        if (outlookRecurrence.RecurrenceType == OlRecurrenceType.olRecursYearly ||
+                            outlookRecurrence.RecurrenceType == OlRecurrenceType.olRecursYearNth)
                         {
                             Cancel = true;
                             using (var owner = new Form())
@@ -402,7 +402,7 @@ namespace OutlookClient.Wrappers
                             return;
                         }
 
-                        var recurrence = Outlook.GetAppointmentRecurrence(outlookRReccurrence);
+                        var recurrence = Outlook.GetAppointmentRecurrence(outlookRecurrence);
                         if (recurrence != null)
                         {
                             ralsatixAppointment.Recurrence = recurrence;
