@@ -40,8 +40,8 @@ namespace OutlookClient
         private static ICustomLogger Logger = NunitLogger.CreateLoggerInstance();
         private static IMixPanelEventManager MixPanelManager = null;
         // Company specific Constants.
-        private static string RALSATIX_Company_3 = "RALSATIX MEET TEST";
-        private static string RALSATIX_Company_4 = "SeldaNix";
+        private static string RALSATIX_TestCompany = "RALSATIX MEET TEST";
+        private static string RALSATIX_Company = "SeldaNix";
         private Inspector _currentInspector;
         public string UserRoomSettingsUrl
         {
@@ -572,7 +572,7 @@ namespace OutlookClient
                 // Occurrences and exceptions inherit Companies from the series master, so the
                 // "{SeldaNix}" marker is added only on masters and single items.
                 if (oAppointment.RecurrenceState != OlRecurrenceState.olApptOccurrence && oAppointment.RecurrenceState != OlRecurrenceState.olApptException)
-                    oAppointment.Companies = string.IsNullOrWhiteSpace(oAppointment.Companies) ? "{" + RALSATIX_Company_4 + "}" : oAppointment.Companies + "{" + RALSATIX_Company_4 + "}";
+                    oAppointment.Companies = string.IsNullOrWhiteSpace(oAppointment.Companies) ? "{" + RALSATIX_Company + "}" : oAppointment.Companies + "{" + RALSATIX_Company + "}";
 
                 // An empty location gets the join URL; otherwise UpdateAppLocation swaps in or
                 // appends the URL and keeps the rest of the text.
@@ -987,7 +987,7 @@ namespace OutlookClient
                 var id = item.GetUserPropertyVal("RALSATIX Mid");
                 // This only runs for items whose Companies contains the test company marker and
                 // that carry a meeting Id.
-                if (id != null && item != null && !string.IsNullOrWhiteSpace(item.Companies) && item.Companies.Contains(RALSATIX_Company_3))
+                if (id != null && item != null && !string.IsNullOrWhiteSpace(item.Companies) && item.Companies.Contains(RALSATIX_TestCompany))
                 {
                     Logger.Info("Id found is: " + id);
                     var moderatorcontent = GetModeratorContentFromServer(item, id.ToString());
@@ -1525,7 +1525,7 @@ namespace OutlookClient
         /// <summary>
         /// Reading RTFBody and writing the same bytes back makes Outlook reprocess the body.
         /// </summary>
-        public bool uFormatUrl(AppointmentItem olappointment)
+        public bool FormatUrl(AppointmentItem olappointment)
         {
             try
             {
@@ -1905,12 +1905,12 @@ namespace OutlookClient
                     if (currentAppointment.RecurrenceState != OlRecurrenceState.olApptOccurrence && currentAppointment.RecurrenceState != OlRecurrenceState.olApptException && !string.IsNullOrWhiteSpace(currentAppointment.Companies))
                     {
                         // Only the first marker form found is removed.
-                        if (currentAppointment.Companies.Contains(RALSATIX_Company_3))
-                            currentAppointment.Companies = currentAppointment.Companies.Replace(RALSATIX_Company_3, "");
-                        else if (currentAppointment.Companies.Contains("{" + RALSATIX_Company_4 + "}"))
-                            currentAppointment.Companies = currentAppointment.Companies.Replace("{" + RALSATIX_Company_4 + "}", "");
-                        else if (currentAppointment.Companies.Contains(RALSATIX_Company_4))
-                            currentAppointment.Companies = currentAppointment.Companies.Replace(RALSATIX_Company_4, "");
+                        if (currentAppointment.Companies.Contains(RALSATIX_TestCompany))
+                            currentAppointment.Companies = currentAppointment.Companies.Replace(RALSATIX_TestCompany, "");
+                        else if (currentAppointment.Companies.Contains("{" + RALSATIX_Company + "}"))
+                            currentAppointment.Companies = currentAppointment.Companies.Replace("{" + RALSATIX_Company + "}", "");
+                        else if (currentAppointment.Companies.Contains(RALSATIX_Company))
+                            currentAppointment.Companies = currentAppointment.Companies.Replace(RALSATIX_Company, "");
                     }
 
                     var url = string.IsNullOrWhiteSpace(currentAppointment.Location) ? null : currentAppointment.Location.GetUrl();

@@ -56,11 +56,11 @@ namespace OutlookClient
         /// <summary>
         /// Wraps a single alias in a one-element array, replacing any aliases already held.
         /// </summary>
-        public void SetAliases(string aliases)
+        public void SetAliases(string alias)
         {
             try
             {
-                Aliases = new[] {aliases};
+                Aliases = new[] {alias};
             }
             catch
             {   }

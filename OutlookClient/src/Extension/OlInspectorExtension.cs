@@ -69,7 +69,7 @@ namespace OutlookClient.Extension
                     {
                         // This is null when the open item is not an appointment, and then
                         // single-invite headers keep their style.
-                        AppointmentItem mailItem = inspector.CurrentItem as AppointmentItem;
+                        AppointmentItem appointmentItem = inspector.CurrentItem as AppointmentItem;
                         Range range = wordEditor.Range();
                         object missing = System.Reflection.Missing.Value;
 
@@ -91,7 +91,7 @@ namespace OutlookClient.Extension
                             {
                                 //Applying style only for single invite
                                 //if outlook invite then apply header_text
-                                if (mailItem != null && mailItem.MeetingStatus == OlMeetingStatus.olMeeting)
+                                if (appointmentItem != null && appointmentItem.MeetingStatus == OlMeetingStatus.olMeeting)
                                 {
                                     range.Style = WdBuiltinStyle.wdStyleHeader; //Do not remove this format
                                 }
@@ -115,7 +115,7 @@ namespace OutlookClient.Extension
                             {
                                 //Applying style only for single invite
                                 //if outlook invite then apply header_text
-                                if (mailItem != null && mailItem.MeetingStatus == OlMeetingStatus.olMeeting)
+                                if (appointmentItem != null && appointmentItem.MeetingStatus == OlMeetingStatus.olMeeting)
                                 {
                                     range.Style = WdBuiltinStyle.wdStyleHeader; //Do not remove this format
                                 }
@@ -125,8 +125,8 @@ namespace OutlookClient.Extension
                         // Releases the range, item and document references taken here, as
                         // UpdateStyle does for its document.
                         Marshal.ReleaseComObject(range);
-                        if (mailItem != null)
-                            Marshal.ReleaseComObject(mailItem);
+                        if (appointmentItem != null)
+                            Marshal.ReleaseComObject(appointmentItem);
                         Marshal.ReleaseComObject(wordEditor);
                     }
 
@@ -229,7 +229,7 @@ namespace OutlookClient.Extension
         public static void SuppressUserPropertyPrinting(this AppointmentItem appt)
         {
             UserProperties props = null;
-            UserProperty prop1 = null;
+            UserProperty prop = null;
             try
             {
                 //Type of the UserProperty
@@ -251,17 +251,17 @@ namespace OutlookClient.Extension
                     // COM collections are 1-based, so the index runs from 1 to Count inclusive.
                     for (int i = 1; i <= props.Count; i++)
                     {
-                        prop1 = props[i];
-                        if (prop1 != null)
+                        prop = props[i];
+                        if (prop != null)
                         {
                             // Only these three fields are changed, matched by name ignoring case.
-                            if (prop1.Name.Equals("Moderator Passcode", StringComparison.CurrentCultureIgnoreCase) ||
-                                prop1.Name.Equals("RALSATIX Mid", StringComparison.CurrentCultureIgnoreCase) ||
-                                prop1.Name.Equals("typeofmeeting", StringComparison.CurrentCultureIgnoreCase))
+                            if (prop.Name.Equals("Moderator Passcode", StringComparison.CurrentCultureIgnoreCase) ||
+                                prop.Name.Equals("RALSATIX Mid", StringComparison.CurrentCultureIgnoreCase) ||
+                                prop.Name.Equals("typeofmeeting", StringComparison.CurrentCultureIgnoreCase))
                             {
                                 // Get the type object. Bind flags as GetProperty
-                                propType = prop1.GetType();
-                                object dispIdProp = propType.InvokeMember(propInString, System.Reflection.BindingFlags.GetProperty, null, prop1, null);
+                                propType = prop.GetType();
+                                object dispIdProp = propType.InvokeMember(propInString, System.Reflection.BindingFlags.GetProperty, null, prop, null);
                                 //There is flag value 4 for hidden properties in outlook, need to remove is as it need to be shown in description(for Rich text format)
                                 //Detailed on this flag value : https://msdn.microsoft.com/en-us/library/office/cc842487.aspx
                                 //Remove that flag and then set the property
@@ -281,12 +281,12 @@ namespace OutlookClient.Extension
 
                                     object[] newVisibility = new object[1] { flagValue };
 
-                                    propType.InvokeMember(propInString, System.Reflection.BindingFlags.SetProperty, null, prop1, newVisibility);
+                                    propType.InvokeMember(propInString, System.Reflection.BindingFlags.SetProperty, null, prop, newVisibility);
                                 }
                             }
                             // Dropped after each item, so finally releases a property only when an
                             // exception stopped the loop while it was in use.
-                            prop1 = null;
+                            prop = null;
                         }
                     }
                 }
@@ -297,10 +297,10 @@ namespace OutlookClient.Extension
             }
             finally
             {
-                if (prop1 != null)
+                if (prop != null)
                 {
-                    Marshal.ReleaseComObject(prop1);
-                    prop1 = null;
+                    Marshal.ReleaseComObject(prop);
+                    prop = null;
                 }
 
                 if (props != null)

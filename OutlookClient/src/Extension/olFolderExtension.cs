@@ -330,23 +330,23 @@ namespace OutlookClient.Extension
             {
                 dynamic plainTextBody = System.Text.Encoding.Default.GetString(olAppointment.RTFBody);
 
-                string delimiter1 = @".......................................";
-                string delimiter2 = @"\hich\af31502\dbch\af31501\loch\f31502 ";
+                string singleInviteDelimiter = @".......................................";
+                string rtfFontRun = @"\hich\af31502\dbch\af31501\loch\f31502 ";
 
                 // The last occurrence of this RTF font run is taken out of a working copy only, so
                 // delimiter lookups ignore it while the returned text keeps it.
-                int lastBJIndex = plainTextBody.LastIndexOf(delimiter2);
+                int lastBJIndex = plainTextBody.LastIndexOf(rtfFontRun);
                 string plainTextBodyTemp = plainTextBody;
                 // A match at index 0 is not removed, because the test is greater than zero.
                 if (lastBJIndex > 0)
                 {
-                    plainTextBodyTemp = plainTextBody.Remove(lastBJIndex, delimiter2.Length);
+                    plainTextBodyTemp = plainTextBody.Remove(lastBJIndex, rtfFontRun.Length);
                 }
                 // This position comes from the working copy. The two only differ after the removed
                 // run, so positions before it still agree and later ones are moved on below.
-                int minIndex = plainTextBodyTemp.IndexOf(delimiter1);
+                int minIndex = plainTextBodyTemp.IndexOf(singleInviteDelimiter);
 
-                // Counts runs of exactly 39 dots, the same length as delimiter1.
+                // Counts runs of exactly 39 dots, the same length as singleInviteDelimiter.
                 int delimiterOccurence = System.Text.RegularExpressions.Regex.Matches(plainTextBodyTemp, @"\.{39}").Count;
                 // Exactly one delimiter is expected to be followed by a meeting link; if the
                 // delimiter or link is absent, that is logged but trimming still goes ahead.
@@ -366,7 +366,7 @@ namespace OutlookClient.Extension
                 // A position past the removed run is moved on by the run's length, so that it
                 // points into the unmodified body.
                 if (lastBJIndex > 0 && minIndex > lastBJIndex)
-                    minIndex += delimiter2.Length;
+                    minIndex += rtfFontRun.Length;
                 // Everything from the organizer marker to the end is dropped.
                 if (minIndex >= 0)
                 {
@@ -374,7 +374,7 @@ namespace OutlookClient.Extension
                 }
                 // This search runs on the already shortened body, so it only finds a delimiter
                 // that lies before the organizer section.
-                int participantIndex = plainTextBody.IndexOf(delimiter1);
+                int participantIndex = plainTextBody.IndexOf(singleInviteDelimiter);
 
                 if (participantIndex < 0)
                 {
@@ -404,18 +404,18 @@ namespace OutlookClient.Extension
             {
                 dynamic plainTextBody = System.Text.Encoding.Default.GetString(olAppointment.RTFBody);
 
-                string delimiter2 = @"\hich\af31502\dbch\af31501\loch\f31502 ";
-                int lastBJIndex = plainTextBody.LastIndexOf(delimiter2);
+                string rtfFontRun = @"\hich\af31502\dbch\af31501\loch\f31502 ";
+                int lastBJIndex = plainTextBody.LastIndexOf(rtfFontRun);
                 string plainTextBodyTemp = plainTextBody;
                 if (lastBJIndex > 0)
                 {
-                    plainTextBodyTemp = plainTextBody.Remove(lastBJIndex, delimiter2.Length);
+                    plainTextBodyTemp = plainTextBody.Remove(lastBJIndex, rtfFontRun.Length);
                 }
                 int organizerIndex = plainTextBodyTemp.IndexOf("***MEETING ORGANIZER INFORMATION(THIS WILL NOT BE SENT TO PARTICIPANTS)***");
                 // As in TrimSingleInviteContent, a position past the removed run is moved on by
                 // the run's length to point into the unmodified body.
                 if (lastBJIndex > 0 && organizerIndex > lastBJIndex)
-                    organizerIndex += delimiter2.Length;
+                    organizerIndex += rtfFontRun.Length;
                 // This index is taken before the organizer section is cut. It is still valid after
                 // that cut only when the participant marker comes first. If it lies past the new
                 // end, Remove throws and the catch path runs.

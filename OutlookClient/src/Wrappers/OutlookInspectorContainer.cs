@@ -15,8 +15,8 @@ namespace OutlookClient.Wrappers
         private const string RALSATIXIdKey = "RALSATIX Mid";
         public Inspector Inspector { get; private set; }
         public OutlookAppointmentContainer Appointment { get; private set; }
-        private string RALSATIX_Company_3 = "RALSATIX MEET TEST";
-        private string RALSATIX_Company_4 = "SeldaNix";
+        private string RALSATIX_TestCompany = "RALSATIX MEET TEST";
+        private string RALSATIX_Company = "SeldaNix";
         /// <summary>
         /// Only appointment windows get an Appointment wrapper and event hookup; for a null
         /// inspector or a non-appointment item, Appointment stays null and no events are connected.
@@ -64,14 +64,14 @@ namespace OutlookClient.Wrappers
                     if (Appointment.Item != null && !string.IsNullOrWhiteSpace(Appointment.Item.Companies))
                     {
                         //Format body content only if company name is RALSATIX MEET TEST or SeldaNix
-                        if (Appointment.Item.Companies.Contains(RALSATIX_Company_3) || Appointment.Item.Companies.Contains(RALSATIX_Company_4))
+                        if (Appointment.Item.Companies.Contains(RALSATIX_TestCompany) || Appointment.Item.Companies.Contains(RALSATIX_Company))
                         {
-                            // The test company gets the timestamp formatting flag, and only it has
+                            // The test company gets its headers styled, and only it has
                             // the old bookmark tags stripped below.
-                            bool isSGround = Appointment.Item.Companies.Contains(RALSATIX_Company_3);
-                            Inspector.FormatContent(Appointment.SeldaNixAppointment.ShowSingleInviteToHost, isSGround);
+                            bool updateHeader = Appointment.Item.Companies.Contains(RALSATIX_TestCompany);
+                            Inspector.FormatContent(Appointment.SeldaNixAppointment.ShowSingleInviteToHost, updateHeader);
 
-                            if (Appointment.Item.Companies.Contains(RALSATIX_Company_3))
+                            if (Appointment.Item.Companies.Contains(RALSATIX_TestCompany))
                             {
                                 Inspector.DeletePrevBookMarkTags();
                             }
@@ -190,8 +190,8 @@ namespace OutlookClient.Wrappers
                             // through Encoding.Default, so the round trip depends on the machine's
                             // ANSI code page.
                             aptOutlook.RTFBody = Encoding.Default.GetBytes(ap.Body + System.Text.Encoding.Default.GetString(aptOutlook.RTFBody));
-                            var isSGround = true;/*the isSground flag will be used to format the time stamp*/
-                            Inspector.FormatContent(ap.ShowSingleInviteToHost, isSGround);
+                            var updateHeader = true;/*makes FormatContent style the headers*/
+                            Inspector.FormatContent(ap.ShowSingleInviteToHost, updateHeader);
                         }                        
                         aptOutlook.Save();
                     }
