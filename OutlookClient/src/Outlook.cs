@@ -218,11 +218,7 @@ namespace OutlookClient
             long endtime = olAp.EndInEndTimeZone.DateTimeToLong();
             if (olAp.IsRecurring && olAp.RecurrenceState == OlRecurrenceState.olApptMaster)
             {
-                Infrastructure.Model.RecurrencePattern recurrenceInfo = null;
-
-                recurrenceInfo = GetAppointmentRecurrence(olAp.GetRecurrencePattern());
-
-                    ap.Recurrence = recurrenceInfo;
+                ap.Recurrence = GetAppointmentRecurrence(olAp.GetRecurrencePattern());
             }
 
             ap.Timezone = tzone.Id;

@@ -23,8 +23,7 @@ namespace OutlookClient
         {
             try
             {
-                var token = _serverhandler.GetAppToken(Resource.OAUTH2_TOKEN_URL);
-                return token;
+                return _serverhandler.GetAppToken(Resource.OAUTH2_TOKEN_URL);
 
             }
             catch

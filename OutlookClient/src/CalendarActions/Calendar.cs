@@ -69,8 +69,7 @@ namespace OutlookClient.CalendarActions
                         // The date comes from the selection and the time of day from the rounded
                         // current time. For example, a selected day with a rounded time of 14:30
                         // gives 14:30 to 15:00 on that day.
-                        var suggestedStartTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, currentTime.Hour, currentTime.Minute, currentTime.Second);
-                        startTime = suggestedStartTime;
+                        startTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, currentTime.Hour, currentTime.Minute, currentTime.Second);
                         endTime = startTime.AddMinutes(30);
                     }
 
