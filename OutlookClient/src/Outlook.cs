@@ -1152,7 +1152,7 @@ namespace OutlookClient
             }
             catch (WebException e)
             {
-                // On web errors a stub carrying only the Id is returned, so callers get a non-null
+                // On web errors an Appointment carrying only the Id is returned, so callers get a non-null
                 // result whatever the status code.
                 Appointment ap = new Appointment();
                 ap.Id = Id;
