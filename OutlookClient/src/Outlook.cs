@@ -40,8 +40,8 @@ namespace OutlookClient
         private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private static IMixPanelEventManager MixPanelManager = null;
         // Company specific Constants.
-        private static string RALSATIX_Company_3 = "RALSATIX MEET TEST";
-        private static string RALSATIX_Company_4 = "SeldaNix";
+        private static string RALSATIX_TestCompany = "RALSATIX MEET TEST";
+        private static string RALSATIX_Company = "SeldaNix";
         private Inspector _currentInspector;
         public string UserRoomSettingsUrl
         {
@@ -218,11 +218,7 @@ namespace OutlookClient
             long endtime = olAp.EndInEndTimeZone.DateTimeToLong();
             if (olAp.IsRecurring && olAp.RecurrenceState == OlRecurrenceState.olApptMaster)
             {
-                Infrastructure.Model.RecurrencePattern recurranceInfo = null;
-
-                recurranceInfo = GetAppointmentRecurrence(olAp.GetRecurrencePattern());
-
-                    ap.Recurrence = recurranceInfo;
+                ap.Recurrence = GetAppointmentRecurrence(olAp.GetRecurrencePattern());
             }
 
             ap.Timezone = tzone.Id;
@@ -343,14 +339,14 @@ namespace OutlookClient
                         {
                             if (typeOfMeeting == "Cal")
                             {
-                                AddToMixPanelMixPanelTimerDictionary("ScheduleButtonCal" + ap.Id);
+                                AddToMixPanelTimerDictionary("ScheduleButtonCal" + ap.Id);
 
                             }
                             else if (typeOfMeeting == "NonCal")
                             {
                                 // The NonCal timer uses the "ScheduleButton" key, as ScheduleMeeting
                                 // does.
-                                AddToMixPanelMixPanelTimerDictionary("ScheduleButton" + ap.Id);
+                                AddToMixPanelTimerDictionary("ScheduleButton" + ap.Id);
                             }
                         }
                         catch (Exception e)
@@ -452,13 +448,13 @@ namespace OutlookClient
                 Cancelled = false;
                 var newappointment = false;
                 TimeZoneInfo tz = TimeZoneInfo.FindSystemTimeZoneById(oAppointment.StartTimeZone.ID);
-                Infrastructure.Model.RecurrencePattern recurranceInfo = null;
+                Infrastructure.Model.RecurrencePattern recurrenceInfo = null;
                 long starttime = oAppointment.StartInStartTimeZone.DateTimeToLong();
                 long endtime = oAppointment.EndInEndTimeZone.DateTimeToLong();
 
                 if (oAppointment.IsRecurring && oAppointment.RecurrenceState == OlRecurrenceState.olApptMaster)
                 {
-                    recurranceInfo = GetAppointmentRecurrence(oAppointment.GetRecurrencePattern());
+                    recurrenceInfo = GetAppointmentRecurrence(oAppointment.GetRecurrencePattern());
                 }
 
                 if (ap == null)
@@ -470,11 +466,11 @@ namespace OutlookClient
                     {
                         aliases = GetAlias();
 
-                        ap = MeetingMedium.DelegateHandler.DelegateMeeting(aliases, starttime, endtime, recurranceInfo, tz.Id);
+                        ap = MeetingMedium.DelegateHandler.DelegateMeeting(aliases, starttime, endtime, recurrenceInfo, tz.Id);
                     }
                     else
                     {
-                        ap = MeetingMedium.ScheduleHandler.ScheduleMeeting(starttime, endtime, recurranceInfo, tz.Id);
+                        ap = MeetingMedium.ScheduleHandler.ScheduleMeeting(starttime, endtime, recurrenceInfo, tz.Id);
                     }
 
                     // A shared calendar with no aliases returns an Appointment with no Id;
@@ -572,7 +568,7 @@ namespace OutlookClient
                 // Occurrences and exceptions inherit Companies from the series master, so the
                 // "{SeldaNix}" marker is added only on masters and single items.
                 if (oAppointment.RecurrenceState != OlRecurrenceState.olApptOccurrence && oAppointment.RecurrenceState != OlRecurrenceState.olApptException)
-                    oAppointment.Companies = string.IsNullOrWhiteSpace(oAppointment.Companies) ? "{" + RALSATIX_Company_4 + "}" : oAppointment.Companies + "{" + RALSATIX_Company_4 + "}";
+                    oAppointment.Companies = string.IsNullOrWhiteSpace(oAppointment.Companies) ? "{" + RALSATIX_Company + "}" : oAppointment.Companies + "{" + RALSATIX_Company + "}";
 
                 // An empty location gets the join URL; otherwise UpdateAppLocation swaps in or
                 // appends the URL and keeps the rest of the text.
@@ -706,7 +702,7 @@ namespace OutlookClient
                             mixp_ob.EventId = "Schedule_Button_" + ap.Id;
                             mixp_ob.TrackingEvt.EventName = mixp_ob.EventName;
                         }
-                        AddToMixPanelMixPanelTimerDictionary("ScheduleButton" + ap.Id);
+                        AddToMixPanelTimerDictionary("ScheduleButton" + ap.Id);
                     }
                     catch (Exception i)
                     {
@@ -822,7 +818,7 @@ namespace OutlookClient
                         mp_obj.TrackingEvt.EventName = mp_obj.EventName;
                         mp_obj.IsDelegated = ap.IsDelegatedAppointment.ToString();
                     }
-                    AddToMixPanelMixPanelTimerDictionary("ScheduleButtonCal" + ap.Id);
+                    AddToMixPanelTimerDictionary("ScheduleButtonCal" + ap.Id);
                 }
 
                 return actionPerformed;
@@ -976,7 +972,7 @@ namespace OutlookClient
             try
             {
                 AppointmentItem item = appointmentItem.Appointment.Item;
-                Inspector insepctor = appointmentItem.Inspector;
+                Inspector inspector = appointmentItem.Inspector;
                 Logger.Info("In Update Moderator Content");
 
                 // If the organizer header is already in the body, there is nothing to add.
@@ -987,11 +983,11 @@ namespace OutlookClient
                 var id = item.GetUserPropertyVal("RALSATIX Mid");
                 // This only runs for items whose Companies contains the test company marker and
                 // that carry a meeting Id.
-                if (id != null && item != null && !string.IsNullOrWhiteSpace(item.Companies) && item.Companies.Contains(RALSATIX_Company_3))
+                if (id != null && item != null && !string.IsNullOrWhiteSpace(item.Companies) && item.Companies.Contains(RALSATIX_TestCompany))
                 {
                     Logger.Info("Id found is: " + id);
                     var moderatorcontent = GetModeratorContentFromServer(item, id.ToString());
-                    string richhtext = Encoding.Default.GetString(item.RTFBody);
+                    string richText = Encoding.Default.GetString(item.RTFBody);
                     string content = item.Body;
 
                     var richSingleinvite = "-----------------------------------------------------------------------------------------------------------------------------------";
@@ -1000,17 +996,17 @@ namespace OutlookClient
 
                     // The long dash run is checked before the short one, because the short run is
                     // a prefix of the long run and would match inside it.
-                    int index = richhtext.IndexOf(richSingleinvite);
+                    int index = richText.IndexOf(richSingleinvite);
                     if (index == -1)
-                        index = richhtext.IndexOf(singleinvite);
+                        index = richText.IndexOf(singleinvite);
 
                     string previousSingleinvite = string.Empty;
                     if (index >= 0)
                     {
                         // Everything before the delimiter is kept as previousSingleinvite;
-                        // richhtext is left holding the delimiter onward.
-                        previousSingleinvite = richhtext.Remove(index);
-                        richhtext = richhtext.Remove(0, previousSingleinvite.Length);
+                        // richText is left holding the delimiter onward.
+                        previousSingleinvite = richText.Remove(index);
+                        richText = richText.Remove(0, previousSingleinvite.Length);
                     }
 
                     string participantcontent = string.Empty;
@@ -1025,16 +1021,16 @@ namespace OutlookClient
                         participantcontent = Encoding.Default.GetString(item.RTFBody);
                     }
 
-                    bool hasPartContent = richhtext.Contains("**PARTICIPANT");
-                    if (!string.IsNullOrEmpty(richhtext) && richhtext.Trim().LastIndexOf("}") == richhtext.Trim().Length - 1)
-                        richhtext = richhtext.Remove(richhtext.LastIndexOf('}'));
+                    bool hasPartContent = richText.Contains("**PARTICIPANT");
+                    if (!string.IsNullOrEmpty(richText) && richText.Trim().LastIndexOf("}") == richText.Trim().Length - 1)
+                        richText = richText.Remove(richText.LastIndexOf('}'));
 
                     if (hasPartContent)
                     {
                         // An extra asterisk is added to the existing participant header, which
                         // changes how it appears in the body.
-                        richhtext = richhtext.Replace("**PARTICIPANT", "***PARTICIPANT");
-                        item.RTFBody = Encoding.Default.GetBytes(previousSingleinvite + richhtext + participantcontent);
+                        richText = richText.Replace("**PARTICIPANT", "***PARTICIPANT");
+                        item.RTFBody = Encoding.Default.GetBytes(previousSingleinvite + richText + participantcontent);
                     }
                     else
                     {
@@ -1048,7 +1044,7 @@ namespace OutlookClient
                             // one document.
                             singleinviteContent = singleinviteContent.Remove(singleinviteContent.LastIndexOf("}"));
                         }
-                        item.RTFBody = Encoding.Default.GetBytes(previousSingleinvite + singleinviteContent + richhtext + participantcontent);
+                        item.RTFBody = Encoding.Default.GetBytes(previousSingleinvite + singleinviteContent + richText + participantcontent);
                     }
 
                     return true;
@@ -1156,7 +1152,7 @@ namespace OutlookClient
             }
             catch (WebException e)
             {
-                // On web errors a stub carrying only the Id is returned, so callers get a non-null
+                // On web errors an Appointment carrying only the Id is returned, so callers get a non-null
                 // result whatever the status code.
                 Appointment ap = new Appointment();
                 ap.Id = Id;
@@ -1330,7 +1326,7 @@ namespace OutlookClient
             }
 
             Dictionary<eKey, string> settings = MeetingMedium.SettingHandler.Get(ap);
-            AddToMixPanelMixPanelTimerDictionary("CheckInMeetingSettings");
+            AddToMixPanelTimerDictionary("CheckInMeetingSettings");
             if (settings == null)
             {
                 if (InternetConnectivity.CheckConnection() && Configuration.Instance.LoggedIn)
@@ -1525,7 +1521,7 @@ namespace OutlookClient
         /// <summary>
         /// Reading RTFBody and writing the same bytes back makes Outlook reprocess the body.
         /// </summary>
-        public bool uFormatUrl(AppointmentItem olappointment)
+        public bool FormatUrl(AppointmentItem olappointment)
         {
             try
             {
@@ -1552,18 +1548,18 @@ namespace OutlookClient
                 // is detected.
                 var mixpanelevent = CreateMixPanelEvent("DelimiterTampered", "Delimiter_Tampered_" + method, null, null, null);
 
-                string richhtext = Encoding.Default.GetString(olAppointment.RTFBody);
+                string richText = Encoding.Default.GetString(olAppointment.RTFBody);
 
-                int index = richhtext.IndexOf(Outlook.plainheadersingleinvite);
+                int index = richText.IndexOf(Outlook.plainheadersingleinvite);
 
                 // Two or more runs of 39 dots mean both single-invite delimiters are still
                 // present, so the body counts as untampered and no event is sent.
-                if (Regex.Matches(richhtext, @"\.{39}").Count >= 2)
+                if (Regex.Matches(richText, @"\.{39}").Count >= 2)
                     return;
 
                 // Tampering is assumed when the plain delimiter is gone, or when no meeting URL
                 // follows it.
-                if (index == -1 || !richhtext.ContainsBJNurl(index))
+                if (index == -1 || !richText.ContainsBJNurl(index))
                 {
                     Logger.Error("DELIMITER WAS TAMPERED");
 
@@ -1688,7 +1684,7 @@ namespace OutlookClient
             }
         }
 
-        public void AddToMixPanelMixPanelTimerDictionary(string eventName)
+        public void AddToMixPanelTimerDictionary(string eventName)
         {
             if (MixPanelManager == null)
             {
@@ -1905,12 +1901,12 @@ namespace OutlookClient
                     if (currentAppointment.RecurrenceState != OlRecurrenceState.olApptOccurrence && currentAppointment.RecurrenceState != OlRecurrenceState.olApptException && !string.IsNullOrWhiteSpace(currentAppointment.Companies))
                     {
                         // Only the first marker form found is removed.
-                        if (currentAppointment.Companies.Contains(RALSATIX_Company_3))
-                            currentAppointment.Companies = currentAppointment.Companies.Replace(RALSATIX_Company_3, "");
-                        else if (currentAppointment.Companies.Contains("{" + RALSATIX_Company_4 + "}"))
-                            currentAppointment.Companies = currentAppointment.Companies.Replace("{" + RALSATIX_Company_4 + "}", "");
-                        else if (currentAppointment.Companies.Contains(RALSATIX_Company_4))
-                            currentAppointment.Companies = currentAppointment.Companies.Replace(RALSATIX_Company_4, "");
+                        if (currentAppointment.Companies.Contains(RALSATIX_TestCompany))
+                            currentAppointment.Companies = currentAppointment.Companies.Replace(RALSATIX_TestCompany, "");
+                        else if (currentAppointment.Companies.Contains("{" + RALSATIX_Company + "}"))
+                            currentAppointment.Companies = currentAppointment.Companies.Replace("{" + RALSATIX_Company + "}", "");
+                        else if (currentAppointment.Companies.Contains(RALSATIX_Company))
+                            currentAppointment.Companies = currentAppointment.Companies.Replace(RALSATIX_Company, "");
                     }
 
                     var url = string.IsNullOrWhiteSpace(currentAppointment.Location) ? null : currentAppointment.Location.GetUrl();
