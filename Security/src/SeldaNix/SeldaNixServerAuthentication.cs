@@ -55,21 +55,21 @@ namespace Security.SeldaNix
 
         public OAuthResponse GetUserLoginAccess()
         {
-            OAuthResponse responce = null;
+            OAuthResponse response = null;
             try
             {
                 if (string.IsNullOrEmpty(Configuration.Instance.Token))
                 {
                     if (SecurityAuthentication() == OperationResult.Success)
                     {
-                        responce = Utility.Deserialize<OAuthResponse>(Configuration.Instance.Token);
+                        response = Utility.Deserialize<OAuthResponse>(Configuration.Instance.Token);
                     }
                 }
                 else
                 {
-                    responce = CheckValidToken();
+                    response = CheckValidToken();
                 }
-                return responce;
+                return response;
             }
             catch (Exception ex)
             {
@@ -80,20 +80,20 @@ namespace Security.SeldaNix
 
         public OAuthResponse CheckValidToken( bool? isSync = true )
         {
-            OAuthResponse responce = null;
+            OAuthResponse response = null;
             try
             {
-                responce = Utility.Deserialize<OAuthResponse>(Configuration.Instance.Token);
-                if (responce != null && responce.AccessToken != null)
+                response = Utility.Deserialize<OAuthResponse>(Configuration.Instance.Token);
+                if (response != null && response.AccessToken != null)
                 {
-                    IServerResponse info = CheckAccessTokenValidity(responce.AccessToken);
+                    IServerResponse info = CheckAccessTokenValidity(response.AccessToken);
                     if (info != null)
                     {
                         // if token is expired - 404 error is thrown.
                         if (info.StatusCode != 200)
                         {
                             if (info.StatusCode == 404)
-                                responce = GetRefreshToken( isSync );
+                                response = GetRefreshToken( isSync );
 
                             else
                             {
@@ -106,7 +106,7 @@ namespace Security.SeldaNix
                     if (string.IsNullOrEmpty(Configuration.Instance.UserFullName))
                     {
                     
-                        GetUserName(responce.AccessToken, responce.Scope.User);
+                        GetUserName(response.AccessToken, response.Scope.User);
                     }
                 }
 
@@ -118,16 +118,16 @@ namespace Security.SeldaNix
                 return null;
             }
 
-            return responce;
+            return response;
         }
 
-        private string GetUserName(string accessToken, string usedId)
+        private string GetUserName(string accessToken, string userId)
         {
             var client = new RestClient(ApiUrl);
             client.Proxy = System.Net.WebRequest.DefaultWebProxy;
             client.Proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
             serverResp = new SecurePerimeterResponse();
-            var request = new RestRequest(string.Format(Resources.SeldaNixUserInfo, usedId, accessToken), Method.GET);
+            var request = new RestRequest(string.Format(Resources.SeldaNixUserInfo, userId, accessToken), Method.GET);
             Logger.Info("Get user info based on userid and token");
             try
             {
@@ -226,17 +226,17 @@ namespace Security.SeldaNix
 
         private OAuthResponse GetRefreshToken( bool? isSync )
         {
-            OAuthResponse responce = null;
+            OAuthResponse response = null;
             try
             {
                 
-                responce = (OAuthResponse)GetAccessTokenFromRefreshToken_Complete(isSync);
-                if (responce == null)
+                response = (OAuthResponse)GetAccessTokenFromRefreshToken_Complete(isSync);
+                if (response == null)
                 {
                     if(isSync.HasValue)
                         if (SecurityAuthentication() == OperationResult.Success)
                         {
-                            responce = Utility.Deserialize<OAuthResponse>(Configuration.Instance.Token);
+                            response = Utility.Deserialize<OAuthResponse>(Configuration.Instance.Token);
                         }   
                 }
             }
@@ -245,7 +245,7 @@ namespace Security.SeldaNix
                 Logger.Error("Exception in returning access token =>\n Stack Trace =>" + ex.StackTrace);
                 return null;
             }
-            return responce;
+            return response;
         }
 
         private OperationResult CheckConnectivity(IServerResponse token)
