@@ -606,14 +606,14 @@ namespace Security.SeldaNix
         {
             try
             {
-                SAMLResponseModel AccessTokUri = ReturnAccessToken(userName, "", string.Format(Resources.SeldaNixSAMLAccessTokenUrl, enterprise_id)) as SAMLResponseModel;
-                if (AccessTokUri != null)
+                SAMLResponseModel samlResponse = ReturnAccessToken(userName, "", string.Format(Resources.SeldaNixSAMLAccessTokenUrl, enterprise_id)) as SAMLResponseModel;
+                if (samlResponse != null)
                 {
-                    string idp_login_URl = AccessTokUri.idPLoginUrl;
+                    string idpLoginUrl = samlResponse.idPLoginUrl;
                     Logger.Info(Resources.LogSAMLIdpURL);
                     
                     Dictionary<eKey, string> param = new Dictionary<eKey, string>();
-                    param.Add(eKey.Url, idp_login_URl);
+                    param.Add(eKey.Url, idpLoginUrl);
 
                     _dataservice.SetData(param, SeldaNixDataType.LatestUserName);
 
