@@ -41,7 +41,7 @@ namespace Tests
                     using (var reader = new StreamReader(new FileStream(log.FullName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
                         raw = reader.ReadToEnd();
                     Assert.DoesNotContain(message, raw);
-                    DecryptCSV.ReadTest(folder, log.Name, "\\Debug_test.csv");
+                    DecryptCSV.DecryptLog(folder, log.Name, "\\Debug_test.csv");
                     string text = File.ReadAllText(folder + "\\Debug_test.csv");
                     File.Delete(folder + "\\Debug_test.csv");
                     if (text.Contains(message))

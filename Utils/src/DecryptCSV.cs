@@ -17,7 +17,7 @@ namespace Utils
         /// <param name="folder">Folder of the log, where the readable file is written</param>
         /// <param name="file">The log file, a full path or a name in folder</param>
         /// <param name="destinationName">Name of the readable file, appended to folder</param>
-        public static void ReadTest(string folder, string file, string destinationName)
+        public static void DecryptLog(string folder, string file, string destinationName)
         {
             StringBuilder output = new StringBuilder();
             // The logger may still hold the file open for writing.

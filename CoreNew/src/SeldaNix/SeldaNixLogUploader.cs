@@ -123,7 +123,7 @@ namespace CoreNew.SeldaNix
                            
                             string uploadfilepath = filename;
                             //decrypting the source file
-                            DecryptCSV.ReadTest(folderpath, filename, destinationfilename);
+                            DecryptCSV.DecryptLog(folderpath, filename, destinationfilename);
                             // When decryption produced a file, that copy is uploaded and marked
                             // for deletion. Otherwise the raw source file is uploaded.
                             if (File.Exists(folderpath + destinationfilename))
