@@ -139,8 +139,8 @@ namespace Utils
             string appPath = null;
             try
             {
-                string version = protocol + @"\shell\open\command";
-                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version))
+                string commandKeyPath = protocol + @"\shell\open\command";
+                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(commandKeyPath))
                 {
                     if (appPathKey != null)
                     {
@@ -191,8 +191,8 @@ namespace Utils
             string appPath = null;
             try
             {
-                string version = protocol + @"\shell\open\command";
-                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version))
+                string commandKeyPath = protocol + @"\shell\open\command";
+                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(commandKeyPath))
                 {
                     if (appPathKey != null)
                     {
@@ -277,8 +277,8 @@ namespace Utils
             string appPath = null;
             try
             {
-                string version = @"bjnb\shell\open\command";
-                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version))
+                string commandKeyPath = @"bjnb\shell\open\command";
+                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(commandKeyPath))
                 {
                     if (appPathKey != null)
                     {
@@ -302,8 +302,8 @@ namespace Utils
             string appPath = null;
             try
             {
-                string version = @"ralsatix\shell\open\command";
-                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(version))
+                string commandKeyPath = @"ralsatix\shell\open\command";
+                using (RegistryKey appPathKey = Registry.ClassesRoot.OpenSubKey(commandKeyPath))
                 {
                     if (appPathKey != null)
                     {
@@ -424,15 +424,15 @@ namespace Utils
                     // the last dot are the major version. When the default value is missing the
                     // fallback text yields 9, the same as the return value when the key is missing
                     // or parsing fails.
-                    string test = versionKey.GetValue("", "Outlook.Application.9").ToString();
+                    string curVer = versionKey.GetValue("", "Outlook.Application.9").ToString();
                     // The key is closed here and then closed again in finally. Close is harmless
                     // on an already closed key.
                     versionKey.Close();
-                    int index = test.LastIndexOf(".");
+                    int index = curVer.LastIndexOf(".");
                     if (index >= 0)
                     {
-                        test = test.Remove(0, index + 1);
-                        return Convert.ToInt32(test);
+                        curVer = curVer.Remove(0, index + 1);
+                        return Convert.ToInt32(curVer);
                     }
                 }
 
@@ -460,17 +460,17 @@ namespace Utils
         {
             try
             {
-                RegistryKey volatileKey = Registry.CurrentUser.OpenSubKey("Software\\SeldaNix\\Outlook Addin");
+                RegistryKey addinKey = Registry.CurrentUser.OpenSubKey("Software\\SeldaNix\\Outlook Addin");
 
-                if (volatileKey != null)
+                if (addinKey != null)
                 {
-                    string[] subKeyNames = volatileKey.GetValueNames();
+                    string[] valueNames = addinKey.GetValueNames();
 
-                    if (subKeyNames.Contains("IsPerUserBuild"))
+                    if (valueNames.Contains("IsPerUserBuild"))
                     {
                         // The value is matched as the exact string "True", so any other text or
                         // casing counts as false.
-                        return volatileKey.GetValue("IsPerUserBuild").ToString() == "True" ? true : false;
+                        return addinKey.GetValue("IsPerUserBuild").ToString() == "True" ? true : false;
                     }
                     else
                     {
@@ -546,24 +546,24 @@ namespace Utils
         {
             try
             {
-                RegistryKey volatileKey = null;
+                RegistryKey addinKey = null;
 
                 // The package type is compared against a resource string rather than the literal
                 // "PerMachine", so the two values must stay identical or the HKCU branch is always
                 // taken.
                 if (ReturnPackageType().Equals(Resources.PerMachine))
                 {
-                    volatileKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\SeldaNix\\Outlook Addin");
+                    addinKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\SeldaNix\\Outlook Addin");
                 }
                 else
                 {
-                    volatileKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\SeldaNix\\Outlook Addin");
+                    addinKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\SeldaNix\\Outlook Addin");
                 }
 
                 string version = string.Empty;
-                if (volatileKey != null && volatileKey.GetValue("version") != null)
+                if (addinKey != null && addinKey.GetValue("version") != null)
                 {
-                    version = volatileKey.GetValue("version").ToString();
+                    version = addinKey.GetValue("version").ToString();
                 }
                 else
                 {
