@@ -41,10 +41,9 @@ namespace Utils
                 using (MemoryStream stream = new MemoryStream(Encoding.Unicode.GetBytes(json)))
                 {
                     // T needs a public parameterless constructor, and the instance only supplies
-                    // its runtime type to the serializer. ReadObject replaces it.
+                    // its runtime type to the serializer. ReadObject returns a new object.
                     T instance = Activator.CreateInstance<T>();
-                    instance = (T)new DataContractJsonSerializer(instance.GetType()).ReadObject(stream);
-                    return instance;
+                    return (T)new DataContractJsonSerializer(instance.GetType()).ReadObject(stream);
                 }
             }
             catch (System.Exception)
@@ -363,8 +362,7 @@ namespace Utils
             {
                 // Everything before the first '@' is returned, and a name without '@' comes back
                 // unchanged. A null name throws inside the try, and the catch returns null.
-                name = name.Split('@')[0];
-                return name;
+                return name.Split('@')[0];
             }
             catch
             {
