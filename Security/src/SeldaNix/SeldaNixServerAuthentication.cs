@@ -187,7 +187,7 @@ namespace Security.SeldaNix
             return serverResp;
         }
 
-        public IServerResponse GetDelegationToken(int delegator_id, OAuthResponse access_token)
+        public IServerResponse GetDelegationToken(int delegator_id, OAuthResponse token)
         {
             try
             {
@@ -198,7 +198,7 @@ namespace Security.SeldaNix
                 var request = new RestRequest(Resources.SeldaNixDelegatorTokenUrl, Method.POST);
                 string body = Utility.Serialize<DelegateOAuthRequest>(new DelegateOAuthRequest
                 {
-                    DelegateToken = access_token.AccessToken,
+                    DelegateToken = token.AccessToken,
                     DelegatorID = Convert.ToInt64(delegator_id)
                 });
 
