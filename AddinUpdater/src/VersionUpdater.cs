@@ -209,7 +209,7 @@ namespace AddinUpdater
             try
             {
                 var featureInfo = _versionCheckerService.GetFeatureInfoForCurrentUser();
-                if (featureInfo?.StatusCode == 200 && featureInfo.Available)
+                if (featureInfo?.StatusCode == (int)System.Net.HttpStatusCode.OK && featureInfo.Available)
                 {
                     VersionInfo versionInfo = _versionCheckerService.GetOutLookAddinVersionRequired(Infrastructure.Model.Settings.UpdaterUrl, Infrastructure.Model.Settings.UpdaterFileName, updateFolder);
                     currentRegistryVer = GetOutlookAddinVersionFromRegistry();
