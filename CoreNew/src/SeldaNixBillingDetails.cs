@@ -42,13 +42,13 @@ namespace CoreNew
                     // on the new response, so the method returns the resource default.
                     if (response.StatusCode == HttpStatusCode.InternalServerError)
                     {
-                        serverResp.StatusCode = 500;
+                        serverResp.StatusCode = (int)HttpStatusCode.InternalServerError;
                     }
                     else if (response.StatusCode == HttpStatusCode.OK)
                     {
-                        serverResp.StatusCode = 200;
+                        serverResp.StatusCode = (int)HttpStatusCode.OK;
                     }
-                    if (serverResp.StatusCode == 200)
+                    if (serverResp.StatusCode == (int)HttpStatusCode.OK)
                     {
                         // Return the details fetched form the BillingInfo API
                         return response.Data != null ? response.Data.maxParticipantsHardLimit
