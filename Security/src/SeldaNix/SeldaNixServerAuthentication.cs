@@ -90,9 +90,9 @@ namespace Security.SeldaNix
                     if (info != null)
                     {
                         // if token is expired - 404 error is thrown.
-                        if (info.StatusCode != 200)
+                        if (info.StatusCode != (int)HttpStatusCode.OK)
                         {
-                            if (info.StatusCode == 404)
+                            if (info.StatusCode == (int)HttpStatusCode.NotFound)
                                 response = GetRefreshToken( isSync );
 
                             else
@@ -164,11 +164,11 @@ namespace Security.SeldaNix
                 {
                     if (response.StatusCode == HttpStatusCode.NotFound)
                     {
-                        serverResp.StatusCode = 404;
+                        serverResp.StatusCode = (int)HttpStatusCode.NotFound;
                     }
                     else if (response.StatusCode == HttpStatusCode.OK)
                     {
-                        serverResp.StatusCode = 200;
+                        serverResp.StatusCode = (int)HttpStatusCode.OK;
                     }
                 }
                 else
@@ -263,7 +263,7 @@ namespace Security.SeldaNix
                 _dataservice.AuthenticationFail(InternetConnectivity.IsInternetAvailable() ? Resources.DomainNotReachable : Resources.NetworkError, false);
                 return OperationResult.Failure;
             }
-            else if (token.StatusCode == 500)
+            else if (token.StatusCode == (int)HttpStatusCode.InternalServerError)
             {
                 Configuration.Instance.Connectivity = false;
                 _dataservice.AuthenticationFail(Resources.InternalError, false);
@@ -313,7 +313,7 @@ namespace Security.SeldaNix
 
                     response = tokenResponse as OAuthResponse;
 
-                    if (response.StatusCode != 200 || response.AccessToken == null)
+                    if (response.StatusCode != (int)HttpStatusCode.OK || response.AccessToken == null)
                     {
                         if(response.fdsCode != 0)
                         {
@@ -537,7 +537,7 @@ namespace Security.SeldaNix
                                  
                                 if (response.Data.AccessToken == null || ( response.StatusCode != HttpStatusCode.OK))
                                 {
-                                    response.Data.StatusCode = 401;
+                                    response.Data.StatusCode = (int)HttpStatusCode.Unauthorized;
                                 }
                                 
                                 else if (response.Data.AccessToken != null)
