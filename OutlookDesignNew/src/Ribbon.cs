@@ -152,9 +152,9 @@ namespace OutlookDesignNew
         #region -- Helper Methods --
 
         /// <summary>
-        /// Runs a job when the service can be reached; the server error the jobs pass on is shown.
+        /// Runs a button's action when the service can be reached; a server error it passes on is shown.
         /// </summary>
-        private static void Run(Action job)
+        private static void Run(Action action)
         {
             try
             {
@@ -163,7 +163,7 @@ namespace OutlookDesignNew
                     MessageBox.Show(new Form(), InternetConnectivity.IsInternetAvailable() ? Resource.DomainNotReachable : Resource.NetworkError, Resource.caption_defaultbjn, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return;
                 }
-                job();
+                action();
             }
             catch (WebException e)
             {
