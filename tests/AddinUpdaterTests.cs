@@ -113,7 +113,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ProceesUpdate_IncrementalReplacesAndBacksUpFiles_RollBackRestoresThem()
+        public void ProcessUpdate_IncrementalReplacesAndBacksUpFiles_RollBackRestoresThem()
         {
             File.WriteAllText(Installed, "old");
             using (var zip = new ZipFile())
