@@ -31,7 +31,7 @@ namespace MessagingService
         /// The one dialog host reused by most dialogs; Authentication and Security replace it with
         /// a fresh window, so later dialogs run on whichever instance was created last.
         /// </summary>
-        private MainWindow w;
+        private MainWindow mainWindow;
         /// <summary>
         /// Created on a separate STA thread by UpgradeThreadStartPoint and set back to null by
         /// CloseWindowSafe; it is touched only through its own Dispatcher from other threads.
@@ -53,7 +53,7 @@ namespace MessagingService
         {
             try
             {
-                w = new MainWindow();
+                mainWindow = new MainWindow();
                 AboutViewModel.Instance.SendLogs_Event += SendLogs_Instance;
                 UpgradeNotifyModel.Instance.SendLogs_Event += SendLogs_Instance;
                 repo = _repo;
@@ -579,13 +579,13 @@ namespace MessagingService
                 else if (type == SeldaNixDataType.Authentication)
                 {
                     // Sign-in uses a new MainWindow because a WPF window cannot be shown again
-                    // once it has been closed; it also becomes the shared w.
-                    w = new MainWindow();
+                    // once it has been closed; it also becomes the shared mainWindow.
+                    mainWindow = new MainWindow();
                     var model = new AuthenticationViewModel();
                     model.UserName = userName;
                     model.IsAccountLocked = Configuration.Instance.IsAccountLocked;
-                    w.ActiveViewData = model;
-                    bool? res = w.ShowDialog();
+                    mainWindow.ActiveViewData = model;
+                    bool? res = mainWindow.ShowDialog();
 
                     // "Change user" returns only an empty Username so the caller can clear the
                     // stored account; the password is dropped.
@@ -613,12 +613,12 @@ namespace MessagingService
                 }
                 else if (type == SeldaNixDataType.Security)
                 {
-                    w = new MainWindow();
+                    mainWindow = new MainWindow();
                     var model = new SecurityViewModel();
                     model.UserName = userName;
 
-                    w.ActiveViewData = model;
-                    var res = w.ShowDialog();
+                    mainWindow.ActiveViewData = model;
+                    var res = mainWindow.ShowDialog();
                     if (!res.HasValue)
                     {
                         model.UserName = null;
@@ -631,8 +631,8 @@ namespace MessagingService
                 else if (type == SeldaNixDataType.SAML)
                 {
                     var model = SAMLModel.Instance;
-                    w.ActiveViewData = model;
-                    var res = w.ShowDialog();
+                    mainWindow.ActiveViewData = model;
+                    var res = mainWindow.ShowDialog();
 
                     // A null document means the SAML flow did not finish; the content is cleared
                     // after copying so a later call cannot return it again.
@@ -656,8 +656,8 @@ namespace MessagingService
                     var newMeeting = AdvanceMeetingSettingViewModel.Instance.NewMeetingSetting;
 
 
-                    w.ActiveViewData = model;
-                    var res = w.ShowDialog();
+                    mainWindow.ActiveViewData = model;
+                    var res = mainWindow.ShowDialog();
 
                     // Result is reset to true after a cancel so the singleton starts the next
                     // display in its default state.
@@ -711,8 +711,8 @@ namespace MessagingService
                     var personal = ScheduleMeetingSettingsViewModel.Instance.PersonalMeetingSettings;
                     var newMeeting = ScheduleMeetingSettingsViewModel.Instance.NewMeetingSettings;
 
-                    w.ActiveViewData = ScheduleMeetingSettingsViewModel.Instance;
-                    var res = w.ShowDialog();
+                    mainWindow.ActiveViewData = ScheduleMeetingSettingsViewModel.Instance;
+                    var res = mainWindow.ShowDialog();
 
                     // Same cancel handling as the advanced settings dialog: reset Result for next
                     // time and return null.
@@ -750,8 +750,8 @@ namespace MessagingService
                 }
                 else if (type == SeldaNixDataType.About)
                 {
-                    w.ActiveViewData = AboutViewModel.Instance;
-                    w.ShowDialog();
+                    mainWindow.ActiveViewData = AboutViewModel.Instance;
+                    mainWindow.ShowDialog();
                 }
                 else if (type == SeldaNixDataType.O365Upgrade)
                 {
@@ -765,8 +765,8 @@ namespace MessagingService
                 else if (type == SeldaNixDataType.SendErrorReport)
                 {
                     var view = SendErrorReportViewModel.Instance;
-                    w.ActiveViewData = view;
-                    var res = w.ShowDialog();
+                    mainWindow.ActiveViewData = view;
+                    var res = mainWindow.ShowDialog();
 
                     if (!res.HasValue)
                     {
@@ -895,10 +895,10 @@ namespace MessagingService
         private Dictionary<eKey,string> GetCommonDialogData(Dictionary<eKey,string> data, CommonDialogViewModel view, DispatcherPriority _priority = DispatcherPriority.Background)
         {
             bool? res = null;
-            w.Dispatcher.Invoke(_priority, new Action(()=>
+            mainWindow.Dispatcher.Invoke(_priority, new Action(()=>
             {
-                w.ActiveViewData = view;
-                res = w.ShowDialog();
+                mainWindow.ActiveViewData = view;
+                res = mainWindow.ShowDialog();
             }));
 
             // Closing the window without a result is treated as the negative button.
@@ -921,10 +921,10 @@ namespace MessagingService
         private Dictionary<eKey, string> GetLargeMeetingData(Dictionary<eKey, string> data, LargeMeetingViewModel view, DispatcherPriority _priority = DispatcherPriority.Background)
         {
             bool? res = null;
-            w.Dispatcher.Invoke(_priority, new Action(() =>
+            mainWindow.Dispatcher.Invoke(_priority, new Action(() =>
             {
-                w.ActiveViewData = view;
-                res = w.ShowDialog();
+                mainWindow.ActiveViewData = view;
+                res = mainWindow.ShowDialog();
             }));
 
             if (!res.HasValue)
@@ -944,21 +944,21 @@ namespace MessagingService
         private Dictionary<eKey, string> GetO365UpgradeData(Dictionary<eKey, string> data, UpgradeNotifyModel view, DispatcherPriority _priority = DispatcherPriority.Background)
         {
             bool? res = null;
-            w.WindowStyle = WindowStyle.None;
+            mainWindow.WindowStyle = WindowStyle.None;
             // The static click flags are cleared before showing so that only clicks from this
             // display are reported.
             UpgradeNotifyModel.isContinueClicked = false;
             UpgradeNotifyModel.isUninstallClicked = false;
             Presentation.UpgradeNotify.isGetO365Clicked = false;
-            w.BorderThickness = new Thickness(2, 2, 2, 2);
-            w.Dispatcher.Invoke(_priority, new Action(() =>
+            mainWindow.BorderThickness = new Thickness(2, 2, 2, 2);
+            mainWindow.Dispatcher.Invoke(_priority, new Action(() =>
             {
-                w.ActiveViewData = view;
-                res = w.ShowDialog();
+                mainWindow.ActiveViewData = view;
+                res = mainWindow.ShowDialog();
             }));
-            // The style and border are restored because w is shared with the other dialogs.
-            w.WindowStyle = WindowStyle.SingleBorderWindow;
-            w.BorderThickness = new Thickness(0, 0, 0, 0);
+            // The style and border are restored because mainWindow is shared with the other dialogs.
+            mainWindow.WindowStyle = WindowStyle.SingleBorderWindow;
+            mainWindow.BorderThickness = new Thickness(0, 0, 0, 0);
 
             if (!res.HasValue)
             {
@@ -987,10 +987,10 @@ namespace MessagingService
         private Dictionary<eKey, string> GetMoreThanTwentyFiveParticipantsData(Dictionary<eKey, string> data, MoreThanTwentyFiveParticipantsViewModel view, DispatcherPriority _priority = DispatcherPriority.Background)
         {
             bool? res = null;
-            w.Dispatcher.Invoke(_priority, new Action(() =>
+            mainWindow.Dispatcher.Invoke(_priority, new Action(() =>
             {
-                w.ActiveViewData = view;
-                res = w.ShowDialog();
+                mainWindow.ActiveViewData = view;
+                res = mainWindow.ShowDialog();
             }));
 
             if (!res.HasValue)
