@@ -259,17 +259,17 @@ namespace CoreNew.SeldaNix
                 foreach (var owner in owners)
                 {
                     bool found = false;
-                    foreach (KeyValuePair<string, Models.SeldaNixUserInitializers> userintializer in SeldaNixMeetingInitializer.UsersValues)
+                    foreach (KeyValuePair<string, Models.SeldaNixUserInitializers> userInitializer in SeldaNixMeetingInitializer.UsersValues)
                     {
                         // The first owner in array order whose address matches a known user's
                         // email wins. The match ignores case under the current culture.
-                        if (owner.Equals(userintializer.Value.Email, StringComparison.CurrentCultureIgnoreCase))
+                        if (owner.Equals(userInitializer.Value.Email, StringComparison.CurrentCultureIgnoreCase))
                         {
 
                             IsRalsatixDelegate = true;
-                            CurrentDelegator = userintializer.Key;
+                            CurrentDelegator = userInitializer.Key;
                             found = true;
-                            Logger.Info(string.Format("Delegator Mapped is {0}", userintializer.Value.Email));
+                            Logger.Info(string.Format("Delegator Mapped is {0}", userInitializer.Value.Email));
                             break;
                         }
                     }

@@ -305,10 +305,10 @@ namespace CoreNew.SeldaNix
         /// </summary>
         /// <param name="meetingname"></param>
         /// <param name="meetingId"></param>
-        /// <param name="particpantcode"></param>
+        /// <param name="participantCode"></param>
         /// <param name="userName"></param>
         /// <returns></returns>
-        public Infrastructure.Enums.OperationResult LaunchByApp(string meetingname, string meetingId, string particpantcode, string userName)
+        public Infrastructure.Enums.OperationResult LaunchByApp(string meetingname, string meetingId, string participantCode, string userName)
         {
             Infrastructure.Enums.OperationResult _result = Infrastructure.Enums.OperationResult.Success;
             try
@@ -318,9 +318,9 @@ namespace CoreNew.SeldaNix
                     Configuration.Instance.IsUserChanged = false;
                 }
                 // An empty participant code is passed to the app as null.
-                if (string.IsNullOrEmpty(particpantcode))
+                if (string.IsNullOrEmpty(participantCode))
                 {
-                    particpantcode = null;
+                    participantCode = null;
                 }
 
                 // This path uses CheckValidToken and not GetUserLoginAccess. A missing token still
@@ -336,7 +336,7 @@ namespace CoreNew.SeldaNix
 
 
                 return AppLaunch.LaunchByApp(new object[] {_value, meetingId, new UserInfo() { Username = userName },
-                particpantcode})
+                participantCode})
                 ? Infrastructure.Enums.OperationResult.Success : Infrastructure.Enums.OperationResult.Fail;
             }
             catch

@@ -57,8 +57,8 @@ namespace CoreNew.SeldaNix
         /// <param name="filename"></param>
         /// <param name="email"></param>
         /// <param name="timestamp"></param>
-        /// <param name="Isfile"></param>
-        private void UploadFile(string path, string filename, string email, string timestamp, bool Isfile = true)
+        /// <param name="isFile"></param>
+        private void UploadFile(string path, string filename, string email, string timestamp, bool isFile = true)
         {
             //generating upload url
             UriBuilder b = new UriBuilder(SeldaNixLogUploader.uploadpath);
@@ -79,7 +79,7 @@ namespace CoreNew.SeldaNix
                 client.Proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
                 //for tls1.2
                 ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
-                if (Isfile)
+                if (isFile)
                 {
                     // The file is sent with PUT. In the else branch, the comment text itself is
                     // sent as the body, and "path" holds that text.

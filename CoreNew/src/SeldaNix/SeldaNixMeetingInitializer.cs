@@ -63,7 +63,7 @@ namespace CoreNew.SeldaNix
                 // below are still running, readers can briefly see an empty or partly filled
                 // dictionary.
                 UsersValues.Clear();
-                // A new timing dictionary is made on every full load. AddtoMixPanel reads this
+                // A new timing dictionary is made on every full load. AddToMixPanel reads this
                 // field, so the three tasks and the reporting task must all see the same instance.
                 Time_dictionary = new ConcurrentDictionary<string, long>();
                 fetchUserFeatureTask = Task.Factory.StartNew(() =>
@@ -108,7 +108,7 @@ namespace CoreNew.SeldaNix
                 }
                 // Reporting runs on its own task so the caller is not kept waiting for the
                 // analytics send, even when the fetches themselves were not awaited.
-                Task.Factory.StartNew(() => { AddtoMixPanel(); });
+                Task.Factory.StartNew(() => { AddToMixPanel(); });
             }
             catch (Exception e)
             {
@@ -289,28 +289,28 @@ namespace CoreNew.SeldaNix
         /// without force uses the default flag. Neither means false. Force without enable matches
         /// no branch, so the previous value stays.
         /// </summary>
-        private void SetPersonalMeetingConfigurationForUser(bool isOwner, SeldaNixUserInitializers userInitialiser)
+        private void SetPersonalMeetingConfigurationForUser(bool isOwner, SeldaNixUserInitializers userInitializer)
         {
             try
             {
                 if (isOwner == true)
                 {
-                    if (userInitialiser != null)
+                    if (userInitializer != null)
                     {
                         // If any of these FeatureInfo objects is null, this throws, and the
                         // preference is left unchanged after the error is logged.
-                        if (userInitialiser.EnablePersonal.Available == true &&
-                                userInitialiser.ForcePersonal.Available == true)
+                        if (userInitializer.EnablePersonal.Available == true &&
+                                userInitializer.ForcePersonal.Available == true)
                         {
                             Configuration.Instance.IsPersonalMeeting = true;
                         }
-                        else if (userInitialiser.EnablePersonal.Available == true &&
-                                userInitialiser.ForcePersonal.Available == false)
+                        else if (userInitializer.EnablePersonal.Available == true &&
+                                userInitializer.ForcePersonal.Available == false)
                         {
-                            Configuration.Instance.IsPersonalMeeting = userInitialiser.DefaultPersonal.Available;
+                            Configuration.Instance.IsPersonalMeeting = userInitializer.DefaultPersonal.Available;
                         }
-                        else if (userInitialiser.EnablePersonal.Available == false &&
-                                userInitialiser.ForcePersonal.Available == false)
+                        else if (userInitializer.EnablePersonal.Available == false &&
+                                userInitializer.ForcePersonal.Available == false)
                         {
                             Configuration.Instance.IsPersonalMeeting = false;
                         }
@@ -323,22 +323,22 @@ namespace CoreNew.SeldaNix
                 }
                 else
                 {
-                    if (userInitialiser != null)
+                    if (userInitializer != null)
                     {
-                        if (userInitialiser.EnablePersonal.Available == true &&
-                                userInitialiser.ForcePersonal.Available == true)
+                        if (userInitializer.EnablePersonal.Available == true &&
+                                userInitializer.ForcePersonal.Available == true)
                         {
-                            userInitialiser.IsPersonalMeeting = true;
+                            userInitializer.IsPersonalMeeting = true;
                         }
-                        else if (userInitialiser.EnablePersonal.Available == true &&
-                                userInitialiser.ForcePersonal.Available == false)
+                        else if (userInitializer.EnablePersonal.Available == true &&
+                                userInitializer.ForcePersonal.Available == false)
                         {
-                            userInitialiser.IsPersonalMeeting = userInitialiser.DefaultPersonal.Available;
+                            userInitializer.IsPersonalMeeting = userInitializer.DefaultPersonal.Available;
                         }
-                        else if (userInitialiser.EnablePersonal.Available == false &&
-                                userInitialiser.ForcePersonal.Available == false)
+                        else if (userInitializer.EnablePersonal.Available == false &&
+                                userInitializer.ForcePersonal.Available == false)
                         {
-                            userInitialiser.IsPersonalMeeting = false;
+                            userInitializer.IsPersonalMeeting = false;
                         }
                     }
                     
@@ -448,7 +448,7 @@ namespace CoreNew.SeldaNix
             }
         }
 
-        private void AddtoMixPanel()
+        private void AddToMixPanel()
         {
             try
             {
