@@ -35,7 +35,7 @@ namespace OutlookClient
 {
     public class Outlook : Client
     {
-        #region -- Declerations --
+        #region -- Declarations --
 
         private static ICustomLogger Logger = NLogLogger.CreateLoggerInstance();
         private static IMixPanelEventManager MixPanelManager = null;
@@ -105,7 +105,7 @@ namespace OutlookClient
             }
         }
 
-        #endregion -- Decleration Ends --
+        #endregion -- Declaration Ends --
 
         #region -- Constructor --
 
@@ -784,8 +784,8 @@ namespace OutlookClient
                 oAppointment.Start = start;
                 oAppointment.End = end;
 
-                bool Cancell;
-                bool actionPerformed = AddMeeting(oAppointment, ap, out Cancell, out isNoAlias, null);
+                bool cancel;
+                bool actionPerformed = AddMeeting(oAppointment, ap, out cancel, out isNoAlias, null);
 
                 Inspector inspec = oAppointment.GetInspector;
 
@@ -1101,7 +1101,7 @@ namespace OutlookClient
         }
         #endregion -- ReleaseObjects End ---
 
-        #region -- GetAppoinment Methods --
+        #region -- GetAppointment Methods --
 
         private Appointment CreateAppointment(AppointmentItem appointment, string Id)
         {
@@ -1238,7 +1238,7 @@ namespace OutlookClient
             return new string[0];
         }
 
-        #endregion -- GetAppoinment Ends --
+        #endregion -- GetAppointment Ends --
 
         #region -- Settings Methods --
 

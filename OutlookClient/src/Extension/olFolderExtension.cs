@@ -347,10 +347,10 @@ namespace OutlookClient.Extension
                 int minIndex = plainTextBodyTemp.IndexOf(singleInviteDelimiter);
 
                 // Counts runs of exactly 39 dots, the same length as singleInviteDelimiter.
-                int delimiterOccurence = System.Text.RegularExpressions.Regex.Matches(plainTextBodyTemp, @"\.{39}").Count;
+                int delimiterOccurrence = System.Text.RegularExpressions.Regex.Matches(plainTextBodyTemp, @"\.{39}").Count;
                 // Exactly one delimiter is expected to be followed by a meeting link; if the
                 // delimiter or link is absent, that is logged but trimming still goes ahead.
-                if (delimiterOccurence > 0 && delimiterOccurence < 2)
+                if (delimiterOccurrence > 0 && delimiterOccurrence < 2)
                 {
                     if (minIndex == -1 || !plainTextBodyTemp.ContainsBJNurl(minIndex))
                     {
