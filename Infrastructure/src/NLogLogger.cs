@@ -166,10 +166,10 @@ namespace Infrastructure
             }
         }
 
-        private void SetLoggerInfo(NLog.ILogger log, LogLevel llevel, string msg)
+        private void SetLoggerInfo(NLog.ILogger log, LogLevel level, string msg)
         {
             var LogInfo = new LoggerInfo();
-            LogInfo.LogType = llevel;
+            LogInfo.LogType = level;
             LogInfo.Logger = log;
             LogInfo.Message = msg;
             LoggerCollection.Add(LogInfo);
