@@ -88,7 +88,7 @@ namespace Tests
         /// <summary>Checks, hands the answer to ProcessUpdate and waits for its thread to write the version and remove its download folder.</summary>
         void UpdateTo(VersionUpdater updater, string version)
         {
-            var info = updater.CheckforUpdates();
+            var info = updater.CheckForUpdates();
             updater.ProcessUpdate(info._updateType, info);
             for (int i = 0; i < 200 && (InstalledVersion() != version || Directory.Exists(Path.Combine(updates, DateTime.Now.ToString("yyyyMMdd")))); i++) Thread.Sleep(50);
             Assert.Equal(version, InstalledVersion());
@@ -101,13 +101,13 @@ namespace Tests
         [InlineData("1.1.0", false, true, true, UpdateType.RollBack)]
         [InlineData("1.2.0", false, false, true, UpdateType.None)]
         [InlineData("1.0.0", false, false, false, UpdateType.None)]
-        public void CheckforUpdates_DecidesFromRegistryVersionFileAndFeature(string installed, bool incremental, bool rollback, bool feature, UpdateType expected)
+        public void CheckForUpdates_DecidesFromRegistryVersionFileAndFeature(string installed, bool incremental, bool rollback, bool feature, UpdateType expected)
         {
             SetInstalledVersion(installed);
             versionJson = Json("1.0.0", "1.2.0", incremental, rollback);
             featureOn = feature;
 
-            var info = new VersionUpdater(new SeldaNixVersionChecker(new SecurePerimeterRestApi())).CheckforUpdates();
+            var info = new VersionUpdater(new SeldaNixVersionChecker(new SecurePerimeterRestApi())).CheckForUpdates();
 
             Assert.Equal(expected, info._updateType);
         }

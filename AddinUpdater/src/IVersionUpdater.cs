@@ -6,7 +6,7 @@ namespace AddinUpdater
         bool isPerMachineBuild { get; set; }
         bool IsUpdaterProcRunning();
         void LaunchUpdater(IAddinUpdateInfo addinUpdateInfo, UpdateType type);
-        IAddinUpdateInfo CheckforUpdates();
+        IAddinUpdateInfo CheckForUpdates();
         void StartUpgrade();
         void ProcessUpdate(UpdateType type, IAddinUpdateInfo addinUpdateInfo);
         event EventHandler NotifyUpgrade;

@@ -203,7 +203,7 @@ namespace AddinUpdater
         /// <summary>
         ///Method to check if update is available
         /// </summary>
-        public IAddinUpdateInfo CheckforUpdates()
+        public IAddinUpdateInfo CheckForUpdates()
         {
             AddinUpdateInfo addinUpdateInfo = null;
             try

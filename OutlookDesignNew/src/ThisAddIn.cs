@@ -189,7 +189,7 @@ namespace OutlookDesignNew
             versionUpdater.StartUpgrade();
             if (!Convert.ToBoolean(Settings.AllowUpdate))
                 return;
-            IAddinUpdateInfo info = versionUpdater.CheckforUpdates();
+            IAddinUpdateInfo info = versionUpdater.CheckForUpdates();
             UpdateType type = info._updateType;
             if (type == UpdateType.None)
                 return;
