@@ -452,7 +452,7 @@ namespace Tests
 
             public bool SetData(Dictionary<eKey, string> data, SeldaNixDataType type) => true;
             public void Progress(bool show) { Busy = show; }
-            public void AuthenticationFail(string text, bool isOtherCase = false) { }
+            public void AuthenticationFail(string text, bool isMaxAttempt = false) { }
             public void UpgradeProgress(SeldaNixDataType type) { }
         }
     }

@@ -364,7 +364,7 @@ namespace Tests
                 return true;
             }
             public void Progress(bool show) { }
-            public void AuthenticationFail(string text, bool isOtherCase = false) { }
+            public void AuthenticationFail(string text, bool isMaxAttempt = false) { }
             public void UpgradeProgress(SeldaNixDataType type) { }
         }
     }

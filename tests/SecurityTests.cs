@@ -198,7 +198,7 @@ namespace Tests
                 return true;
             }
             public void Progress(bool show) { }
-            public void AuthenticationFail(string text, bool isOtherCase = false) => Failures.Add(text);
+            public void AuthenticationFail(string text, bool isMaxAttempt = false) => Failures.Add(text);
             public void UpgradeProgress(SeldaNixDataType type) { }
         }
     }
